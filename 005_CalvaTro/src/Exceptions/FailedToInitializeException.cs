@@ -1,0 +1,11 @@
+using System;
+
+namespace CalvaTro.Exceptions
+{
+    /// <summary>
+    /// Exception type with no added members.
+    /// </summary>
+    public class FailedToInitializeException: Exception
+    {
+    }
+}

@@ -1,0 +1,53 @@
+using System.IO;
+using System.Xml.Serialization;
+
+namespace CalvaTro.Services
+{
+    internal class DataLoaderService
+    {
+        /// <summary>
+        /// On any failure it returns false with result null. Only a missing file gets its own
+        /// message.
+        /// </summary>
+        public bool LoadData(string filePath, out Settings result)
+        {
+            LANDETROLog.LogInfo("Loading configuration file...");
+
+            result = null;
+
+            XmlSerializer x = new XmlSerializer(typeof(Settings));
+
+            try
+            {
+                TextReader reader = new StreamReader(filePath);
+                Settings settingsAttempt2 = (Settings)x.Deserialize(reader);
+
+                // Configuration and Pages are required, while PageParts and MenuItems may be null.
+                if (settingsAttempt2 == null ||
+                    settingsAttempt2.Configuration == null ||
+                    settingsAttempt2.Configuration.Pages == null)
+                {
+                    LANDETROLog.LogError("The configuration file " + filePath + " is invalid.");
+
+                    result = null;
+                    return false;
+                }
+
+                result = settingsAttempt2;
+            }
+            catch (FileNotFoundException ex)
+            {
+                LANDETROLog.LogError("The " + filePath + " doesn't exist. Exception message: " + ex.Message);
+                return false;
+            }
+            catch (System.Exception ex)
+            {
+                LANDETROLog.LogError("Failed to load the configurations file. Exception message: " + ex.Message);
+                return false;
+            }
+
+            LANDETROLog.LogInfo("The configuration file was loaded successfully.");
+            return true;
+        }
+    }
+}
