@@ -7,6 +7,7 @@ namespace UpdateInstaller
     using System.Xml;
     using System.Xml.Serialization;
     using UpdaterLib;
+    using Logger;
 	
     /// <summary>
     /// regular updater replacer

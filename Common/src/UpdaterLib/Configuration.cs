@@ -1,0 +1,27 @@
+namespace UpdaterLib
+{
+    using System;
+    using System.IO;
+    using System.Reflection;
+
+    /// <summary>
+    /// Where the installed product lives: the home folder is the folder of the running executable.
+    /// </summary>
+    public static class Configuration
+    {
+        /// <summary>
+        /// folder of the running executable
+        /// </summary>
+        public static string HomeFolder
+        {
+            get
+            {
+                // a program started through a path with backslashes gets that path as its location
+                Assembly entry = Assembly.GetEntryAssembly();
+                if (entry == null)
+                    return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
+                return Path.GetDirectoryName(entry.Location.Replace('\\', Path.DirectorySeparatorChar));
+            }
+        }
+    }
+}

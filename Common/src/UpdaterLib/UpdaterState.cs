@@ -1,0 +1,20 @@
+namespace UpdaterLib
+{
+    using System;
+
+    /// <summary>
+    /// State of the last update, kept in Data\AutoUpdate\updaterState.xml
+    /// </summary>
+    [Serializable]
+    public class UpdaterState
+    {
+        /// <summary>has the last update been completed</summary>
+        public bool UpdateInstalled;
+
+        /// <summary>how many retries are left</summary>
+        public int Retries;
+
+        /// <summary>folder holding the files of the update</summary>
+        public string UpdatePath;
+    }
+}
