@@ -1,0 +1,18 @@
+namespace selmcrmi
+{
+    using System.IO;
+
+    /// <summary>
+    /// Folders of the installed product. The data folder is &lt;home&gt;\Data.
+    /// </summary>
+    public static class Config
+    {
+        /// <summary>
+        /// the data folder: settings and data files of the product
+        /// </summary>
+        public static string DataFolder
+        {
+            get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
+        }
+    }
+}
