@@ -8,6 +8,13 @@ using System.Threading;
 using System.Windows.Forms;
 using Sp;
 using selmcrmi;
+using Logger;
+using ComputersSettings = selmcrmi.ComputersSettings;
+using LicenseValidator = selmcrmi.LicenseValidator;
+using UsersSettings = selmcrmi.UsersSettings;
+using DbStructure = selmcrmi.DbStructure;
+using ProfilesSettings = selmcrmi.ProfilesSettings;
+using ImportExportSettings = selmcrmi.ImportExportSettings;
 using Synchronizer;
 using SelmInterface;
 using W3celffDP;
@@ -17,7 +24,7 @@ using CfgLib;
 using landetro.NSM2012.Core;
 using GD.LicensingProtocol;
 using System.ServiceProcess;
-using monitorop;
+using Monitorop;
 using MiscUtils.Object;
 using NSESMSettings;
 using System.Security.Principal;
@@ -518,7 +525,7 @@ namespace SelmProcessor
             bool abortMaintenance = false;
             string logMsg = string.Empty;
 
-            List<DatabaseMaintenance.ImportExportJob> allImpExpJobs = ImportExportSettings.ImpExpSettingsMgr.GetJobs();
+            List<ImportExportSettings.ImpExpJob> allImpExpJobs = ImportExportSettings.ImpExpSettingsMgr.GetJobs();
 
             if (runAllJobs)
             {
@@ -526,7 +533,7 @@ namespace SelmProcessor
                // read from the pending file, so jobs removed from settings since then are skipped
                // by the Contains check.
                maintenanceJobsToRunById = new List<Guid>();
-               foreach(DatabaseMaintenance.ImportExportJob job in allImpExpJobs)
+               foreach(ImportExportSettings.ImpExpJob job in allImpExpJobs)
                {
                    maintenanceJobsToRunById.Add(job.Id);
                }
@@ -540,7 +547,7 @@ namespace SelmProcessor
                 if (!maintenanceJobsToRunById.Contains(allImpExpJobs[i].Id))
                     continue;
 
-                DatabaseMaintenance.ImportExportJob job = allImpExpJobs[i];
+                ImportExportSettings.ImpExpJob job = allImpExpJobs[i];
 
                 tracerJobInfo.Progress = INTERVAL_OF_MAINTENANCE_CHECK;
 
@@ -863,6 +870,7 @@ namespace SelmProcessor
                                         thisMachine.ArchiveAll = so.ArchiveAll;
                                         thisMachine.ArchiveToFiles = so.ArchiveToFiles;
                                         thisMachine.DeleteEventAfterCollection = so.DeleteEventAfterCollection;
+                                        thisMachine.SaveExtendedTagsIntoGenericFields = so.SaveExtendedTagsIntoGenericFields;
                                         thisMachine.ResumeFromTheLastCollectedEvent = true;
                                         thisMachine.ScanLogs = new ArrayList();
                                         thisMachine.JobIDs = new ArrayList();
@@ -1077,7 +1085,7 @@ namespace SelmProcessor
                 // groups take their stored next time.
                 orderSchedule.Clear();
                 i = 4;
-                RulesSettings.RulesManager rulesMan = new RulesSettings.RulesManager();
+                selmcrmi.RulesConfig.RulesConfig rulesMan = new selmcrmi.RulesConfig.RulesConfig();
                 GroupStats.GroupStatsMgr gsm = new GroupStats.GroupStatsMgr();
                 Dictionary<string, DateTime> gitimes = gsm.GetGroupInfos();
                 foreach (ComputersSettings.ComputerGroupInfo cgi in compManager.GetComputersGroups())

@@ -15,8 +15,10 @@ using System.Windows.Forms;
 
 
 using selmcrmi;
+using Logger;
 using Logic;
 using Monitorop;
+using MonitorData = Monitorop.MonitorData;
 using CollectorProtocols;
 using SyslogDataProtocols;
 using DLibCommon;
@@ -139,8 +141,7 @@ namespace SelmProcessor
         [DllImport("plmodlop.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         private static extern void Uninitialize(int p_handle);
         
-        [DllImport("Kernel32.dll", SetLastError = true)]
-        private static extern int GetTickCount();
+        private static int GetTickCount() { return Environment.TickCount; }
 
         public Licensing currentLicense = null;
         /// <summary>
@@ -516,7 +517,7 @@ namespace SelmProcessor
                 string depDesc = string.Empty;
                 // When dependencies are missing, depDesc carries the text shown both to the
                 // monitor and in the message box.
-                if (DLibAPI.GetDependencies(DLibCommon.DLibClient.ServerHost, ref depDesc) == false)
+                if (DLibAPI.GetDependencies(DLibCommon.DLibClient.ServerHost, out depDesc) == false)
                 {
                     SendToMonitor(depDesc, MonitorData.MessageType.Error, null);
 

@@ -14,5 +14,27 @@ namespace selmcrmi
         {
             get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
         }
+
+
+        /// <summary>
+        /// general files of the product, such as mail templates: &lt;data&gt;\General
+        /// </summary>
+        public static string GeneralFolder
+        {
+            get { return Path.Combine(DataFolder, "General"); }
+        }
+
+        /// <summary>
+        /// the ids of the data maintenance jobs still to run (&lt;operational data&gt;\DbMaintenance\pendingJobs.xml)
+        /// </summary>
+        public static string DataFolder_OperationalDbMaintenance_PendingJobsFile
+        {
+            get
+            {
+                string folder = Path.Combine(DataFolder_Operational, "DbMaintenance");
+                Directory.CreateDirectory(folder);
+                return Path.Combine(folder, "pendingJobs.xml");
+            }
+        }
     }
 }

@@ -1,0 +1,65 @@
+namespace CfgConnector
+{
+    using System;
+    using System.IO;
+    using System.Xml.Serialization;
+    using CfgLib.ScanItems;
+
+    /// <summary>
+    /// The link between the console and the service: the scan-now requests queued by the console, one
+    /// ScanItem XML file each in &lt;operational data&gt;\ScanItems, taken in the order of their names.
+    /// </summary>
+    public class Connector
+    {
+        /// <summary>
+        /// the connector of this machine
+        /// </summary>
+        public static readonly Connector Svc = new Connector();
+
+        private static string QueueFolder
+        {
+            get { return Path.Combine(selmcrmi.Config.DataFolder_Operational, "ScanItems"); }
+        }
+
+        private static string[] Queued()
+        {
+            if (!Directory.Exists(QueueFolder))
+                return new string[0];
+            string[] files = Directory.GetFiles(QueueFolder, "*.xml");
+            Array.Sort(files, StringComparer.Ordinal);
+            return files;
+        }
+
+        /// <summary>
+        /// true while requests wait
+        /// </summary>
+        public bool ScanItems_HasItems()
+        {
+            return Queued().Length > 0;
+        }
+
+        /// <summary>
+        /// takes the oldest request off the queue; null when none waits
+        /// </summary>
+        public ScanItem ScanItems_GetItem()
+        {
+            foreach (string file in Queued())
+            {
+                ScanItem item;
+                try
+                {
+                    using (StreamReader reader = new StreamReader(file))
+                        item = (ScanItem)new XmlSerializer(typeof(ScanItem)).Deserialize(reader);
+                    File.Delete(file);
+                }
+                catch (IOException)
+                {
+                    // taken by another reader meanwhile
+                    continue;
+                }
+                return item;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace CfgLib.ScanItems
+{
+    using System;
+
+    /// <summary>
+    /// A request of the console to scan a computer (or check a log folder) now.
+    /// </summary>
+    [Serializable]
+    public class ScanItem
+    {
+        public enum ItemType
+        {
+            Computer,
+            LogFolder
+        }
+
+        public ItemType Type;
+        /// <summary>the computer id, or the log folder id</summary>
+        public Guid ItemId;
+        /// <summary>collect from the start, not from the last collected event</summary>
+        public bool Reset;
+        /// <summary>the computer of a log folder</summary>
+        public Guid MachineId;
+    }
+}
