@@ -4,13 +4,13 @@ using System.Collections;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Threading;
 using System.Xml.Serialization;
 using System.IO;
 using System.IO.Compression;
 
 using Monitorop.MonitorData;
+using Logger;
 
 using LANDETRO.Selm.UI.Lib;
 using LANDETRO.Sp.LandetroNetSpHostContext.Common;
@@ -502,7 +502,7 @@ namespace Monitorop
 			List<Message> messagesToWrite = null;
 			foreach (Message item in messages)
 			{
-				if (item.Type == LANDETRO.Selm.Common.Enums.MessageType.Info)
+				if (item.Type == MessageType.INFO)
 				{
 					if (item.TimeStamp.Year != year || item.TimeStamp.Month != month || item.TimeStamp.Day != day)
 					{
@@ -845,7 +845,7 @@ namespace Monitorop
 							}
 							indx++;
 						}
-						if (indx < m_logStats.Count)
+						if (indx < m_logStatsRS.Count)
 						{
 							m_logStatsRS[indx] = stats;
 						}

@@ -14,5 +14,14 @@ namespace selmcrmi
         {
             get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
         }
+
+        /// <summary>
+        /// the operational data folder (&lt;data&gt;\Operational): what the programs record as they run, such as the
+        /// monitoring statistics. It is created when missing.
+        /// </summary>
+        public static string DataFolder_Operational
+        {
+            get { return Directory.CreateDirectory(Path.Combine(DataFolder, "Operational")).FullName; }
+        }
     }
 }
