@@ -1,0 +1,183 @@
+namespace Tests
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Reflection;
+    using System.Threading;
+    using System.Windows.Forms;
+    using CollectorProtocols;
+    using landetro.NSM2012.Core;
+    using SelmProcessor;
+    using Xunit;
+
+    public class SelmProcessorTests
+    {
+        /// <summary>
+        /// The service's parts as OnStart builds them after its licence check, run in an application
+        /// domain whose home folder is a copy of the built one.
+        /// </summary>
+        public class Service : MarshalByRefObject
+        {
+            private SelmProc service;
+            private ServiceProvider sp;
+            private ScanOrderManager manager;
+
+            public static Service In(Home home, out AppDomain domain)
+            {
+                File.Copy(typeof(Service).Assembly.Location, home["Tests.dll"]);
+                domain = AppDomain.CreateDomain("SelmProcessor", null, new AppDomainSetup { ApplicationBase = home.Folder });
+                return (Service)domain.CreateInstanceAndUnwrap(typeof(Service).Assembly.FullName, typeof(Service).FullName);
+            }
+
+            private object this[string field]
+            {
+                get { return typeof(ScanOrderManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager); }
+            }
+
+            /// <summary>runs OnStart as the service host does; the message box it shows is closed as a user would</summary>
+            public string StartRefused()
+            {
+                service = new SelmProc();
+                Thread user = new Thread(() =>
+                {
+                    while (Application.OpenForms.Count == 0)
+                        Thread.Sleep(100);
+                    Form box = Application.OpenForms[0];
+                    box.Invoke(new MethodInvoker(box.Close));
+                });
+                user.IsBackground = true;
+                user.Start();
+                try
+                {
+                    typeof(SelmProc).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { new string[0] });
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return ex.InnerException.GetType().Name;
+                }
+                return null;
+            }
+
+            public void Start()
+            {
+                service = new SelmProc();
+                sp = (ServiceProvider)typeof(SelmProc).GetField("serviceProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                sp.Initialize(Path.Combine(selmcrmi.Config.DataFolder, "opspdependencies.dep"));
+                manager = new ScanOrderManager(service, sp);
+                // the order loop's first settings check builds the schedule from the configuration
+                while ((DateTime)this["lastCRMIModification"] == new DateTime(1, 1, 1))
+                    Thread.Sleep(100);
+            }
+
+            /// <summary>puts the groups into the order schedule, as the settings check builds them, and runs one pass</summary>
+            public void IssueOrders(DateTime due)
+            {
+                ScheduleGroup[] groups = { Group("due group", due, "pc-due"), Group("later group", DateTime.Now.AddHours(1), "pc-later") };
+                ReaderWriterLock syncLock = (ReaderWriterLock)this["syncLock"];
+                syncLock.AcquireWriterLock(10000);
+                ((ArrayList)this["orderSchedule"]).AddRange(groups);
+                syncLock.ReleaseWriterLock();
+                manager.TimerElapsed(this);
+            }
+
+            static ScheduleGroup Group(string name, DateTime nextScan, string machine)
+            {
+                ScheduleGroup group = new ScheduleGroup();
+                group.scanInterval = 3600;
+                group.nextScan = nextScan;
+                group.computerGroup = new selmcrmi.ComputersSettings.ComputerGroupInfo { Name = name };
+                ScanOrder order = new ScanOrder();
+                order.MachineName = machine;
+                order.ArchiveAll = true;
+                order.DeleteEventAfterCollection = true;
+                order.SaveExtendedTagsIntoGenericFields = true;
+                order.ScanLogs = new ArrayList { "Security" };
+                order.JobIDs = new ArrayList { "1" };
+                group.scanOrders.Add(machine, order);
+                return group;
+            }
+
+            public void Maintenance()
+            {
+                manager.MaintenanceTimerElapsed(null, null);
+            }
+
+            public string Log()
+            {
+                return File.ReadAllText(Logger.LANDETROLog.LogFile);
+            }
+
+            public Dictionary<string, DateTime> NextScans()
+            {
+                return new GroupStats.GroupStatsMgr().GetGroupInfos();
+            }
+
+            /// <summary>stops the order loop and hands on the messages still queued</summary>
+            public void Stop()
+            {
+                manager.stopProcessingOrders = true;
+                manager.maintenenceTimer.Close();
+                sp.UnInitialize(null);
+            }
+        }
+
+        [Fact]
+        public void SendsTheOrdersOfTheDueGroupOnlyAndStoresItsNextScan()
+        {
+            using (Home home = new Home())
+            {
+                AppDomain domain;
+                Service service = Service.In(home, out domain);
+                try
+                {
+                    DateTime due = DateTime.Now.AddMinutes(-1);
+                    service.Start();
+                    service.IssueOrders(due);
+                    service.Stop();
+
+                    string calls = File.ReadAllText(home["Logs\\handlers.calls.log"]);
+                    Assert.Contains("VistaProtocols [ScanOrder { MachineName=pc-due RealtimeScanRequired=False ArchiveAll=True ArchiveToFiles=False DeleteEventAfterCollection=True ResumeFromTheLastCollectedEvent=True SaveExtendedTagsIntoGenericFields=True NumberOfEventsToCollect=0 ScanLogs=[Security]", calls);
+                    Assert.DoesNotContain("pc-later", calls);
+                    string log = service.Log();
+                    Assert.Contains("Start processing win events for pc-due", log);
+                    Assert.DoesNotContain("Start processing win events for pc-later", log);
+                    Dictionary<string, DateTime> nextScans = service.NextScans();
+                    Assert.Equal(due.AddHours(1), nextScans["due group"]);
+                    Assert.False(nextScans.ContainsKey("later group"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        [Fact]
+        public void RefusesToStartWithoutAValidLicence()
+        {
+            using (Home home = new Home())
+            {
+                AppDomain domain;
+                Service service = Service.In(home, out domain);
+                try
+                {
+                    // the native licence library's release, at the end of OnStop, is not found here
+                    Assert.Equal("DllNotFoundException", service.StartRefused());
+                    string log = service.Log();
+                    Assert.Contains("License for 0 servers and 0 workstations", log);
+                    Assert.Contains("is invalid or has expired. Service will stop", log);
+                    Assert.Contains("CLOSE DETECTED", log);
+                    Assert.DoesNotContain("Starting poll", log);
+                    Assert.Contains("TextSendAlert <alert type=\"email\">", File.ReadAllText(home["Logs\\handlers.calls.log"]));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+    }
+}
