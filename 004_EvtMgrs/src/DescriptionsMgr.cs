@@ -11,6 +11,7 @@ using DLibCommon;
 using DLibCommon.Row;
 using DLibConnector;
 
+using Logger;
 namespace EvtMgrs
 {
     /// <summary>

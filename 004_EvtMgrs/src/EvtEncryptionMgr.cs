@@ -12,6 +12,7 @@ using Encryption;
 
 
 
+using Logger;
 namespace EvtMgrs
 {
     /// <summary>

@@ -2,6 +2,7 @@ using LANDETRO.Selenium.Events;
 using LANDETRO.Events.Common;
 using selmcrmi;
 
+using Logger;
 namespace EvtMgrs
 {
     /// <summary>

@@ -6,8 +6,10 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using LANDETRO.Events.Common;
+using selmcrmi;
 
 
+using Logger;
 namespace EvtMgrs
 {
     [Serializable()]

@@ -9,6 +9,7 @@ using System.Threading;
 using selmcrmi;
 using selmcrmi.ComputersSettings;
 
+using Logger;
 namespace EvtMgrs
 {
     /// <summary>

@@ -1,6 +1,7 @@
 namespace selmcrmi
 {
     using System.IO;
+    using System.Linq;
 
     /// <summary>
     /// Folders of the installed product. The data folder is &lt;home&gt;\Data.
@@ -14,5 +15,49 @@ namespace selmcrmi
         {
             get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
         }
+
+        #region Operational dashboard cache: one database per cache table, each with its blank copy
+
+        /// <summary>
+        /// folder of the dashboard cache databases
+        /// </summary>
+        public static string DataFolder_OperationalDashboard
+        {
+            get { return Path.Combine(DataFolder, "Operational", "Dashboard"); }
+        }
+
+        public static string DashboardCriticalEventsDbName { get { return "cache_critical_events.sdf"; } }
+        public static string DashboardLogonsDbName { get { return "cache_logons.sdf"; } }
+        public static string DashboardNetFilteringDbName { get { return "cache_netfiltering.sdf"; } }
+        public static string DashboardNSMDbName { get { return "cache_nsm.sdf"; } }
+        public static string DashboardServicesDbName { get { return "cache_services.sdf"; } }
+
+        public static string DashboardBlankCriticalEventsDbName { get { return "blank_" + DashboardCriticalEventsDbName; } }
+        public static string DashboardBlankLogonsDbName { get { return "blank_" + DashboardLogonsDbName; } }
+        public static string DashboardBlankNetFilteringDbName { get { return "blank_" + DashboardNetFilteringDbName; } }
+        public static string DashboardBlankNSMDbName { get { return "blank_" + DashboardNSMDbName; } }
+        public static string DashboardBlankServicesDbName { get { return "blank_" + DashboardServicesDbName; } }
+
+        public static string DashboardCacheCriticalEventsConnectionString { get { return DashboardConnectionString(DashboardCriticalEventsDbName); } }
+        public static string DashboardCacheLogonsConnectionString { get { return DashboardConnectionString(DashboardLogonsDbName); } }
+        public static string DashboardCacheNetFilteringConnectionString { get { return DashboardConnectionString(DashboardNetFilteringDbName); } }
+        public static string DashboardCacheNSMConnectionString { get { return DashboardConnectionString(DashboardNSMDbName); } }
+        public static string DashboardCacheServicesConnectionString { get { return DashboardConnectionString(DashboardServicesDbName); } }
+
+        private static string DashboardConnectionString(string dbName)
+        {
+            return "Data Source=" + Path.Combine(DataFolder_OperationalDashboard, dbName);
+        }
+
+        /// <summary>
+        /// full paths of the cache databases whose name starts with baseDbName, newest first
+        /// </summary>
+        public static string[] GetDbFiles(string baseDbName)
+        {
+            return new DirectoryInfo(DataFolder_OperationalDashboard).GetFiles(baseDbName + "*.sdf")
+                .OrderByDescending(f => f.LastWriteTimeUtc).Select(f => f.FullName).ToArray();
+        }
+
+        #endregion
     }
 }
