@@ -1,0 +1,18 @@
+namespace DLibCommon.Meta
+{
+    /// <summary>
+    /// What a database says of itself.
+    /// </summary>
+    public class DBaseMetadata
+    {
+        internal DBaseMetadata(bool encrypted)
+        {
+            Encrypted = encrypted;
+        }
+
+        /// <summary>
+        /// true when the database's files are encrypted with a password
+        /// </summary>
+        public bool Encrypted { get; private set; }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Filtering
+{
+    /// <summary>
+    /// How a filter line compares a field with its value.
+    /// </summary>
+    public enum FieldOperator
+    {
+        Equal,
+        GreaterThan,
+        LessThan,
+        /// <summary>the field's text holds the value (case ignored)</summary>
+        Contains,
+        /// <summary>the value is a pattern: % any text, _ one character (case ignored)</summary>
+        Like,
+        /// <summary>the value is a comma separated list; the field equals one of its items</summary>
+        InSet
+    }
+}
