@@ -16,6 +16,15 @@ namespace selmcrmi
             get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
         }
 
+        /// <summary>
+        /// the operational data folder (&lt;data&gt;\Operational): what the programs record as they run, such as the
+        /// monitoring statistics. It is created when missing.
+        /// </summary>
+        public static string DataFolder_Operational
+        {
+            get { return Directory.CreateDirectory(Path.Combine(DataFolder, "Operational")).FullName; }
+        }
+
         #region Operational dashboard cache: one database per cache table, each with its blank copy
 
         /// <summary>
@@ -23,7 +32,7 @@ namespace selmcrmi
         /// </summary>
         public static string DataFolder_OperationalDashboard
         {
-            get { return Path.Combine(DataFolder, "Operational", "Dashboard"); }
+            get { return Path.Combine(DataFolder_Operational, "Dashboard"); }
         }
 
         public static string DashboardCriticalEventsDbName { get { return "cache_critical_events.sdf"; } }
