@@ -25,6 +25,15 @@ namespace EvtMgrsExample
             EvtManagers.GetDescriptionsMgr().GetDescription(id, out text);
             Console.WriteLine("description {0} in the store: {1}", id, text);
 
+            // an exporter's description cache by id, and one event's text made from its description
+            Dictionary<int, DescriptionsHelper.DescriptionInfo> cache = new Dictionary<int, DescriptionsHelper.DescriptionInfo>();
+            long lastCount = 0;
+            DescriptionsHelper.UpdateDescriptionCache(ref cache, DLibConnector.DLibAPI.MainDBaseGetTable("descriptions"), ref lastCount);
+            DLibCommon.Row.DRow evt = DLibConnector.DLibAPI.MainDBaseCreateNRows("events", 1)[0];
+            evt.SetValue("field 05", "bob");
+            evt.SetValue("field 06", "DOM");
+            Console.WriteLine("{0} descriptions cached; event text: {1}", cache.Count, DescriptionsHelper.FormatDescription(cache[id].Description, cache[id].OSVersion, evt.ToDataRow()));
+
             // anonymization field table and OS flags
             EvtEncryptionMgr encryption = EvtManagers.GetEvtEncryptionMgr();
             EventFields fields = encryption.GetEventFields(4624, "6.1");
@@ -51,7 +60,7 @@ namespace EvtMgrsExample
             // dashboard cache: the threads save the queued rows every 30 seconds
             GraphicsCacheMgr dashboard = EvtManagers.GetGraphicsCacheMgr();
             DateTime now = DateTime.Now;
-            dashboard.AddImportantEvent(4720, now, "WS01.example.local", "User account created", "security", 3);
+            dashboard.AddImportantEvent(4720, now, "WS01", "User account created", "security", 3);
             dashboard.AddLogonEvent(4624, now, "WS01", true, new List<string> { "", "", "", "", "", "bob", "DOM" });
             dashboard.AddNetworkEvent(5156, now, "WS01", "bob", new List<string> { "", "chrome.exe", "Outbound", "10.0.0.5", "", "93.184.216.34", "443", "6" });
             dashboard.AddServiceEvent(7036, now, "WS01", new List<string> { "Spooler", "running" });

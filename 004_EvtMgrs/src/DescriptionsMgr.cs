@@ -158,13 +158,14 @@ namespace EvtMgrs
 
                                 DescriptionEntry de = new DescriptionEntry();
 
-                                de.eventID = ByteConverter.ToInt32(row.GetValue("event_id"));
+                                de.eventID = ByteConverter.ToInt32(row.GetValue("event id"));
                                 de.descriptionID = ByteConverter.ToInt32(row.GetValue("description id"));
                                 de.flags = ByteConverter.ToInt32(row.GetValue("flags"));
 
                                 de.osVersion = ByteConverter.ToString(row.GetValue("os version"));
-                                de.sourceHash = ByteConverter.ToString(row.GetValue("source_hash"));
-                                de.description = ByteConverter.ToString(row.GetValue("description"));
+                                de.sourceHash = ByteConverter.ToString(row.GetValue("source hash"));
+                                de.description = ByteConverter.ToString(row.GetValue("description") ?? new byte[0]);
+                                de.template = ByteConverter.ToString(row.GetValue("template") ?? new byte[0]);
 
                                 descriptionSize += de.description.Length;
 

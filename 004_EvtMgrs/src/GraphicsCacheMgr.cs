@@ -515,8 +515,8 @@ namespace EvtMgrs
                     lock (cacheComputerGroupInfo)
                     {
                         // Every cached computer is queried again here, but the results are not
-                        // written back to the cache. On this path the group is returned only when
-                        // _computer is already a cached key. Otherwise the result stays empty.
+                        // written back to the cache. A computer that is not cached yet is looked
+                        // up after the loop.
                         foreach (string _cachedComputer in cacheComputerGroupInfo.Keys)
                         {
                             _currentStatus = GetComputerInfoFromCRMI(_cachedComputer);
@@ -532,6 +532,8 @@ namespace EvtMgrs
                                 }
                             }
                         }
+                        if (!cacheComputerGroupInfo.ContainsKey(_computer.ToUpperInvariant()))
+                            _computerGroup = GetComputerInfoFromCRMI(_computer);
                     }
                 }
                 else

@@ -7,6 +7,7 @@ namespace Tests
     using System.Data.SqlServerCe;
     using System.Linq;
     using System.Text;
+    using DLibConnector;
     using Encryption;
     using EvtMgrs;
     using LANDETRO.Events.Common;
@@ -30,6 +31,65 @@ namespace Tests
                     }
                 }
             }
+        }
+
+        /// <summary>a descriptions manager that shows the template it loaded</summary>
+        class Descriptions : DescriptionsMgr
+        {
+            public string Template(int id)
+            {
+                return ((DescriptionEntry)lstDescriptionsID[id]).template;
+            }
+        }
+
+        [Fact]
+        public void DescriptionsRoundTripThroughTheStore()
+        {
+            string hash = Guid.NewGuid().ToString("N");
+            DescriptionsMgr mgr = EvtManagers.GetDescriptionsMgr();
+            int id = 1, found;
+            Assert.True(mgr.AddDescription(ref id, 4624, 0, "6.1", hash, "User %6 of %7 logged on", "<EventData><Data>%6</Data></EventData>"));
+            Assert.False(mgr.AddDescription(ref id, 4624, 0, "6.1", hash, "again", ""));
+            Assert.True(mgr.DoesDescriptionExist(4624, 0, hash, out found));
+            Assert.Equal(id, found);
+            Assert.True(mgr.SynchronizeDescriptions());
+
+            EvtManagers.OnDatabaseChanged();
+            DescriptionsMgr reloaded = EvtManagers.GetDescriptionsMgr();
+            Assert.NotSame(mgr, reloaded);
+            string text;
+            Assert.True(reloaded.DoesDescriptionExist(4624, 0, hash, out found));
+            Assert.True(reloaded.GetDescription(found, out text));
+            Assert.Equal(new object[] { id, "User %6 of %7 logged on" }, new object[] { found, text });
+            Assert.Equal("<EventData><Data>%6</Data></EventData>", new Descriptions().Template(id));
+
+            // 002's cache by id, and an event's text made from its description
+            Dictionary<int, DescriptionsHelper.DescriptionInfo> cache = new Dictionary<int, DescriptionsHelper.DescriptionInfo>();
+            long lastCount = 0;
+            DescriptionsHelper.UpdateDescriptionCache(ref cache, DLibAPI.MainDBaseGetTable("descriptions"), ref lastCount);
+            Assert.Equal("6.1", cache[id].OSVersion);
+            Assert.Equal(DLibAPI.MainDBaseGetTable("descriptions").RowCount, lastCount);
+            DLibCommon.Row.DRow evt = DLibAPI.MainDBaseCreateNRows("events", 1)[0];
+            evt.SetValue("field 05", "bob");
+            evt.SetValue("field 06", "DOM");
+            Assert.Equal("User bob of DOM logged on", DescriptionsHelper.FormatDescription(cache[id].Description, "6.1", evt.ToDataRow()));
+            Assert.Equal("bob %12 %", DescriptionsHelper.FormatDescription("%6 %12 %", "6.1", evt.ToDataRow()));
+        }
+
+        [Fact]
+        public void AnonymizationFieldTableAndOSFlags()
+        {
+            EvtEncryptionMgr mgr = EvtManagers.GetEvtEncryptionMgr();
+            Assert.False(mgr.AnonymizationIsEnabled);
+            Assert.Equal(new List<int> { 5, 6, 18 }, mgr.GetEventFields(4624, "6.1").fieldPositions);
+            Assert.Equal(new List<int> { 0, 1 }, mgr.GetEventFields(528, "5.2").fieldPositions);
+            Assert.Null(mgr.GetEventFields(4720, "6.1"));
+            Assert.Null(mgr.GetEventFields(4624, "9.9"));
+            Assert.Equal(122, mgr.GetAnonimyzationFlagsForOS("6.1"));
+            Assert.Equal(0, mgr.GetAnonimyzationFlagsForOS("6"));
+            Assert.Equal("6.1", mgr.GetOSFromAnonimyzationFlags(122));
+            Assert.Equal("", mgr.GetOSFromAnonimyzationFlags(123));
+            Assert.Equal("", mgr.GetOSFromAnonimyzationFlags(122 + 1024));
         }
 
         static List<string> Rows(string connectionString, string sql, string computer)

@@ -32,7 +32,7 @@ namespace selmcrmi
         /// </summary>
         public static string DataFolder_OperationalDashboard
         {
-            get { return Path.Combine(DataFolder_Operational, "Dashboard"); }
+            get { return Path.Combine(DataFolder, "OperationalDashboard"); }
         }
 
         public static string DashboardCriticalEventsDbName { get { return "cache_critical_events.sdf"; } }
