@@ -3,6 +3,7 @@ namespace DbImportExport
     using System;
     using System.Diagnostics;
     using System.IO;
+    using DLibConnector;
     using Logger;
     using selmcrmi.ImportExportSettings;
 
@@ -25,7 +26,12 @@ namespace DbImportExport
         /// </summary>
         public static void RotateMainDatabase()
         {
-            throw new NotImplementedException("TODO after issue7");
+            DFileStorage main = DBaseConnections.MainFileStorage;
+            string current = Path.Combine(main.Path, main.DbName);
+            string archive = current + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            Directory.Move(current, archive);
+            DLibAPI.GetMainDBase();
+            LANDETROLog.LogInfo("Main database rotated, the previous one is kept in {0}", archive);
         }
 
         private static bool Done(ImpExpJob job, Action<Guid> jobDone)
