@@ -14,6 +14,8 @@ using MiscUtils.Cmd;
 using MiscUtils.Object;
 using EvtMgrs;
 using Filtering;
+using Logger;
+using DRow = DLibCommon.Row.DRow;
 
 namespace DLibM
 {

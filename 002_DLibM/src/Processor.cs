@@ -29,6 +29,7 @@ namespace DLibM
     using DbImportExport;
     using DataRow = DLibCommon.Row.DataRow;
     using DRow = DLibCommon.Row.DRow;
+    using Logger;
 
     /// <summary>
     /// Migrates events and descriptions into the event store from an older SQL database, older

@@ -1,0 +1,17 @@
+namespace DLibCommon.Storage
+{
+    /// <summary>
+    /// An open compound file: named data blocks, listed in its footer.
+    /// </summary>
+    public interface ICompoundFile
+    {
+        CFFooter Footer { get; }
+
+        /// <summary>
+        /// the data of the block at that place in Footer.BlocksInfos
+        /// </summary>
+        CFDataBlock ReadDataBlock(int index);
+
+        void CloseFile();
+    }
+}

@@ -1,0 +1,61 @@
+namespace selmcrmi.ImportExportSettings
+{
+    using System;
+
+    public enum JobType
+    {
+        Import,
+        Export
+    }
+
+    public enum LocationType
+    {
+        Folder,
+        Database
+    }
+
+    /// <summary>
+    /// Where a job reads or writes: a folder path, or a database.
+    /// </summary>
+    public class Location
+    {
+        public string LocationName { get; set; }
+    }
+
+    /// <summary>
+    /// One data-maintenance job (import into or export from the event store), as the settings
+    /// keep it and the processing service runs it.
+    /// </summary>
+    public class ImpExpJob
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        public bool Enabled { get; set; }
+
+        public JobType JobType { get; set; }
+
+        public LocationType SourceLocType { get; set; }
+
+        public Location SourceLocation { get; set; } = new Location();
+
+        public LocationType DestinationLocType { get; set; }
+
+        public Location DestinationLocation { get; set; } = new Location();
+
+        /// <summary>
+        /// password of the files the job reads or writes
+        /// </summary>
+        public string Password { get; set; }
+
+        /// <summary>
+        /// true when anonymized fields are decrypted with Password1 and Password2
+        /// </summary>
+        public bool DecryptAnonymizedData { get; set; }
+
+        public string Password1 { get; set; }
+
+        public string Password2 { get; set; }
+    }
+}
