@@ -4,6 +4,7 @@ namespace DLibM
     using System.Collections.Generic;
     using System.Data.SqlClient;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using Filtering;
     using Logger;
     using MiscUtils.Cmd;
@@ -20,6 +21,14 @@ namespace DLibM
         /// </summary>
         private static readonly string[] AllLogs = { "system", "application", "custom", "directory", "dns", "security", "filereplication", "oracle", "snmp", "sql", "syslog", "text" };
 
+        private static readonly Regex Condition = new Regex(@"^\s*(?<field>.+?)(\s*(?<op>[=<>])\s*|\s+(?<op>contains|like|in)\s+)(?<value>.*?)\s*$", RegexOptions.IgnoreCase);
+
+        private static readonly Dictionary<string, FieldOperator> Operators = new Dictionary<string, FieldOperator>()
+        {
+            { "=", FieldOperator.Equal }, { ">", FieldOperator.GreaterThan }, { "<", FieldOperator.LessThan },
+            { "contains", FieldOperator.Contains }, { "like", FieldOperator.Like }, { "in", FieldOperator.InSet }
+        };
+
         private const string Usage =
 @"Usage: DLibM.exe -job=<job> [-name=value ...] [-flag ...]
   merge      -sourcePath -sourceName -destinationPath -destinationName [-sourceEncPass] [-destinationEncPass]
@@ -32,7 +41,7 @@ namespace DLibM
   expimport  -folder [-password] [-logs=system,...] [-anonpass1 -anonpass2] [-filter]
   export     -file [-sourceEncPass] [-destinationEncPass] [-anonpass1] [-markEventsAsDeleted] [-filter]
   import     -folder [-password] [-filter]
-  -filter=""<column> <op> <value>; ..."" keeps the events that match every condition (op: = != < <= > >= like)";
+  -filter=""<column> <op> <value>; ..."" keeps the events that match every condition (op: = < > contains like in)";
 
         public static int Main(string[] args)
         {
@@ -95,15 +104,31 @@ namespace DLibM
         }
 
         /// <summary>
-        /// Adds to target the conditions of -filter: "column op value" parts separated by ';',
-        /// all of which an event must meet. A value may be quoted.
+        /// Adds to target the conditions of -filter: "column op value" parts separated by ';', all
+        /// of which an event must meet, e.g. "log name = security; event id in 4624,4625". A value
+        /// may be quoted.
         /// </summary>
         public static void get_filter(List<FilterLine> target, Params cmdParams)
         {
             string filter = cmdParams.FetchParamValue("filter");
             if (string.IsNullOrEmpty(filter))
                 return;
-            // FILLED IN WITH THE EVENT STORE'S FilterLine
+            foreach (string condition in filter.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Match match = Condition.Match(condition);
+                if (!match.Success)
+                    throw new ArgumentException("The filter condition \"" + condition.Trim() + "\" is not <column> <op> <value>.");
+                string value = match.Groups["value"].Value;
+                if (value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\""))
+                    value = value.Substring(1, value.Length - 2);
+                target.Add(new FilterLine()
+                {
+                    FieldName = match.Groups["field"].Value,
+                    FieldOperator = Operators[match.Groups["op"].Value.ToLowerInvariant()],
+                    FieldType = FieldType.None,
+                    StringValue = value
+                });
+            }
         }
 
         private static int RunDLibToDLib(Params cmdParams, bool merge, List<FilterLine> filter)
