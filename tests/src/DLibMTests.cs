@@ -2,12 +2,17 @@ namespace Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Text;
     using DLibCommon;
+    using DLibCommon.Interfaces;
+    using DLibCommon.Query;
+    using DLibCommon.Row;
     using DLibCommon.Storage;
     using DLibCommon.Storage.Streams;
+    using DLibConnector;
     using DLibM;
     using Xunit;
 
@@ -29,6 +34,133 @@ namespace Tests
             Assert.Equal("DESCRIPTION~;~Logon \"failed\" for C:\\x", rows[1][2]);
             Assert.Equal("OS_VERSION~;~6.1", rows[1][6]);
             Assert.Equal(2, Processor.ProcessDataBlock(Security).Count);
+        }
+
+        [Fact]
+        public void LegacyFilesImportThenExportAndImportOfTheExportGiveTheSameRows()
+        {
+            using (Home first = new Home())
+            using (Home second = new Home())
+            {
+                string output;
+                Directory.CreateDirectory(first["exp"]);
+                WriteExp(first["exp/week1.exp"], "pw", "descriptions", Descriptions, "events", Security);
+                Assert.Equal(0, first.Run("DLibM.exe", "-job=expimport -folder=" + first["exp"] + " -password=pw -logs=security", out output));
+                Assert.True(File.Exists(first["exp/week1.exp.imported"]), output);
+                List<string> events = Rows(first["Data/DLib"], "main", "events");
+                List<string> descriptions = Rows(first["Data/DLib"], "main", "descriptions");
+                Assert.Equal(2, descriptions.Count);
+                Assert.Equal(2, events.Count);
+                Assert.Contains("log format=windows|log name=security|date=05/01/2020 00:00:00|time=01/01/1980 10:00:00|event id=4624|description id=7", events[0]);
+                Assert.Contains("monitored machine=DC1", events[0]);
+                Assert.Contains("computer=HOST1|user sid=S-1-5-18", events[0]);
+
+                Assert.Equal(0, first.Run("DLibM.exe", "-job=export -file=" + first["out/week1.dat"] + " -destinationEncPass=secret -markEventsAsDeleted", out output));
+                string sha256 = BitConverter.ToString(System.Security.Cryptography.SHA256.Create().ComputeHash(File.ReadAllBytes(first["out/week1.dat"]))).Replace("-", "").ToLowerInvariant();
+                Assert.Contains("SHA256=" + sha256, File.ReadAllText(first["out/week1.dat.hash"]));
+                Assert.Empty(Rows(first["Data/DLib"], "main", "events"));
+
+                Assert.Equal(0, second.Run("DLibM.exe", "-job=import -folder=" + first["out"] + " -password=secret", out output));
+                Assert.True(File.Exists(first["out/week1.dat.imported"]), output);
+                Assert.Equal(events, Rows(second["Data/DLib"], "main", "events"));
+                Assert.Equal(descriptions, Rows(second["Data/DLib"], "main", "descriptions"));
+            }
+        }
+
+        [Fact]
+        public void MergeAndSyncCopyBetweenDatabasesAndRefuseBadParameters()
+        {
+            using (Home home = new Home())
+            {
+                string dbs = home["dbs"], output;
+                IDBase source = DLibAPI.DBaseOpen(new DConnectionInfo() { Path = dbs, Name = "src", IsEncrypted = true, EncryptionPassword = "spw" });
+                Insert(source.GetTable("descriptions"), "description id", 7, "os version", "6.1", "description", "logged on");
+                Insert(source.GetTable("descriptions"), "description id", 7, "os version", "10.0", "description", "logged on");
+                Insert(source.GetTable("events"), "log name", "security", "event id", 4624, "description id", 7);
+                Insert(source.GetTable("events"), "log name", "application", "event id", 1000, "description id", 8);
+                Insert(source.GetTable("events"), "log name", "security", "event id", 4625, "description id", 7);
+                string from = "-sourcePath=" + dbs + " -sourceName=src -sourceEncPass=spw -destinationPath=" + dbs;
+
+                for (int run = 1; run <= 2; run++)
+                    Assert.Equal(0, home.Run("DLibM.exe", "-job=merge " + from + " -destinationName=dst -filter=\"log name = security\"", out output));
+                Assert.Equal(2, Rows(dbs, "dst", "descriptions").Count);
+                List<string> merged = Rows(dbs, "dst", "events");
+                Assert.Equal(4, merged.Count);
+                Assert.All(merged, r => Assert.Contains("log name=security", r));
+
+                for (int run = 1; run <= 2; run++)
+                    Assert.Equal(0, home.Run("DLibM.exe", "-job=sync " + from + " -destinationName=top", out output));
+                Assert.Equal(Rows(dbs, "src", "events", "spw"), Rows(dbs, "top", "events"));
+                Assert.Equal(2, Rows(dbs, "top", "descriptions").Count);
+
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=merge " + from.Replace("spw", "bad") + " -destinationName=dst", out output));
+                Assert.Contains("password passed to the job is invalid", output);
+                Assert.Equal(2, home.Run("DLibM.exe", "-job=merge -sourcePath=" + dbs + " -destinationPath=" + dbs + " -destinationName=dst", out output));
+                Assert.Contains("Missing parameter -sourceName", output);
+            }
+        }
+
+        [Fact]
+        public void OlderFormatImportMapsColumnsAndTags()
+        {
+            using (Home home = new Home())
+            {
+                Directory.CreateDirectory(home["v1"]);
+                WriteV1(home["v1/old.db1"],
+                    "evt", new[] { "log name:String", "event id:Int32", "date:DateTime", "computer:String", "importance:Byte", "anon fields:Int64", "ext tags:String", "rel exttags:String", "sys tags:String" },
+                    new[] { new object[] { "application", 1000, new DateTime(2019, 3, 4), "SRV1", (byte)2, 0L, "%@usr@alice~usr~%", "", "%@01@HOST1~01~%%@02@S-1-5-18~02~%" } },
+                    "syslog", new[] { "computer:String", "severity:Byte", "facility:Byte" }, new[] { new object[] { "RTR1", (byte)3, (byte)1 } },
+                    "descriptions", new[] { "description id:Int32", "event id:Int32", "description:String", "os version:String" },
+                    new[] { new object[] { 9, 1000, "Application error", "6.1" } });
+                string output;
+                Assert.Equal(0, home.Run("DLibM.exe", "-job=v1import -sourcePath=" + home["v1"] + " -sourceName=old", out output));
+                List<string> events = Rows(home["Data/DLib"], "main", "events");
+                Assert.Equal(2, events.Count);
+                Assert.Contains("log format=syslog", events[0]);
+                Assert.Contains("severity=3|facility=1", events[0]);
+                Assert.Contains("log format=windows|log name=application|date=03/04/2019 00:00:00|event id=1000", events[1]);
+                Assert.Contains("importance=2", events[1]);
+                Assert.Contains("monitored machine=SRV1", events[1]);
+                Assert.Contains("computer=HOST1|user sid=S-1-5-18", events[1]);
+                Assert.Contains("user name=alice|field 00=alice", events[1]);
+                Assert.Equal("description id=9|event id=1000|description=Application error|os version=6.1", Rows(home["Data/DLib"], "main", "descriptions").Single());
+            }
+        }
+
+        /// <summary>the rows a query over the whole table gives, each as "column=value|..."</summary>
+        static List<string> Rows(string path, string name, string table, string password = null)
+        {
+            IDTable dtable = DLibAPI.DBaseOpen(new DConnectionInfo() { Path = path, Name = name, IsEncrypted = password != null, EncryptionPassword = password }).GetTable(table);
+            int error;
+            string errorText;
+            string query = dtable.QueryAdd(null, null, out error, out errorText, EvaluationPolicy.Asynchronous, QueryCompileMode.normal);
+            dtable.RunQuery(query, true);
+            long count = dtable.QueryGetResultsCount(query);
+            List<string> rows = new List<string>();
+            foreach (DRow row in count > 0 ? dtable.QueryGetResults(query, 0, count - 1) : new List<DRow>())
+            {
+                List<string> columns = null;
+                List<DataValue> values = null;
+                row.ToDataRow().GetColumnsAndValues(ref columns, ref values);
+                rows.Add(string.Join("|", columns.Select((c, i) => c + "=" + Convert.ToString(values[i].Value, CultureInfo.InvariantCulture)).Where(c => !c.StartsWith("is deleted="))));
+            }
+            dtable.RemoveQuery(query);
+            return rows;
+        }
+
+        /// <summary>inserts one row: column, value, column, value ...</summary>
+        static void Insert(IDTable table, params object[] columnsAndValues)
+        {
+            DRow row = table.NewRow();
+            for (int i = 0; i < columnsAndValues.Length; i += 2)
+            {
+                if (columnsAndValues[i + 1] is int)
+                    row.SetValue((string)columnsAndValues[i], (int)columnsAndValues[i + 1]);
+                else
+                    row.SetValue((string)columnsAndValues[i], (string)columnsAndValues[i + 1]);
+            }
+            row.PrepareForInsert();
+            Assert.True(table.Insert(new List<DRow>() { row }));
         }
 
         /// <summary>writes a legacy export file: blocks of UTF-16 text in a compound file, encrypted with the password</summary>
