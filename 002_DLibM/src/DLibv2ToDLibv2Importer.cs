@@ -544,10 +544,9 @@ namespace DLibM {
                 pos = lend + 1;
             }
 
-            // Flushes the final partial batch. The buffer still holds all 1000 rows, and those
-            // past currInsertCnt are unfilled or left from no earlier flush.
+            // Flushes the final partial batch: only the currInsertCnt filled rows of the buffer.
             if (currInsertCnt > 0) {
-                if (!destinationTable.Insert(wantInsert)) {
+                if (!destinationTable.Insert(wantInsert.GetRange(0, currInsertCnt))) {
                     throw new Exception("Error when inserting into table " + destinationTable.Name + ". Check dlib logs for details.");
                 }
                 currInsertCnt = 0;

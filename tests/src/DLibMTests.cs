@@ -2,7 +2,6 @@ namespace Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Text;
@@ -22,7 +21,7 @@ namespace Tests
             + "rows:2;r:1,7;4624;\"An account was logged on; id %1\";ab12;\"\";0;6.1;r:2,8;4625;\"Logon \\\"failed\\\" for C:\\\\x\";cd34;t;0;6.1";
 
         const string Security = "cols:6;bookmark,i;EVENT_ID,i;DESCRIPTION_ID,i;DATE,d;TIME,d;COMPUTER,s;SYS_TAGS,s~;~"
-            + "rows:3;r:1,4624;7;2020-05-01;10:00:00;DC1;\"%@01@HOST1~01~%%@02@S-1-5-18~02~%\";r:2,4625;8;2020-05-02;11:30:00;DC2;\"%@01@HOST2~01~%\";r:3,1;2;3";
+            + "rows:3;r:1,4624;7;2020-05-01;1980-01-01 10:00:00;DC1;\"%@01@HOST1~01~%%@02@S-1-5-18~02~%\";r:2,4625;8;2020-05-02;1980-01-01 11:30:00;DC2;\"%@01@HOST2~01~%\";r:3,1;2;3";
 
         [Fact]
         public void ExpBlocksParseQuotedValuesAndEscapesAndDropShortRows()
@@ -55,6 +54,7 @@ namespace Tests
                 Assert.Contains("monitored machine=DC1", events[0]);
                 Assert.Contains("computer=HOST1|user sid=S-1-5-18", events[0]);
 
+                Directory.CreateDirectory(first["out"]);
                 Assert.Equal(0, first.Run("DLibM.exe", "-job=export -file=" + first["out/week1.dat"] + " -destinationEncPass=secret -markEventsAsDeleted", out output));
                 string sha256 = BitConverter.ToString(System.Security.Cryptography.SHA256.Create().ComputeHash(File.ReadAllBytes(first["out/week1.dat"]))).Replace("-", "").ToLowerInvariant();
                 Assert.Contains("SHA256=" + sha256, File.ReadAllText(first["out/week1.dat.hash"]));
@@ -142,7 +142,7 @@ namespace Tests
                 List<string> columns = null;
                 List<DataValue> values = null;
                 row.ToDataRow().GetColumnsAndValues(ref columns, ref values);
-                rows.Add(string.Join("|", columns.Select((c, i) => c + "=" + Convert.ToString(values[i].Value, CultureInfo.InvariantCulture)).Where(c => !c.StartsWith("is deleted="))));
+                rows.Add(string.Join("|", columns.Select((c, i) => c + "=" + values[i]).Where(c => !c.StartsWith("is deleted="))));
             }
             dtable.RemoveQuery(query);
             return rows;

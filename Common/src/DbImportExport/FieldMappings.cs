@@ -117,15 +117,15 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// Column -> the type that a tag's text is converted to before it is stored.
+        /// Column -> the type that a tag's text is converted to before it is stored; other tags
+        /// are stored as text.
         /// </summary>
         public static Dictionary<string, TypeCode> TagConflictMapper()
         {
             return new Dictionary<string, TypeCode>()
             {
                 { "date", TypeCode.DateTime }, { "event id", TypeCode.Int32 }, { "description id", TypeCode.Int32 },
-                { "session id", TypeCode.Int64 }, { "logon type", TypeCode.Int32 }, { "duration", TypeCode.Int64 },
-                { "action", TypeCode.String }, { "computer", TypeCode.String }
+                { "session id", TypeCode.Int64 }, { "logon type", TypeCode.Int32 }, { "duration", TypeCode.Int64 }
             };
         }
 

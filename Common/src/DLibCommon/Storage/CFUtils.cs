@@ -24,6 +24,7 @@ namespace DLibCommon.Storage
             using (Stream file = new FileStream(path, FileMode.Open, FileAccess.Read))
             using (Stream plain = string.IsNullOrEmpty(password) ? file : new EncryptedStream(file, password))
                 plain.CopyTo(content);
+            content.Position = 0;
             return new CompoundFile(content);
         }
 
