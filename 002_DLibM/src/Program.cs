@@ -58,7 +58,7 @@ namespace DLibM
                     case "sync":
                         return RunDLibToDLib(cmdParams, job.ToLowerInvariant() == "merge", filter);
                     case "sqlexport":
-                        return RunSqlExport(cmdParams);
+                        return Require(cmdParams, "server", "database", "dbauth", "table") ? RunSqlExport(cmdParams) : 2;
                     case "sqlimport":
                         if (!Require(cmdParams, "server", "database", "dbauth"))
                             return 2;
