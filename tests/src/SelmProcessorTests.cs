@@ -156,6 +156,39 @@ namespace Tests
         }
 
         [Fact]
+        public void RunsTheMaintenanceJobWhenItIsDueOnly()
+        {
+            using (Home home = new Home())
+            {
+                Directory.CreateDirectory(home["export"]);
+                File.WriteAllText(home["Data\\toolcfg_impexp.xml"], "<ImportExportSettings><Enabled>true</Enabled><Schedule><StartDate>2000-01-01T00:00:00</StartDate>" +
+                    "<TimeFrame>FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF</TimeFrame><Interval>24</Interval></Schedule><Jobs><ImpExpJob><Id>" + Guid.NewGuid() +
+                    "</Id><Name>weekly</Name><Enabled>true</Enabled><JobType>Export</JobType><SourceLocType>Database</SourceLocType><DestinationLocType>Folder</DestinationLocType>" +
+                    "<DestinationLocation><LocationName>" + home["export"] + "</LocationName></DestinationLocation></ImpExpJob></Jobs></ImportExportSettings>");
+                File.WriteAllText(home["Data\\toolcfg_nvps.xml"], "<nvps><nvp name=\"General.TimeToSendDigests\" value=\"" + DateTime.Now.AddHours(2).ToString("HH:00") + "\" /></nvps>");
+                AppDomain domain;
+                Service service = Service.In(home, out domain);
+                try
+                {
+                    service.Start();
+                    service.Maintenance();
+                    service.Maintenance();
+                    service.Stop();
+
+                    Assert.Single(Directory.GetFiles(home["export"], "weekly_*.dat"));
+                    Assert.Contains("<var name=\"DbOps.LastRunState\" value=\"1\" />", File.ReadAllText(home["Data\\Operational\\serviceState.xml"]));
+                    Assert.Contains("<ArrayOfGuid", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
+                    Assert.DoesNotContain("<guid>", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
+                    Assert.Contains("> Interval not elapsed yet", service.Log());
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        [Fact]
         public void RefusesToStartWithoutAValidLicence()
         {
             using (Home home = new Home())

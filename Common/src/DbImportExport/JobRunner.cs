@@ -3,6 +3,8 @@ namespace DbImportExport
     using System;
     using System.Diagnostics;
     using System.IO;
+    using System.Collections.Generic;
+    using System.Linq;
     using DLibConnector;
     using Logger;
     using selmcrmi.ImportExportSettings;
@@ -40,9 +42,45 @@ namespace DbImportExport
             return true;
         }
 
+        /// <summary>
+        /// the tool's command line for the job: an export writes a new .dat file into its destination folder,
+        /// an import reads the .dat files of its source folder; between the main database and another
+        /// database (folder\name) the job is a merge
+        /// </summary>
         private static string Arguments(ImpExpJob job)
         {
-            throw new NotImplementedException("TODO after issue9");
+            DFileStorage main = DBaseConnections.MainFileStorage;
+            List<string[]> args = new List<string[]>();
+            if (job.JobType == JobType.Export && job.DestinationLocType == LocationType.Folder)
+            {
+                args.Add(new[] { "job", "export" });
+                args.Add(new[] { "file", Path.Combine(job.DestinationLocation.LocationName, job.Name + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".dat") });
+                args.Add(new[] { "destinationEncPass", job.Password });
+            }
+            else if (job.JobType == JobType.Import && job.SourceLocType == LocationType.Folder)
+            {
+                args.Add(new[] { "job", "import" });
+                args.Add(new[] { "folder", job.SourceLocation.LocationName });
+                args.Add(new[] { "password", job.Password });
+            }
+            else
+            {
+                bool import = job.JobType == JobType.Import;
+                string other = import ? job.SourceLocation.LocationName : job.DestinationLocation.LocationName;
+                args.Add(new[] { "job", "merge" });
+                args.Add(new[] { "sourcePath", import ? Path.GetDirectoryName(other) : main.Path });
+                args.Add(new[] { "sourceName", import ? Path.GetFileName(other) : main.DbName });
+                args.Add(new[] { "destinationPath", import ? main.Path : Path.GetDirectoryName(other) });
+                args.Add(new[] { "destinationName", import ? main.DbName : Path.GetFileName(other) });
+                args.Add(new[] { import ? "sourceEncPass" : "destinationEncPass", job.Password });
+            }
+            if (job.DecryptAnonymizedData)
+            {
+                args.Add(new[] { "anonpass1", job.Password1 });
+                args.Add(new[] { "anonpass2", job.Password2 });
+            }
+            // "-name=value", quoted; a parameter without a value is left out
+            return string.Join(" ", args.Where(arg => !string.IsNullOrEmpty(arg[1])).Select(arg => "\"-" + arg[0] + "=" + arg[1] + "\"").ToArray());
         }
 
         private static bool RunTool(string arguments, bool showWindow, bool wait, Action<string> progress)
