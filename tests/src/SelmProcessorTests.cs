@@ -25,11 +25,19 @@ namespace Tests
             private ServiceProvider sp;
             private ScanOrderManager manager;
 
-            public static Service In(Home home, out AppDomain domain)
+            /// <summary>runs the test's steps on the service's parts in the home folder</summary>
+            public static void In(Home home, Action<Service> steps)
             {
                 File.Copy(typeof(Service).Assembly.Location, home["Tests.dll"]);
-                domain = AppDomain.CreateDomain("SelmProcessor", null, new AppDomainSetup { ApplicationBase = home.Folder });
-                return (Service)domain.CreateInstanceAndUnwrap(typeof(Service).Assembly.FullName, typeof(Service).FullName);
+                AppDomain domain = AppDomain.CreateDomain("SelmProcessor", null, new AppDomainSetup { ApplicationBase = home.Folder });
+                try
+                {
+                    steps((Service)domain.CreateInstanceAndUnwrap(typeof(Service).Assembly.FullName, typeof(Service).FullName));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
             }
 
             private object this[string field]
@@ -129,9 +137,7 @@ namespace Tests
         {
             using (Home home = new Home())
             {
-                AppDomain domain;
-                Service service = Service.In(home, out domain);
-                try
+                Service.In(home, service =>
                 {
                     DateTime due = DateTime.Now.AddMinutes(-1);
                     service.Start();
@@ -147,11 +153,7 @@ namespace Tests
                     Dictionary<string, DateTime> nextScans = service.NextScans();
                     Assert.Equal(due.AddHours(1), nextScans["due group"]);
                     Assert.False(nextScans.ContainsKey("later group"));
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                });
             }
         }
 
@@ -166,9 +168,7 @@ namespace Tests
                     "</Id><Name>weekly</Name><Enabled>true</Enabled><JobType>Export</JobType><SourceLocType>Database</SourceLocType><DestinationLocType>Folder</DestinationLocType>" +
                     "<DestinationLocation><LocationName>" + home["export"] + "</LocationName></DestinationLocation></ImpExpJob></Jobs></ImportExportSettings>");
                 File.WriteAllText(home["Data\\toolcfg_nvps.xml"], "<nvps><nvp name=\"General.TimeToSendDigests\" value=\"" + DateTime.Now.AddHours(2).ToString("HH:00") + "\" /></nvps>");
-                AppDomain domain;
-                Service service = Service.In(home, out domain);
-                try
+                Service.In(home, service =>
                 {
                     service.Start();
                     service.Maintenance();
@@ -180,11 +180,7 @@ namespace Tests
                     Assert.Contains("<ArrayOfGuid", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
                     Assert.DoesNotContain("<guid>", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
                     Assert.Contains("> Interval not elapsed yet", service.Log());
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                });
             }
         }
 
@@ -193,9 +189,7 @@ namespace Tests
         {
             using (Home home = new Home())
             {
-                AppDomain domain;
-                Service service = Service.In(home, out domain);
-                try
+                Service.In(home, service =>
                 {
                     // the native licence library's release, at the end of OnStop, is not found here
                     Assert.Equal("DllNotFoundException", service.StartRefused());
@@ -205,11 +199,7 @@ namespace Tests
                     Assert.Contains("CLOSE DETECTED", log);
                     Assert.DoesNotContain("Starting poll", log);
                     Assert.Contains("TextSendAlert <alert type=\"email\">", File.ReadAllText(home["Logs\\handlers.calls.log"]));
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                });
             }
         }
     }
