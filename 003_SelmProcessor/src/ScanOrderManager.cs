@@ -27,6 +27,7 @@ using System.ServiceProcess;
 using Monitorop;
 using MiscUtils.Object;
 using NSESMSettings;
+using NSAdvancedSettings = NSESMSettings.NSAdvancedSettings;
 using System.Security.Principal;
 using System.Security.AccessControl;
 using NsmException;

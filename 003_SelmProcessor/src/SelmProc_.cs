@@ -25,6 +25,7 @@ using DLibCommon;
 using DLibConnector;
 using Digester;
 using Synchronizer;
+using UpdaterLib;
 
 using landetro.NSM;
 using landetro.NSM2012.Core;
