@@ -1,4 +1,5 @@
 using System;
+using Logger;
 using System.Collections.Generic;
 using System.Resources;
 using System.Windows.Forms;
@@ -117,6 +118,7 @@ namespace CalvaTro
             }
 
             //build parts list
+            if (settings.Configuration.PageParts != null)
             foreach (SettingsConfigurationModule module in settings.Configuration.PageParts)
             {
                 page = BuildPageData(module, pluginLoader);

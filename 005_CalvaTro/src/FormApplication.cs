@@ -1,6 +1,7 @@
 namespace CalvaTro
 {
     using System;
+    using Logger;
     using System.IO;
     using System.Security.AccessControl;
     using System.Security.Principal;
@@ -207,9 +208,9 @@ namespace CalvaTro
 
                 // Any state other than normal, minimized included, is restored first so the window
                 // is visible when brought forward.
-                if (wPlacementInfo.showCmd != (int)ApiUtils.Constants.SW_SHOWNORMAL)
+                if (wPlacementInfo.showCmd != (int)ApiUtils.SW_NORMAL)
                 {
-                    wPlacementInfo.showCmd = (int)ApiUtils.Constants.SW_RESTORE;
+                    wPlacementInfo.showCmd = (int)ApiUtils.SW_RESTORE;
                     ApiUtils.SetWindowPlacement(hWnd, ref wPlacementInfo);
                 }
 

@@ -1,6 +1,7 @@
 namespace CalvaTro
 {
     using System;
+    using Logger;
     using System.Linq;
     using System.Collections.Generic;
 

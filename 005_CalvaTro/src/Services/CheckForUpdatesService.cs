@@ -1,4 +1,5 @@
 using System;
+using Logger;
 using System.Net;
 
 namespace CalvaTro.Services

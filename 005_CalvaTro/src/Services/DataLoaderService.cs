@@ -1,4 +1,5 @@
 using System.IO;
+using Logger;
 using System.Xml.Serialization;
 
 namespace CalvaTro.Services

@@ -1,4 +1,5 @@
 using System;
+using Logger;
 using System.IO;
 using System.Reflection;
 using CalvaTro.UI;

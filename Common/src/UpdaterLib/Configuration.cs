@@ -23,5 +23,26 @@ namespace UpdaterLib
                 return Path.GetDirectoryName(entry.Location.Replace('\\', Path.DirectorySeparatorChar));
             }
         }
+
+        /// <summary>
+        /// the automatic update settings: Data\AutoUpdate\autoUpdateConfig.xml
+        /// </summary>
+        public static string UpdateConfigFilePath
+        {
+            get { return Path.Combine(AutoUpdateFolder, "autoUpdateConfig.xml"); }
+        }
+
+        /// <summary>
+        /// the updates installed so far: Data\AutoUpdate\updateHistory.xml
+        /// </summary>
+        public static string UpdateHistoryFilePath
+        {
+            get { return Path.Combine(AutoUpdateFolder, "updateHistory.xml"); }
+        }
+
+        private static string AutoUpdateFolder
+        {
+            get { return Path.Combine(Path.Combine(HomeFolder, "Data"), "AutoUpdate"); }
+        }
     }
 }

@@ -1,0 +1,12 @@
+namespace CalvaTro
+{
+    /// <summary>
+    /// Kind of a bottom note, weakest first.
+    /// </summary>
+    public enum BottomNoteType
+    {
+        Information,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,25 @@
+namespace UpdaterLib
+{
+    using System.IO;
+    using System.Xml;
+
+    /// <summary>
+    /// Names of the product (signature, long name, ...), kept in Data\branding.xml as one element each.
+    /// </summary>
+    public class Branding
+    {
+        /// <summary>
+        /// The value of the named property; null when the file does not name it.
+        /// </summary>
+        public string GetProperty(string name)
+        {
+            string path = Path.Combine(selmcrmi.Config.DataFolder, "branding.xml");
+            if (!File.Exists(path))
+                return null;
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            XmlNode node = doc.DocumentElement.SelectSingleNode(name);
+            return node == null ? null : node.InnerText;
+        }
+    }
+}

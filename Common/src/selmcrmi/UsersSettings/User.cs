@@ -1,0 +1,22 @@
+namespace selmcrmi.UsersSettings
+{
+    using CommonUtils;
+
+    /// <summary>
+    /// A user of the product, as kept in Data\users.xml.
+    /// </summary>
+    public class User
+    {
+        /// <summary>unique id of the user</summary>
+        public int Id;
+
+        /// <summary>account name of the user</summary>
+        public string Name;
+
+        /// <summary>where alerts for this user are mailed</summary>
+        public string EmailAddress;
+
+        /// <summary>what the user may do in the console</summary>
+        public UserRightsPolicy Rights = new UserRightsPolicy();
+    }
+}

@@ -1,0 +1,55 @@
+namespace selmcrmi.UsersSettings
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Reads the users of the product from Data\users.xml.
+    /// </summary>
+    public class UsersManager
+    {
+        private readonly List<User> users;
+
+        public UsersManager()
+        {
+            users = Load(UsersFilePath);
+        }
+
+        /// <summary>
+        /// the file that holds the users
+        /// </summary>
+        public static string UsersFilePath
+        {
+            get { return Path.Combine(Config.DataFolder, "users.xml"); }
+        }
+
+        /// <summary>
+        /// A missing file means there are no users.
+        /// </summary>
+        private static List<User> Load(string path)
+        {
+            if (!File.Exists(path))
+                return new List<User>();
+            using (StreamReader reader = new StreamReader(path))
+                return (List<User>)new XmlSerializer(typeof(List<User>), new XmlRootAttribute("Users")).Deserialize(reader);
+        }
+
+        /// <summary>
+        /// Returns null when no user has this id.
+        /// </summary>
+        public User GetUserById(int id)
+        {
+            return users.Find(delegate(User u) { return u.Id == id; });
+        }
+
+        /// <summary>
+        /// Names match ignoring case, as account names do. Returns null when no user has this name.
+        /// </summary>
+        public User GetUserByName(string name)
+        {
+            return users.Find(delegate(User u) { return string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase); });
+        }
+    }
+}
