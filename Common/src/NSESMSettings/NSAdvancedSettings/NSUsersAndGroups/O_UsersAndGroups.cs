@@ -1,0 +1,16 @@
+namespace NSESMSettings.NSAdvancedSettings.NSUsersAndGroups
+{
+    /// <summary>
+    /// Users and groups settings, kept in Data\ESMSettings.xml under AdvancedSettings/UsersAndGroups.
+    /// </summary>
+    public static class O_UsersAndGroups
+    {
+        /// <summary>
+        /// name of the user who administers the events manager (receives its alerts); null when not set
+        /// </summary>
+        public static string EventsManagerAdministrator
+        {
+            get { return AdvancedSettingsFile.Read("UsersAndGroups/EventsManagerAdministrator"); }
+        }
+    }
+}
