@@ -198,7 +198,9 @@ namespace Tests
                     Assert.Contains("is invalid or has expired. Service will stop", log);
                     Assert.Contains("CLOSE DETECTED", log);
                     Assert.DoesNotContain("Starting poll", log);
-                    Assert.Contains("TextSendAlert <alert type=\"email\">", File.ReadAllText(home["Logs\\handlers.calls.log"]));
+                    string calls = File.ReadAllText(home["Logs\\handlers.calls.log"]);
+                    Assert.Contains("TextSendAlert <alert type=\"email\">\n<users>1</users>", calls);
+                    Assert.Contains("<message_subject><![CDATA[EventsManager: the licence key is invalid]]>", calls);
                 });
             }
         }
