@@ -15,6 +15,7 @@ using UpdaterLib;
 using Updater;
 
 using EventsManagerAudit;
+using Logger;
 
 namespace ConfigUpdater
 {
@@ -49,7 +50,7 @@ namespace ConfigUpdater
             }
             catch (Exception ex)
             {
-                GFILog.LogError(ex.Message);
+                LANDETROLog.LogError(ex.Message);
             }
         }
 
@@ -146,7 +147,7 @@ namespace ConfigUpdater
             }
             catch (Exception exc)
             {
-                GFILog.LogException(exc);
+                LANDETROLog.LogException(exc);
             }
         }
 
@@ -163,7 +164,7 @@ namespace ConfigUpdater
             }
             catch (Exception exc)
             {
-                GFILog.LogException(exc);
+                LANDETROLog.LogException(exc);
             }
 
 
@@ -242,7 +243,7 @@ namespace ConfigUpdater
                 }
                 catch (Exception exc)
                 {
-                    GFILog.LogExceptionAsWarning(exc);
+                    LANDETROLog.LogExceptionAsWarning(exc);
                     // When loading fails, -1 tells UpdateLists to show the placeholder, and any
                     // text appended before the failure is overwritten.
                     return -1;
@@ -284,7 +285,7 @@ namespace ConfigUpdater
                 }
                 catch (Exception exc)
                 {
-                    GFILog.LogExceptionAsWarning(exc);
+                    LANDETROLog.LogExceptionAsWarning(exc);
                     return -1;
                 }
             }

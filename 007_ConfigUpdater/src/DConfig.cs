@@ -11,6 +11,7 @@ using UpdaterLib;
 using System.IO;
 using System.Reflection;
 using System.Linq;
+using Logger;
 
 namespace ConfigUpdater
 {
@@ -181,8 +182,7 @@ namespace ConfigUpdater
         
         private bool DConfig_ValidateData()
         {
-            //no validation needed.
-            return true;
+            return IsProxyPortValid();
         }
         
         /// <summary>
@@ -211,7 +211,7 @@ namespace ConfigUpdater
                 catch( Exception ex)
                 {
                     MsgBox.Show(Properties.Resources.InvalidPort , MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    GFILog.LogError ( @"Cannot validate port number: {0}" , ex.Message);
+                    LANDETROLog.LogError ( @"Cannot validate port number: {0}" , ex.Message);
                     
                     this.textBoxPort.Focus ();
 

@@ -8,5 +8,43 @@ namespace UpdaterLib
     [Serializable]
     public class AutoUpdateConfiguration
     {
+        /// <summary>
+        /// how often the updater looks for updates
+        /// </summary>
+        public enum UpdateInterval
+        {
+            once_a_day,
+            once_a_week
+        }
+
+        public UpdateInterval Interval;
+        public bool CheckUpdatesAutomatically;
+        public bool InstallUpdatesAutomatically;
+        public bool OnlyNotify;
+        public bool ShowMessagesInTheApplication;
+
+        /// <summary>mail the administrator about updates, through the server below</summary>
+        public bool SendAlertsToAdministrator;
+        public string UpdatesNotificationServerName;
+        public string UpdatesNotificationServerPort;
+        public string UpdatesNotificationEmailFrom;
+        public string UpdatesNotificationSenderName;
+        public string UpdatesNotificationEmailTo;
+
+        /// <summary>download through a proxy; the user name and password are kept encrypted (EncryptionModule.Encrypter)</summary>
+        public bool UseProxy;
+        public string ProxyHost;
+        public int ProxyPort;
+        public bool ProxyAuthentication;
+        public string ProxyUserName;
+        public string ProxyPassword;
+
+        /// <summary>
+        /// the product the updates are for: its signature in the branding
+        /// </summary>
+        public string GetProductCode()
+        {
+            return new Branding().GetProperty("ProductSignature");
+        }
     }
 }

@@ -40,6 +40,14 @@ namespace UpdaterLib
             get { return Path.Combine(AutoUpdateFolder, "updateHistory.xml"); }
         }
 
+        /// <summary>
+        /// the updates found and not installed yet: Data\AutoUpdate\updatesMissing.xml
+        /// </summary>
+        public static string UpdatesMissingFilePath
+        {
+            get { return Path.Combine(AutoUpdateFolder, "updatesMissing.xml"); }
+        }
+
         private static string AutoUpdateFolder
         {
             get { return Path.Combine(Path.Combine(HomeFolder, "Data"), "AutoUpdate"); }

@@ -5,21 +5,23 @@ namespace CommonUtils.Panels
     using System.Windows.Forms;
 
     /// <summary>
-    /// The bar on top of a page: links to the quick launch console and to help, a border beneath.
+    /// The bar on top of a page: links to the quick launch console and to help at its right end,
+    /// a border beneath.
     /// </summary>
     public class HeaderPanelBorder : UserControl
     {
         public event EventHandler ShowQLConsoleClick;
         public event EventHandler ShowHelpClick;
 
+        private readonly LinkLabel console;
+        private readonly LinkLabel help;
+
         public HeaderPanelBorder()
         {
-            LinkLabel help = CreateLink("Help");
-            help.LinkClicked += delegate { if (ShowHelpClick != null) ShowHelpClick(this, EventArgs.Empty); };
-            LinkLabel console = CreateLink("Quick Launch Console");
+            console = CreateLink("Quick Launch Console");
             console.LinkClicked += delegate { if (ShowQLConsoleClick != null) ShowQLConsoleClick(this, EventArgs.Empty); };
-            Controls.Add(console);
-            Controls.Add(help);
+            help = CreateLink("Help");
+            help.LinkClicked += delegate { if (ShowHelpClick != null) ShowHelpClick(this, EventArgs.Empty); };
         }
 
         private LinkLabel CreateLink(string text)
@@ -27,11 +29,19 @@ namespace CommonUtils.Panels
             LinkLabel link = new LinkLabel();
             link.Text = text;
             link.AutoSize = true;
-            link.Dock = DockStyle.Right;
-            link.Padding = new Padding(6, 7, 6, 0);
             link.LinkBehavior = LinkBehavior.HoverUnderline;
             link.LinkColor = Color.RoyalBlue;
+            Controls.Add(link);
             return link;
+        }
+
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            if (help == null)
+                return;
+            help.Location = new Point(Width - help.Width - 10, (Height - help.Height) / 2);
+            console.Location = new Point(help.Left - console.Width - 14, help.Top);
         }
 
         protected override void OnPaint(PaintEventArgs e)
