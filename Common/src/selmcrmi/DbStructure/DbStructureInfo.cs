@@ -2,24 +2,13 @@ namespace selmcrmi.DbStructure
 {
     using System;
     using System.Collections.Generic;
-    using System.IO;
-    using System.Xml.Serialization;
 
     /// <summary>
-    /// The log kinds of the event store, read from &lt;data&gt;\toolcfg_logtables.xml (a serialized List of LogTableInfo).
+    /// The log kinds of the event store.
     /// </summary>
     public static class DbStructureInfo
     {
-        private static readonly List<LogTableInfo> logTables = Load();
-
-        private static List<LogTableInfo> Load()
-        {
-            string file = Path.Combine(Config.DataFolder, "toolcfg_logtables.xml");
-            if (!File.Exists(file))
-                return new List<LogTableInfo>();
-            using (StreamReader reader = new StreamReader(file))
-                return (List<LogTableInfo>)new XmlSerializer(typeof(List<LogTableInfo>)).Deserialize(reader);
-        }
+        private static readonly List<LogTableInfo> logTables = new List<LogTableInfo>();
 
         /// <summary>
         /// the known log kind of that name, or null
