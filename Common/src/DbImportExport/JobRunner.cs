@@ -15,12 +15,30 @@ namespace DbImportExport
     public static class JobRunner
     {
         /// <summary>
-        /// runs one import or export job and waits for it; each line the tool writes goes to progress,
-        /// and jobDone gets the job's id when the tool ends well. Returns false when the job failed.
+        /// runs one import or export job; each line the tool writes goes to progress. Waiting for it, jobDone
+        /// gets the job's id when the tool ends well, and false comes back when it failed.
         /// </summary>
-        public static bool RunImportExportJob(ImpExpJob job, bool showWindow, bool wait, Action<Guid> jobDone, Action<string> progress)
+        public static bool RunImportExportJob(ImpExpJob job, bool showWindow, bool waitForExit, Action<Guid> jobDone, Action<string> progress)
         {
-            return RunTool(Arguments(job), showWindow, wait, progress) && Done(job, jobDone);
+            string arguments = Arguments(job);
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(UpdaterLib.Configuration.HomeFolder, "DLibM.exe"), arguments);
+            info.UseShellExecute = false;
+            info.CreateNoWindow = !showWindow;
+            info.RedirectStandardOutput = true;
+            LANDETROLog.LogInfo("Running DLibM.exe {0}", arguments);
+            using (Process tool = Process.Start(info))
+            {
+                tool.OutputDataReceived += (sender, e) => { if (!string.IsNullOrEmpty(e.Data)) progress(e.Data); };
+                tool.BeginOutputReadLine();
+                if (!waitForExit)
+                    return true;
+                tool.WaitForExit();
+                LANDETROLog.LogInfo("DLibM.exe ended with {0}", tool.ExitCode);
+                if (tool.ExitCode != 0)
+                    return false;
+            }
+            jobDone(job.Id);
+            return true;
         }
 
         /// <summary>
@@ -34,12 +52,6 @@ namespace DbImportExport
             Directory.Move(current, archive);
             DLibAPI.GetMainDBase();
             LANDETROLog.LogInfo("Main database rotated, the previous one is kept in {0}", archive);
-        }
-
-        private static bool Done(ImpExpJob job, Action<Guid> jobDone)
-        {
-            jobDone(job.Id);
-            return true;
         }
 
         /// <summary>
@@ -81,25 +93,6 @@ namespace DbImportExport
             }
             // "-name=value", quoted; a parameter without a value is left out
             return string.Join(" ", args.Where(arg => !string.IsNullOrEmpty(arg[1])).Select(arg => "\"-" + arg[0] + "=" + arg[1] + "\"").ToArray());
-        }
-
-        private static bool RunTool(string arguments, bool showWindow, bool wait, Action<string> progress)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(UpdaterLib.Configuration.HomeFolder, "DLibM.exe"), arguments);
-            info.UseShellExecute = false;
-            info.CreateNoWindow = !showWindow;
-            info.RedirectStandardOutput = true;
-            LANDETROLog.LogInfo("Running DLibM.exe {0}", arguments);
-            using (Process tool = Process.Start(info))
-            {
-                tool.OutputDataReceived += (sender, e) => { if (!string.IsNullOrEmpty(e.Data)) progress(e.Data); };
-                tool.BeginOutputReadLine();
-                if (!wait)
-                    return true;
-                tool.WaitForExit();
-                LANDETROLog.LogInfo("DLibM.exe ended with {0}", tool.ExitCode);
-                return tool.ExitCode == 0;
-            }
         }
     }
 }
