@@ -5,6 +5,7 @@ namespace Tests
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Threading;
     using System.Windows.Forms;
@@ -179,7 +180,9 @@ namespace Tests
                     Assert.Contains("<var name=\"DbOps.LastRunState\" value=\"1\" />", File.ReadAllText(home["Data\\Operational\\serviceState.xml"]));
                     Assert.Contains("<ArrayOfGuid", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
                     Assert.DoesNotContain("<guid>", File.ReadAllText(home["Data\\Operational\\DbMaintenance\\pendingJobs.xml"]));
-                    Assert.Contains("> Interval not elapsed yet", service.Log());
+                    string log = service.Log();
+                    Assert.Contains("> Interval not elapsed yet", log);
+                    Assert.Single(log.Split('\n').Where(line => line.Contains("Running DLibM.exe \"-job=export\"")));
                 });
             }
         }
