@@ -3,6 +3,7 @@ namespace selmcrmi
     using System;
     using System.Globalization;
     using System.IO;
+    using System.Linq;
     using System.Xml;
 
     /// <summary>
@@ -59,15 +60,14 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the configured computers
+        /// the configured computers (Data\computers.xml)
         /// </summary>
         public static class ComputersInfo
         {
             /// <summary>computers switched off in the configuration; they do not count against the licence</summary>
             public static int DisabledMachinesCount
             {
-                get { return Get("Computers.DisabledMachinesCount", 0); }
-                set { Set("Computers.DisabledMachinesCount", value); }
+                get { return new ComputersSettings.ComputersManager().GetComputersGroups().SelectMany(group => group.Computers).Count(computer => !computer.Enabled); }
             }
         }
 
