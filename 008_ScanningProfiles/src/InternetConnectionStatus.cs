@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Windows.Forms;
 using CalvaTro;
+using Logger;
 public class InternetConnectionStatus
 {
     private IFramework framework;

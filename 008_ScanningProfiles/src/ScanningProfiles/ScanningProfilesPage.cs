@@ -13,6 +13,8 @@ using ScanningProfiles.Wizards;
 using EventsManagerAudit;
 using System.Xml;
 using System.Drawing;
+using Logger;
+using Common = selmcrmi.Common;
 
 namespace ScanningProfiles
 {
@@ -845,7 +847,7 @@ namespace ScanningProfiles
 
         public override object OnRequest(string senderId, string method, params object[] list)
         {
-            GFILog.LogInfo(">> sender={0} method={1}", senderId, method);
+            LANDETROLog.LogInfo(">> sender={0} method={1}", senderId, method);
             // Methods are matched case-insensitively, except fullRefresh, which must match
             // exactly. One request can match several branches.
             if (method == "fullRefresh")
@@ -874,7 +876,7 @@ namespace ScanningProfiles
                     userRights = (UserRightsPolicy)Framework.GetSharedObject("loginUserRightsPolicy");
                 }
                 //Select rule message was received
-                GFILog.LogInfo("Select rule message was received");
+                LANDETROLog.LogInfo("Select rule message was received");
                 selmcrmi.RulesConfig.Rule rule1 = (selmcrmi.RulesConfig.Rule)list[0];
                 SearchRuleInAllFolders(rule1.Name);
             }
@@ -882,7 +884,7 @@ namespace ScanningProfiles
             {
                 //Edit rule message was received
                 selmcrmi.RulesConfig.Rule rule2 = (selmcrmi.RulesConfig.Rule)list[0];
-                GFILog.LogInfo("Edit rule message was received");
+                LANDETROLog.LogInfo("Edit rule message was received");
                 List<Rule> rules = new List<Rule>();
                 rules.Add(rule2);
                 if (userRights == null)
@@ -1136,7 +1138,7 @@ namespace ScanningProfiles
             }
             catch (Exception e)
             {
-                GFILog.LogError(e.Message);
+                LANDETROLog.LogError(e.Message);
             }
 
             return value;
@@ -1249,9 +1251,7 @@ namespace ScanningProfiles
                     RuleFolder folder = navRuleFolders.SelectedNode.Tag as RuleFolder;
                     string folderName = folder.Name;
                     RulesConfig.DeleteFolder( folder );
-                    // Removes the node from the root collection. A subfolder node is not a member
-                    // of that collection.
-                    navRuleFolders.Nodes.Remove(navRuleFolders.SelectedNode);
+                    navRuleFolders.SelectedNode.Remove();
                     if (navRuleFolders.Nodes.Count == 0)
                     {
                         UpdateRightView(null);
@@ -1676,7 +1676,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogWarning("Failed to retrive item {0} in the profiles list, exception: {1}", e.ItemIndex, ex.Message);
+                LANDETROLog.LogWarning("Failed to retrive item {0} in the profiles list, exception: {1}", e.ItemIndex, ex.Message);
             }
         }
 
@@ -2020,7 +2020,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2036,7 +2036,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2101,7 +2101,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2117,7 +2117,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2150,7 +2150,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2464,7 +2464,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogError("Exception: {0}", ex.Message);
+                LANDETROLog.LogError("Exception: {0}", ex.Message);
             }
             // The drag highlight and expand timer are always cleared, even when the drop threw.
             ClearDragSelection();
@@ -2499,7 +2499,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -2516,7 +2516,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CommonUtils;
-using gfi.NSM2012.Core;
+using landetro.NSM2012.Core;
 using EventsManagerAudit;
 using selmcrmi.ProfilesSettings;
 using selmcrmi.RulesConfig;
