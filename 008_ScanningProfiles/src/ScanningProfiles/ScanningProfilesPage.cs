@@ -1974,7 +1974,7 @@ namespace ScanningProfiles
         private void menuSortByName_Click(object sender, EventArgs e)
         {
             sortFolderTree = true;
-            ((navRuleFolders.NodeSorter as NodeSorter).SortByName = sortFolderTree);
+            (navRuleFolders.NodeSorter as NodeSorter).SortByName = sortFolderTree;
             SortNavProfiles(navRuleFolders.SelectedNode);
             ResizeProfilesTree();
         }
@@ -1982,7 +1982,7 @@ namespace ScanningProfiles
         private void menuFolderSortByPriority_Click(object sender, EventArgs e)
         {
             sortFolderTree = false;
-            ((navRuleFolders.NodeSorter as NodeSorter).SortByName = sortFolderTree);
+            (navRuleFolders.NodeSorter as NodeSorter).SortByName = sortFolderTree;
             SortNavProfiles(navRuleFolders.SelectedNode);
             ResizeProfilesTree();
         }
