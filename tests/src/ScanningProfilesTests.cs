@@ -51,6 +51,7 @@ namespace Tests
             second.Classification = Rule.Classifications.Error;
             second.ActionType = Rule.ActionTypes.UseActionProfile;
             second.NOTTypeMatch = Rule.NOTTypes.NotOn;
+            second.Filter.Lines.Add(new Filtering.FilterLine { FieldName = "event id", FieldOperator = Filtering.FieldOperator.Equal, StringValue = "4740" });
             RulesConfig.SaveSingleRule(second);
             NewRule(CustomRules, "Disk full", 7);
 
@@ -72,6 +73,7 @@ namespace Tests
             Assert.Equal(Rule.Classifications.High, read.Classification);
             Assert.Equal(Rule.ActionTypes.ProcessEventsWithProfile, read.ActionType);
             Assert.Equal(Rule.NOTTypes.OnlyInNOT, read.NOTTypeMatch);
+            Assert.Equal("4740", Assert.Single(read.Filter.Lines).StringValue);
             Assert.Contains(stored.Folders, f => f.Id == folder.Id && f.ParentId == WindowsRoot);
         }
 

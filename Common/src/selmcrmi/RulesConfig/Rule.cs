@@ -3,6 +3,7 @@ namespace selmcrmi.RulesConfig
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
+    using Filtering;
 
     /// <summary>
     /// An event processing rule: which events of which logs it matches, how they are classified and what is done with them.
@@ -106,6 +107,9 @@ namespace selmcrmi.RulesConfig
 
         [XmlElement("LogName")]
         public List<string> LogNames = new List<string>();
+
+        /// <summary>the conditions the events must meet</summary>
+        public Filter Filter = new Filter();
 
         public override string ToString()
         {
