@@ -104,15 +104,11 @@ namespace CalvaTro.UI
         }
 
         /// <summary>
-        /// Sizes the panel to show all visible nodes, no higher than maxHeight.
+        /// Gives the tree the height left to it (at least a few rows).
         /// </summary>
         public void AutoResize(int width, int maxHeight)
         {
-            int rows = 0;
-            for (TreeNode node = tree.Nodes.Count > 0 ? tree.Nodes[0] : null; node != null; node = node.NextVisibleNode)
-                rows++;
-            int height = tree.Top + (rows + 1) * tree.ItemHeight + 4;
-            Height = Math.Max(tree.Top + 2 * tree.ItemHeight, Math.Min(height, maxHeight));
+            Height = Math.Max(tree.Top + 4 * tree.ItemHeight, maxHeight);
         }
 
         public void DoTreeDragAndDrop(object data, DragDropEffects allowedEffects)

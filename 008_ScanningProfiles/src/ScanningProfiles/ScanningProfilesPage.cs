@@ -2530,16 +2530,13 @@ namespace ScanningProfiles
         {
             // With a virtual list, selecting a range raises only this event, so the indices are
             // applied by hand and the single-selection handler is called to keep menus and actions
-            // in step.
+            // in step. A range reported as deselected is already cleared by the list (Mono reports
+            // it after the clicked item is selected, so removing it would drop that item too).
             for (int i = e.StartIndex; i <= e.EndIndex; i++)
             {
                 if (e.IsSelected)
                 {
                     lvRules.SelectedIndices.Add(i);
-                }
-                else
-                {
-                    lvRules.SelectedIndices.Remove(i);
                 }
             }
             lvRules_SelectedIndexChanged(null, null);
