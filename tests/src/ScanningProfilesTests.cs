@@ -3,7 +3,14 @@ namespace Tests
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Windows.Forms;
     using System.Xml.Serialization;
+    using CalvaTro;
+    using CalvaTro.UI;
+    using CommonUtils;
+    using ScanningProfiles;
     using selmcrmi.RulesConfig;
     using Xunit;
 
@@ -102,6 +109,141 @@ namespace Tests
             Assert.Null(RulesConfig.GetObjForRule(inChild.Id));
             Assert.Single(RulesConfig.GetRulesForFolder(CustomRules));
             Assert.Equal(1, RulesConfig.GetMaxPriorityForFolder(windows));
+        }
+
+        [Fact]
+        public void PriorityMovesSwapAFolderAndARuleWithTheirNeighbour()
+        {
+            RuleFolder security = NewFolder(WindowsRoot, "Security", 3);
+            NewRule(security.Id, "A", 1);
+            Rule b = NewRule(security.Id, "B", 2);
+            Rule c = NewRule(security.Id, "C", 3);
+            using (PageHost host = new PageHost(7))
+            {
+                host.Call("SelectFolder", security.Id, null);
+                host.Call("ChangeFolderPriority", true);
+                host.Get<ListView>("lvRules").SelectedIndices.Add(2);
+                host.Call("ChangeRulePriority", true);
+            }
+            Assert.Equal(1, RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Find(f => f.Id == security.Id).Priority);
+            Assert.Equal(3, RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Find(f => f.Id == CustomRules).Priority);
+            List<Rule> rules = RulesConfig.GetRulesForFolder(security.Id);
+            Assert.Equal(2, rules.Find(r => r.Id == c.Id).Priority);
+            Assert.Equal(3, rules.Find(r => r.Id == b.Id).Priority);
+        }
+
+        [Fact]
+        public void CreatingNeedsRightsThreeAndDeletingSeven()
+        {
+            int folders = RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Count;
+            using (PageHost host = new PageHost(1))
+            {
+                host.Call("SelectFolder", WindowsRoot, null);
+                Answering(DialogResult.OK, () => host.Call("CreateFolder"));
+            }
+            Assert.Equal(folders, RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Count);
+
+            using (PageHost host = new PageHost(3))
+            {
+                host.Call("SelectFolder", WindowsRoot, null);
+                host.Call("CreateFolder");
+                Answering(DialogResult.Yes, () => host.Call("DeleteFolder"));
+            }
+            Assert.True(RulesConfig.DoesFolderExist("New Folder", Guid.Empty));
+
+            RuleFolder created = RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Find(f => f.Name == "New Folder");
+            using (PageHost host = new PageHost(7))
+            {
+                host.Call("SelectFolder", created.Id, null);
+                Answering(DialogResult.Yes, () => host.Call("DeleteFolder"));
+            }
+            Assert.False(RulesConfig.DoesFolderExist("New Folder", Guid.Empty));
+        }
+
+        /// <summary>
+        /// runs the action, giving the answer to each message box it shows
+        /// </summary>
+        static void Answering(DialogResult answer, Action action)
+        {
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                        if (form.Modal)
+                            form.DialogResult = answer;
+                };
+                timer.Start();
+                action();
+            }
+        }
+
+        /// <summary>
+        /// The page in a shown window, its framework handing out rights for "ProcessingRules.Windows".
+        /// </summary>
+        sealed class PageHost : IDisposable
+        {
+            readonly Form form = new Form();
+            readonly ScanningProfilesPage page = new ScanningProfilesPage();
+
+            public PageHost(int rights)
+            {
+                page.Framework = new TestFramework(rights);
+                page.Dock = DockStyle.Fill;
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+            }
+
+            public T Get<T>(string field)
+            {
+                return (T)typeof(ScanningProfilesPage).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            }
+
+            public void Call(string method, params object[] args)
+            {
+                typeof(ScanningProfilesPage).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, args);
+                Application.DoEvents();
+            }
+
+            public void Dispose()
+            {
+                form.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The host as the page sees it: the signed-in user's rights under "loginUserRightsPolicy".
+        /// </summary>
+        sealed class TestFramework : IFramework
+        {
+            readonly Dictionary<string, object> shared = new Dictionary<string, object>();
+
+            public TestFramework(int rights)
+            {
+                UserRightsPolicy policy = new UserRightsPolicy();
+                policy.Rights.Add(new UserRightsPolicy.Right { Key = "ProcessingRules.Windows", Value = rights });
+                shared["loginUserRightsPolicy"] = policy;
+            }
+
+            public ServicesManager ServicesManager { get { return null; } }
+            public void SetStatusBar(string text, int progress, bool marquee) { }
+            public void SetStatusBarEx(string text, byte section) { }
+            public void SetStatusBarSaveImage(bool visible) { }
+            public void ShowBottomNoteBar(string text, BottomNoteType type, EventHandler handler) { }
+            public void HideBottomNoteBar() { }
+            public void GetBottomNoteBarInfo(out bool visible, out string text, out BottomNoteType type) { visible = false; text = null; type = default(BottomNoteType); }
+            public void SetSharedObject(string key, object value) { shared[key] = value; }
+            public object GetSharedObject(string key) { object value; return shared.TryGetValue(key, out value) ? value : null; }
+            public object SendRequest(string senderId, string recipientId, string method, bool bringToFront, params object[] list) { return null; }
+            public object SendRequest(string senderId, string recipientId, string method, bool bringToFront, bool loadPlugin, params object[] list) { return null; }
+            public void BroadcastRequest(string senderId, string method, params object[] list) { }
+            public void SelectPage(string id) { }
+            public Control FindPage(string id) { return null; }
+            public PageControl FindPagePart(string id) { return null; }
+            public void SetMenuItemState(string id, bool enabled, bool visible) { }
+            public void RefreshMainFormTitle() { }
+            public string LoadString(string name) { return name; }
         }
     }
 }
