@@ -12,12 +12,14 @@ namespace esmui
     {
         /// <summary>
         /// The pages read the rights from the shared object "loginUserRightsPolicy". A user who is
-        /// not in the users file gets a policy that grants nothing.
+        /// not in the users file gets a policy that grants nothing. The pages loaded before this
+        /// (the first page shown) read them again on "fullRefresh".
         /// </summary>
         public void RunInitialization(IFramework framework)
         {
             User user = new UsersManager().GetUserById(AuthenticationSettings.UserId);
             framework.SetSharedObject("loginUserRightsPolicy", user != null ? user.Rights : new UserRightsPolicy());
+            framework.BroadcastRequest("mainFramework", "fullRefresh");
         }
     }
 }
