@@ -81,6 +81,20 @@ namespace selmcrmi.RulesConfig
             return Folders.Find(delegate(RuleFolder f) { return f.Id == id; });
         }
 
+        /// <summary>
+        /// Adds the item or replaces the stored one with its id, stamps its time and saves the file.
+        /// </summary>
+        private void Put<T>(List<T> list, T item, Guid id, Predicate<T> sameId)
+        {
+            int index = list.FindIndex(sameId);
+            if (index < 0)
+                list.Add(item);
+            else
+                list[index] = item;
+            Touch(id);
+            Save();
+        }
+
         private void Touch(Guid id)
         {
             DObj obj = Objs.Find(delegate(DObj o) { return o.Id == id; });
@@ -134,13 +148,7 @@ namespace selmcrmi.RulesConfig
         public static void SaveSingleFolder(RuleFolder folder)
         {
             RulesConfig config = Load();
-            int index = config.Folders.FindIndex(delegate(RuleFolder f) { return f.Id == folder.Id; });
-            if (index < 0)
-                config.Folders.Add(folder);
-            else
-                config.Folders[index] = folder;
-            config.Touch(folder.Id);
-            config.Save();
+            config.Put(config.Folders, folder, folder.Id, delegate(RuleFolder f) { return f.Id == folder.Id; });
         }
 
         /// <summary>
@@ -221,13 +229,7 @@ namespace selmcrmi.RulesConfig
         public static void SaveSingleRule(Rule rule)
         {
             RulesConfig config = Load();
-            int index = config.Rules.FindIndex(delegate(Rule r) { return r.Id == rule.Id; });
-            if (index < 0)
-                config.Rules.Add(rule);
-            else
-                config.Rules[index] = rule;
-            config.Touch(rule.Id);
-            config.Save();
+            config.Put(config.Rules, rule, rule.Id, delegate(Rule r) { return r.Id == rule.Id; });
         }
 
         public static void DeleteRule(Rule rule)
