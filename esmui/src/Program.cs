@@ -21,7 +21,10 @@ namespace esmui
             {
                 FormApplication<ProductInformation> application = new FormApplication<ProductInformation>();
                 application.ResourceManager = resources;
-                application.ApplicationInitializer = new AppInitializer();
+                AppInitializer initializer = new AppInitializer();
+                application.ApplicationInitializer = initializer;
+                // the first page is selected before the main window is shown, so the rights are handed over before Run too
+                initializer.RunInitialization(application.Framework);
                 application.MainFormIcon = (Icon)resources.GetObject("iconConsole");
                 application.MainFormSize = new Size(1000, 700);
                 application.MinMainFormSize = new Size(640, 480);
