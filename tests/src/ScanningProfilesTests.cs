@@ -9,10 +9,19 @@ namespace Tests
     using System.Xml.Serialization;
     using CalvaTro;
     using CalvaTro.UI;
+    using CalvaTro.UI.ToolStrips;
     using CommonUtils;
     using ScanningProfiles;
     using selmcrmi.RulesConfig;
     using Xunit;
+
+    /// <summary>
+    /// The rule store file and the page's windows: run alone, after the tests that run in parallel.
+    /// </summary>
+    [CollectionDefinition("RulesStore", DisableParallelization = true)]
+    public class RulesStoreCollection
+    {
+    }
 
     /// <summary>
     /// The rule store that the scanning profiles page (008) works on, and the page's own jobs.
@@ -188,6 +197,8 @@ namespace Tests
 
             public PageHost(int rights)
             {
+                // the colour scheme is kept per thread; the program's one UI thread gets it when the class loads
+                typeof(DisplayInformation).GetMethod("SetScheme", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
                 page.Framework = new TestFramework(rights);
                 page.Dock = DockStyle.Fill;
                 form.Controls.Add(page);
