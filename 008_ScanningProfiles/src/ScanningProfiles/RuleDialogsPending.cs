@@ -1,7 +1,7 @@
 // The rule properties dialog and the new rule wizard are not built yet (a later issue brings DRuleProperties.cs,
 // PropertyPages\DRulePropertiesBase.cs and Wizards\NewRuleWizardBase.cs into the build, with their controls).
 // Until then these two classes hold only what ScanningProfilesPage calls, so that the page builds: the wizard
-// creates nothing and the properties dialog shows no tabs. Delete this file when the dialogs join the build.
+// closes at once and creates nothing, the properties dialog shows no tabs. Delete this file when the dialogs join the build.
 namespace ScanningProfiles
 {
     using CommonUtils.PropertyPage;
@@ -26,6 +26,7 @@ namespace ScanningProfiles
 
 namespace ScanningProfiles.Wizards
 {
+    using System;
     using System.Windows.Forms;
     using CalvaTro;
     using selmcrmi.RulesConfig;
@@ -49,6 +50,12 @@ namespace ScanningProfiles.Wizards
 
         public void ResetMandatoryFormat()
         {
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            DialogResult = DialogResult.Cancel;
         }
     }
 }
