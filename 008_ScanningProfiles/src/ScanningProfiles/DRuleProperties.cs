@@ -9,6 +9,8 @@ using CommonUtils.PropertyPage;
 using selmcrmi.DbStructure;
 using CommonUtils.Reporter;
 using Filtering;
+using EventsManagerAudit;
+using Logger;
 
 namespace ScanningProfiles
 {
@@ -124,7 +126,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 
@@ -168,7 +170,7 @@ namespace ScanningProfiles
         /// end. For example, lines (1 open, 0 closed) then (0 open, 2 closed) go 1, then -1, and
         /// fail. An empty list passes.
         /// </summary>
-        private bool AreBracketsOk(List<FilterLine> lines)
+        internal static bool AreBracketsOk(List<FilterLine> lines)
         {
             bool ok = true;
             int count = 0;
@@ -265,6 +267,20 @@ namespace ScanningProfiles
 
         private void btnAddCustom_Click(object sender, EventArgs e)
         {
+            if (AddCustomLog())
+            {
+                logsCheckTreeView.RefreshTree();
+
+                CustomLogAdded = true;
+            }
+        }
+
+        /// <summary>
+        /// Asks a custom log's name and registers the log; false when the user cancels. The new
+        /// rule wizard adds custom logs through it too.
+        /// </summary>
+        internal static bool AddCustomLog()
+        {
             ConfigCustomLogs.DNewCustomLog dlg = new ConfigCustomLogs.DNewCustomLog();
             if (dlg.ShowDialog() == DialogResult.OK)
             {
@@ -282,14 +298,12 @@ namespace ScanningProfiles
                 DbStructureInfo.AddLogTableInfo(l);
                 CustomLogsFilters.AddCustomLogFilter(l.LogName);
 
-                logsCheckTreeView.RefreshTree();
-
-                CustomLogAdded = true;
-
                 EventsManagerAudit.Audit.LogInfoDB(AuditType.atAddCustomLog, 
                     System.String.Format(ScanningProfiles.Properties.Resources.AuditCreateCustomLog, l.LogName)
                     );
+                return true;
             }
+            return false;
         }
 
         #endregion Logs page
@@ -308,7 +322,7 @@ namespace ScanningProfiles
             }
             catch (Exception ex)
             {
-                GFILog.LogException(ex);
+                LANDETROLog.LogException(ex);
             }
         }
 

@@ -61,13 +61,6 @@ namespace ScanningProfiles.Wizards
             CancelButton = wizard.btnCancel;
         }
 
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            Image img = this.infoPageWelcome.Image;
-            img.Save(@"c:\productlogo.img");
-        }
-        
         public Rule Rule
         {
             get

@@ -1,0 +1,52 @@
+namespace CommonUtils.Wizard
+{
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// The head band of a wizard's inner pages: its text (first line bold, the rest beneath), the
+    /// image at the right, a line beneath.
+    /// </summary>
+    public class Header : Control
+    {
+        private Image _image;
+
+        public Header()
+        {
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
+        }
+
+        public Image Image
+        {
+            get { return _image; }
+            set
+            {
+                _image = value;
+                Invalidate();
+            }
+        }
+
+        protected override void OnTextChanged(System.EventArgs e)
+        {
+            base.OnTextChanged(e);
+            Invalidate();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            int right = Width;
+            if (_image != null)
+            {
+                right = Width - _image.Width - 8;
+                e.Graphics.DrawImage(_image, right, (Height - _image.Height) / 2, _image.Width, _image.Height);
+            }
+            string[] lines = (Text ?? "").Split(new[] { '\n' }, 2);
+            using (Font bold = new Font(Font, FontStyle.Bold))
+                TextRenderer.DrawText(e.Graphics, lines[0].Trim(), bold, new Rectangle(12, 8, right - 12, 18), ForeColor, TextFormatFlags.Left);
+            if (lines.Length > 1)
+                TextRenderer.DrawText(e.Graphics, lines[1].Trim(), Font, new Rectangle(24, 28, right - 24, Height - 30), ForeColor, TextFormatFlags.WordBreak);
+            e.Graphics.DrawLine(SystemPens.ControlDark, 0, Height - 1, Width, Height - 1);
+        }
+    }
+}

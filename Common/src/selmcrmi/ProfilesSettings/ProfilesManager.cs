@@ -1,0 +1,99 @@
+namespace selmcrmi.ProfilesSettings
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// The store of the action profiles, kept in Data\ActionProfiles.xml. Every call reads the file,
+    /// so the console and the processing service see the last saved state. The members are static;
+    /// an instance may be made as well.
+    /// </summary>
+    public class ProfilesManager
+    {
+        private static readonly object _lock = new object();
+
+        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<ActionProfile>), new XmlRootAttribute("ActionProfiles"));
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Config.DataFolder, "ActionProfiles.xml"); }
+        }
+
+        private static List<ActionProfile> Load()
+        {
+            lock (_lock)
+            {
+                if (!File.Exists(FilePath))
+                    return new List<ActionProfile>();
+                using (StreamReader reader = new StreamReader(FilePath))
+                    return (List<ActionProfile>)_serializer.Deserialize(reader);
+            }
+        }
+
+        private static void Save(List<ActionProfile> profiles)
+        {
+            lock (_lock)
+            {
+                using (StreamWriter writer = new StreamWriter(FilePath))
+                    _serializer.Serialize(writer, profiles);
+            }
+        }
+
+        /// <summary>
+        /// all profiles, in the order they were added
+        /// </summary>
+        public static List<ActionProfile> GetActionProfiles()
+        {
+            return Load();
+        }
+
+        /// <summary>
+        /// the profile with that Id, or null
+        /// </summary>
+        public static ActionProfile GetActionProfileById(Guid id)
+        {
+            return Load().Find(p => p.Id == id);
+        }
+
+        /// <summary>
+        /// the profile with that name (case ignored), or null
+        /// </summary>
+        public static ActionProfile GetActionProfileByName(string name)
+        {
+            return Load().Find(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// stores a new profile; one without an Id gets a new one
+        /// </summary>
+        public static void AddActionProfile(ActionProfile profile)
+        {
+            lock (_lock)
+            {
+                if (profile.Id == Guid.Empty)
+                    profile.Id = Guid.NewGuid();
+                List<ActionProfile> profiles = Load();
+                profiles.Add(profile);
+                Save(profiles);
+            }
+        }
+
+        /// <summary>
+        /// replaces the stored profile of the same Id
+        /// </summary>
+        public static void UpdateActionProfile(ActionProfile profile)
+        {
+            lock (_lock)
+            {
+                List<ActionProfile> profiles = Load();
+                int index = profiles.FindIndex(p => p.Id == profile.Id);
+                if (index < 0)
+                    throw new ArgumentException("No action profile has the Id " + profile.Id);
+                profiles[index] = profile;
+                Save(profiles);
+            }
+        }
+    }
+}
