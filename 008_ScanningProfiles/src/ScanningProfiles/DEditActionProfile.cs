@@ -26,6 +26,7 @@ namespace ScanningProfiles
             label.AutoSize = true;
             label.Location = new Point(12, 15);
             edName = new TextBox();
+            edName.Name = "edName";
             edName.Location = new Point(100, 12);
             edName.Width = 250;
             GroupBox group = new GroupBox();

@@ -81,14 +81,7 @@ namespace ScanningProfiles
             // 
             // imageList
             // 
-            this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
             this.imageList.TransparentColor = System.Drawing.Color.Transparent;
-            this.imageList.Images.SetKeyName(0, "EventLog16.ico");
-            this.imageList.Images.SetKeyName(1, "Error.ico");
-            this.imageList.Images.SetKeyName(2, "Warning.ico");
-            this.imageList.Images.SetKeyName(3, "Information.ico");
-            this.imageList.Images.SetKeyName(4, "SuccessAudit.ico");
-            this.imageList.Images.SetKeyName(5, "FailureAudit.ico");
             // 
             // tabPageConditions
             // 

@@ -29,6 +29,7 @@ namespace ScanningProfiles.Wizards
         {
             pageFormats = NewPage(1, "Log formats\nThe formats of the logs whose events the rule processes.");
             txtLogFormats = new TextBox();
+            txtLogFormats.Name = "txtLogFormats";
             txtLogFormats.ReadOnly = true;
             txtLogFormats.SetBounds(20, 90, 330, 20);
             btnSelectFormats = new Button();
@@ -42,6 +43,7 @@ namespace ScanningProfiles.Wizards
             txtLogNames = new TextBox();
             txtLogNames.SetBounds(20, 90, 420, 20);
             logsCheckTreeView = new LogsCheckTreeView();
+            logsCheckTreeView.Name = "logsCheckTreeView";
             logsCheckTreeView.SetBounds(20, 90, 330, 190);
             logsCheckTreeView.AfterCheck += (s, e) => txtLogNames.Text = selmcrmi.Utils.StringArrayToString(logsCheckTreeView.CheckedLogs);
             btnAddCustom = new Button();
@@ -53,6 +55,7 @@ namespace ScanningProfiles.Wizards
 
             pageConditions = NewPage(3, "Conditions\nThe events the rule matches: all conditions must hold.");
             queryRestrictionsEditor = new QueryRestrictionsEditor();
+            queryRestrictionsEditor.Name = "queryRestrictionsEditor";
             queryRestrictionsEditor.SetBounds(20, 80, 430, 200);
             pageConditions.Controls.Add(queryRestrictionsEditor);
             pageConditions.CloseFromNext += pageConditions_CloseFromNext;

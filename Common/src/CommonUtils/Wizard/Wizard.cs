@@ -32,6 +32,7 @@ namespace CommonUtils.Wizard
             btnBack = NewButton("< &Back", 3);
             btnNext = NewButton("&Next >", 2);
             btnCancel = NewButton("Cancel", 1);
+            Controls.AddRange(new Control[] { btnBack, btnNext, btnCancel });
             btnBack.Click += (s, e) => Back();
             btnNext.Click += (s, e) => Next();
             btnCancel.Click += (s, e) => Close(DialogResult.Cancel);
@@ -136,14 +137,13 @@ namespace CommonUtils.Wizard
             e.Graphics.DrawLine(SystemPens.ControlDark, 0, Height - ButtonsHeight, Width, Height - ButtonsHeight);
         }
 
-        private Button NewButton(string text, int tabIndex)
+        private static Button NewButton(string text, int tabIndex)
         {
             Button button = new Button();
             button.Text = text;
             button.Size = new Size(75, 23);
             button.TabIndex = 100 + tabIndex;
             button.UseVisualStyleBackColor = true;
-            Controls.Add(button);
             return button;
         }
 
