@@ -2,44 +2,21 @@ namespace CommonUtils.Wizard
 {
     using System.Drawing;
     using System.Windows.Forms;
+    using CommonUtils.PropertyPage;
 
     /// <summary>
     /// The head band of a wizard's inner pages: its text (first line bold, the rest beneath), the
     /// image at the right, a line beneath.
     /// </summary>
-    public class Header : Control
+    public class Header : PropertyPageHeader
     {
-        private Image _image;
-
-        public Header()
-        {
-            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
-        }
-
-        public Image Image
-        {
-            get { return _image; }
-            set
-            {
-                _image = value;
-                Invalidate();
-            }
-        }
-
-        protected override void OnTextChanged(System.EventArgs e)
-        {
-            base.OnTextChanged(e);
-            Invalidate();
-        }
-
         protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(e);
             int right = Width;
-            if (_image != null)
+            if (Image != null)
             {
-                right = Width - _image.Width - 8;
-                e.Graphics.DrawImage(_image, right, (Height - _image.Height) / 2, _image.Width, _image.Height);
+                right = Width - Image.Width - 8;
+                e.Graphics.DrawImage(Image, right, (Height - Image.Height) / 2, Image.Width, Image.Height);
             }
             string[] lines = (Text ?? "").Split(new[] { '\n' }, 2);
             using (Font bold = new Font(Font, FontStyle.Bold))
