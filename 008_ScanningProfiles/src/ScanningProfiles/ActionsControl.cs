@@ -30,7 +30,7 @@ namespace ScanningProfiles
             chkRunFile = NewCheck("&Run a file:");
             edFile = new TextBox();
             edFile.Location = new Point(24, chkRunFile.Bottom);
-            edFile.Width = 300;
+            edFile.Width = 290;
             edFile.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             Controls.Add(edFile);
             chkSnmp = NewCheck("Send an SNMP &trap");
