@@ -2,20 +2,70 @@ namespace selmcrmi.DbStructure
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
+    using System.Xml.Serialization;
 
     /// <summary>
-    /// The log kinds of the event store.
+    /// The log kinds of the event store, kept in Data\LogTables.xml: the Windows logs shipped and the
+    /// custom logs added.
     /// </summary>
     public static class DbStructureInfo
     {
-        private static readonly List<LogTableInfo> logTables = new List<LogTableInfo>();
+        private static readonly object _lock = new object();
+
+        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<LogTableInfo>), new XmlRootAttribute("LogTables"));
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Config.DataFolder, "LogTables.xml"); }
+        }
 
         /// <summary>
-        /// the known log kind of that name, or null
+        /// all known logs
+        /// </summary>
+        public static List<LogTableInfo> GetLogTables()
+        {
+            lock (_lock)
+            {
+                if (!File.Exists(FilePath))
+                    return new List<LogTableInfo>();
+                using (StreamReader reader = new StreamReader(FilePath))
+                    return (List<LogTableInfo>)_serializer.Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// the known log kind of that table name, or null
         /// </summary>
         public static LogTableInfo GetLogTableInfoByName(string name)
         {
-            return logTables.Find(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            return GetLogTables().Find(t => string.Equals(t.TableName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// the highest index of the logs of that type, 0 when there is none
+        /// </summary>
+        public static int GetMaxIndexForType(LogType type)
+        {
+            int max = 0;
+            foreach (LogTableInfo info in GetLogTables())
+                if (info.Type == type)
+                    max = Math.Max(max, info.Index);
+            return max;
+        }
+
+        /// <summary>
+        /// registers a log (such as a custom log) so the programs know it
+        /// </summary>
+        public static void AddLogTableInfo(LogTableInfo info)
+        {
+            lock (_lock)
+            {
+                List<LogTableInfo> logs = GetLogTables();
+                logs.Add(info);
+                using (StreamWriter writer = new StreamWriter(FilePath))
+                    _serializer.Serialize(writer, logs);
+            }
         }
     }
 }

@@ -1,10 +1,33 @@
 namespace selmcrmi.DbStructure
 {
+    using System;
+    using System.Xml.Serialization;
+
     /// <summary>
-    /// A log kind that the event store holds (its table name in the older product).
+    /// A log that the event store holds: its name, the table it went to in the older product, its type
+    /// and index.
     /// </summary>
+    [XmlType("LogTable")]
     public class LogTableInfo
     {
-        public string Name { get; set; }
+        [XmlAttribute]
+        public Guid Id = Guid.NewGuid();
+
+        [XmlAttribute]
+        public string LogName = "";
+
+        /// <summary>name shown for the log; the log name when empty</summary>
+        [XmlAttribute]
+        public string DisplayString = "";
+
+        [XmlAttribute]
+        public string TableName = "";
+
+        [XmlAttribute]
+        public LogType Type;
+
+        /// <summary>number of the log, unique over the operational and extended logs</summary>
+        [XmlAttribute]
+        public int Index;
     }
 }
