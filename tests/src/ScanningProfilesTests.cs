@@ -190,10 +190,10 @@ namespace Tests
         /// <summary>
         /// The page in a shown window, its framework handing out rights for "ProcessingRules.Windows".
         /// </summary>
-        sealed class PageHost : IDisposable
+        internal sealed class PageHost : IDisposable
         {
             readonly Form form = new Form();
-            readonly ScanningProfilesPage page = new ScanningProfilesPage();
+            internal readonly ScanningProfilesPage page = new ScanningProfilesPage();
 
             public PageHost(int rights)
             {

@@ -891,6 +891,8 @@ namespace ScanningProfiles
                 {
                     userRights = (UserRightsPolicy)Framework.GetSharedObject("loginUserRightsPolicy");
                 }
+                // the dialog takes the mandatory log format from the selected folder: the rule's own
+                SelectFolder(rule2.FolderId, null);
                 EditRules(rules);
             }
 

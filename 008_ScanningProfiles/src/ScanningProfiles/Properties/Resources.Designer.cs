@@ -97,5 +97,24 @@ namespace ScanningProfiles.Properties
         internal static Bitmap priority_decrease { get { return Image("priority_decrease"); } }
         internal static Bitmap priority_increase { get { return Image("priority_increase"); } }
         internal static Bitmap propertiesMS { get { return Image("propertiesMS"); } }
+        internal static string AuditCreateActionProfile { get { return ResourceManager.GetString("AuditCreateActionProfile", resourceCulture); } }
+        internal static string AuditCreateCustomLog { get { return ResourceManager.GetString("AuditCreateCustomLog", resourceCulture); } }
+        internal static string AuditUpdateActionProfile { get { return ResourceManager.GetString("AuditUpdateActionProfile", resourceCulture); } }
+        internal static string InvalidBrackets { get { return ResourceManager.GetString("InvalidBrackets", resourceCulture); } }
+        internal static string InvalidProfileSelection { get { return ResourceManager.GetString("InvalidProfileSelection", resourceCulture); } }
+        internal static string InvalidRuleName { get { return ResourceManager.GetString("InvalidRuleName", resourceCulture); } }
+        internal static string InvalidThresholdIntervalRules { get { return ResourceManager.GetString("InvalidThresholdIntervalRules", resourceCulture); } }
+        internal static string InvalidThresholdIntervals { get { return ResourceManager.GetString("InvalidThresholdIntervals", resourceCulture); } }
+        internal static string InvalidThresholdOccRules { get { return ResourceManager.GetString("InvalidThresholdOccRules", resourceCulture); } }
+        internal static string InvalidThresholdOccurances { get { return ResourceManager.GetString("InvalidThresholdOccurances", resourceCulture); } }
+        internal static string Mode1Desciption { get { return ResourceManager.GetString("Mode1Desciption", resourceCulture); } }
+        internal static string Mode2Desciption { get { return ResourceManager.GetString("Mode2Desciption", resourceCulture); } }
+        internal static string NewActionProfile { get { return ResourceManager.GetString("NewActionProfile", resourceCulture); } }
+        internal static string NoFiltersConfigured { get { return ResourceManager.GetString("NoFiltersConfigured", resourceCulture); } }
+        internal static string NoLogsConfigured { get { return ResourceManager.GetString("NoLogsConfigured", resourceCulture); } }
+        internal static string RuleExists { get { return ResourceManager.GetString("RuleExists", resourceCulture); } }
+        internal static string RuleName { get { return ResourceManager.GetString("RuleName", resourceCulture); } }
+        internal static Bitmap ieframe48 { get { return Image("ieframe48"); } }
+        internal static Bitmap profile32 { get { return Image("profile32"); } }
     }
 }
