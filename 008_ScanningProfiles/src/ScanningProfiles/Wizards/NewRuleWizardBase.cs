@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CommonUtils;
-using landetro.NSM2012.Core;
 using EventsManagerAudit;
 using selmcrmi.ProfilesSettings;
 using selmcrmi.RulesConfig;
@@ -61,13 +60,6 @@ namespace ScanningProfiles.Wizards
             CancelButton = wizard.btnCancel;
         }
 
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            Image img = this.infoPageWelcome.Image;
-            img.Save(@"c:\productlogo.img");
-        }
-        
         public Rule Rule
         {
             get
