@@ -21,5 +21,13 @@ namespace UpdaterLib
             XmlNode node = doc.DocumentElement.SelectSingleNode(name);
             return node == null ? null : node.InnerText;
         }
+
+        /// <summary>
+        /// the product's long name and signature, e.g. "Events Manager (ESM)"
+        /// </summary>
+        public override string ToString()
+        {
+            return GetProperty("ProductNameLong") + " (" + GetProperty("ProductSignature") + ")";
+        }
     }
 }

@@ -25,6 +25,27 @@ namespace selmcrmi
             get { return Directory.CreateDirectory(Path.Combine(DataFolder, "Operational")).FullName; }
         }
 
+        /// <summary>
+        /// general files of the product, such as mail templates: &lt;data&gt;\General
+        /// </summary>
+        public static string GeneralFolder
+        {
+            get { return Path.Combine(DataFolder, "General"); }
+        }
+
+        /// <summary>
+        /// the ids of the data maintenance jobs still to run (&lt;operational data&gt;\DbMaintenance\pendingJobs.xml)
+        /// </summary>
+        public static string DataFolder_OperationalDbMaintenance_PendingJobsFile
+        {
+            get
+            {
+                string folder = Path.Combine(DataFolder_Operational, "DbMaintenance");
+                Directory.CreateDirectory(folder);
+                return Path.Combine(folder, "pendingJobs.xml");
+            }
+        }
+
         #region Operational dashboard cache: one database per cache table, each with its blank copy
 
         /// <summary>

@@ -13,9 +13,17 @@ namespace selmcrmi.ComputersSettings
     /// </summary>
     public class ComputersManager
     {
-        private readonly List<ComputerGroupInfo> groups = new List<ComputerGroupInfo>();
+        private List<ComputerGroupInfo> groups = new List<ComputerGroupInfo>();
 
         public ComputersManager()
+        {
+            Load();
+        }
+
+        /// <summary>
+        /// reads the computers file again
+        /// </summary>
+        private void Load()
         {
             string path = Path.Combine(Config.DataFolder, "computers.xml");
             try
@@ -32,8 +40,12 @@ namespace selmcrmi.ComputersSettings
             }
         }
 
+        /// <summary>
+        /// the groups as the file holds them now (the service keeps one manager while the console edits the file)
+        /// </summary>
         public IEnumerable<ComputerGroupInfo> GetComputersGroups()
         {
+            Load();
             return groups;
         }
 

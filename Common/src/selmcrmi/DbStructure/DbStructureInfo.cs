@@ -67,5 +67,14 @@ namespace selmcrmi.DbStructure
                     _serializer.Serialize(writer, logs);
             }
         }
+
+        /// <summary>
+        /// the name of the log kind with that id, or null
+        /// </summary>
+        public static string GetLogNameFromId(Guid id)
+        {
+            LogTableInfo table = GetLogTables().Find(t => t.Id == id);
+            return table == null ? null : table.LogName;
+        }
     }
 }

@@ -1,8 +1,5 @@
 namespace NSESMSettings.NSAdvancedSettings.NSUsersAndGroups
 {
-    using System.IO;
-    using System.Xml;
-
     /// <summary>
     /// Users and groups settings, kept in Data\ESMSettings.xml under AdvancedSettings/UsersAndGroups.
     /// </summary>
@@ -13,16 +10,7 @@ namespace NSESMSettings.NSAdvancedSettings.NSUsersAndGroups
         /// </summary>
         public static string EventsManagerAdministrator
         {
-            get
-            {
-                string path = Path.Combine(selmcrmi.Config.DataFolder, "ESMSettings.xml");
-                if (!File.Exists(path))
-                    return null;
-                XmlDocument doc = new XmlDocument();
-                doc.Load(path);
-                XmlNode node = doc.SelectSingleNode("/ESMSettings/AdvancedSettings/UsersAndGroups/EventsManagerAdministrator");
-                return node == null ? null : node.InnerText;
-            }
+            get { return AdvancedSettingsFile.Read("UsersAndGroups/EventsManagerAdministrator"); }
         }
     }
 }
