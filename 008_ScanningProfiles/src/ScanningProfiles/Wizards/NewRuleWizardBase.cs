@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CommonUtils;
+using landetro.NSM2012.Core;
 using EventsManagerAudit;
 using selmcrmi.ProfilesSettings;
 using selmcrmi.RulesConfig;
