@@ -20,12 +20,6 @@ namespace Tests
         /// </summary>
         public class InHome : MarshalByRefObject
         {
-            public static InHome Create(Home home)
-            {
-                AppDomain domain = AppDomain.CreateDomain("home", null, new AppDomainSetup { ApplicationBase = home.Folder });
-                return (InHome)domain.CreateInstanceFromAndUnwrap(typeof(InHome).Assembly.Location, typeof(InHome).FullName);
-            }
-
             static T Find<T>(Control parent, string name) where T : Control
             {
                 return (T)parent.Controls.Find(name, true)[0];
@@ -121,13 +115,16 @@ namespace Tests
                 Write(home, "Data\\AutoUpdate\\updatesMissing.xml", "<MissingUpdates>" + Package("m1", "2026-04-01T10:00:00Z", "Restart the service after this update") +
                     Package("m2", "2026-05-01T10:00:00Z", null) + "</MissingUpdates>");
 
-                string[] lists = InHome.Create(home).Lists();
+                home.In<InHome>("home", page =>
+                {
+                    string[] lists = page.Lists();
 
-                Assert.StartsWith("File Name: c.zip\r\n  Install Date:\t" + new DateTime(2026, 3, 1, 10, 0, 0, DateTimeKind.Utc).ToLocalTime(), lists[0]);
-                Assert.True(lists[0].IndexOf("c.zip") < lists[0].IndexOf("b.zip") && lists[0].IndexOf("b.zip") < lists[0].IndexOf("a.zip"));
-                Assert.Contains("  Patch ID:\tc\r\n  Description:\tabout c \r\n\r\n", lists[0]);
-                Assert.StartsWith("Restart the service after this update\r\nFile Name: m1.zip\r\n", lists[1]);
-                Assert.Contains(" \r\n\r\nFile Name: m2.zip\r\n", lists[1]);
+                    Assert.StartsWith("File Name: c.zip\r\n  Install Date:\t" + new DateTime(2026, 3, 1, 10, 0, 0, DateTimeKind.Utc).ToLocalTime(), lists[0]);
+                    Assert.True(lists[0].IndexOf("c.zip") < lists[0].IndexOf("b.zip") && lists[0].IndexOf("b.zip") < lists[0].IndexOf("a.zip"));
+                    Assert.Contains("  Patch ID:\tc\r\n  Description:\tabout c \r\n\r\n", lists[0]);
+                    Assert.StartsWith("Restart the service after this update\r\nFile Name: m1.zip\r\n", lists[1]);
+                    Assert.Contains(" \r\n\r\nFile Name: m2.zip\r\n", lists[1]);
+                });
             }
         }
 
@@ -142,10 +139,13 @@ namespace Tests
                 if (missing != null)
                     Write(home, "Data\\AutoUpdate\\updatesMissing.xml", missing);
 
-                string[] lists = InHome.Create(home).Lists();
+                home.In<InHome>("home", page =>
+                {
+                    string[] lists = page.Lists();
 
-                Assert.Equal("No updates have been installed.", lists[0]);
-                Assert.Equal("No updates are missing.", lists[1]);
+                    Assert.Equal("No updates have been installed.", lists[0]);
+                    Assert.Equal("No updates are missing.", lists[1]);
+                });
             }
         }
 
@@ -154,7 +154,8 @@ namespace Tests
         {
             using (Home home = new Home())
             {
-                string[] reopened = InHome.Create(home).ChangeSaveAndReopen();
+                string[] reopened = null;
+                home.In<InHome>("home", page => reopened = page.ChangeSaveAndReopen());
 
                 Assert.Equal(new[] { "ckCheckForUpdates=True", "ckShowMsgs=True", "checkBoxUseProxy=True", "checkBoxProxyAuth=True", "rbUpdAutomatically=True",
                     "cbUpdatePeriod=Once a week", "textBoxAddress=proxy.local", "textBoxPort=8080", "textBoxUserName=alice", "textBoxPassword= s3cret " }, reopened);
@@ -175,7 +176,7 @@ namespace Tests
         public void OptionsAreEditableOnlyWithBothLowRightBits(int rights, bool readOnly)
         {
             using (Home home = new Home())
-                Assert.Equal(readOnly, InHome.Create(home).OpensReadOnly(rights));
+                home.In<InHome>("home", page => Assert.Equal(readOnly, page.OpensReadOnly(rights)));
         }
     }
 }

@@ -46,6 +46,24 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// runs the steps on a T made in an application domain (named as the log file it writes) whose base
+        /// folder is this copy, so that its home folder (UpdaterLib.Configuration.HomeFolder) is this copy, as
+        /// for a program run here
+        /// </summary>
+        public void In<T>(string name, Action<T> steps) where T : MarshalByRefObject
+        {
+            AppDomain domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = Folder });
+            try
+            {
+                steps((T)domain.CreateInstanceFromAndUnwrap(typeof(T).Assembly.Location, typeof(T).FullName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
         public static void CopyTree(string from, string to)
         {
             Directory.CreateDirectory(to);

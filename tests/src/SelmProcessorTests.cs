@@ -26,21 +26,6 @@ namespace Tests
             private ServiceProvider sp;
             private ScanOrderManager manager;
 
-            /// <summary>runs the test's steps on the service's parts in the home folder</summary>
-            public static void In(Home home, Action<Service> steps)
-            {
-                File.Copy(typeof(Service).Assembly.Location, home["Tests.dll"]);
-                AppDomain domain = AppDomain.CreateDomain("SelmProcessor", null, new AppDomainSetup { ApplicationBase = home.Folder });
-                try
-                {
-                    steps((Service)domain.CreateInstanceAndUnwrap(typeof(Service).Assembly.FullName, typeof(Service).FullName));
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
-            }
-
             private object this[string field]
             {
                 get { return typeof(ScanOrderManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager); }
@@ -138,7 +123,7 @@ namespace Tests
         {
             using (Home home = new Home())
             {
-                Service.In(home, service =>
+                home.In<Service>("SelmProcessor", service =>
                 {
                     DateTime due = DateTime.Now.AddMinutes(-1);
                     service.Start();
@@ -169,7 +154,7 @@ namespace Tests
                     "</Id><Name>weekly</Name><Enabled>true</Enabled><JobType>Export</JobType><SourceLocType>Database</SourceLocType><DestinationLocType>Folder</DestinationLocType>" +
                     "<DestinationLocation><LocationName>" + home["export"] + "</LocationName></DestinationLocation></ImpExpJob></Jobs></ImportExportSettings>");
                 File.WriteAllText(home["Data\\toolcfg_nvps.xml"], "<nvps><nvp name=\"General.TimeToSendDigests\" value=\"" + DateTime.Now.AddHours(2).ToString("HH:00") + "\" /></nvps>");
-                Service.In(home, service =>
+                home.In<Service>("SelmProcessor", service =>
                 {
                     service.Start();
                     service.Maintenance();
@@ -192,7 +177,7 @@ namespace Tests
         {
             using (Home home = new Home())
             {
-                Service.In(home, service =>
+                home.In<Service>("SelmProcessor", service =>
                 {
                     // the native licence library's release, at the end of OnStop, is not found here
                     Assert.Equal("DllNotFoundException", service.StartRefused());
