@@ -3,7 +3,6 @@ namespace Tests
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
     using System.Xml.Serialization;
@@ -148,7 +147,7 @@ namespace Tests
             using (PageHost host = new PageHost(1))
             {
                 host.Call("SelectFolder", WindowsRoot, null);
-                Answering(DialogResult.OK, () => host.Call("CreateFolder"));
+                new Ui { Answer = DialogResult.OK }.Run(() => host.Call("CreateFolder"), form => form.Close());
             }
             Assert.Equal(folders, RulesConfig.RuleFoldersTree[WindowsRoot.ToString()].SubFolders.Count);
 
@@ -156,7 +155,7 @@ namespace Tests
             {
                 host.Call("SelectFolder", WindowsRoot, null);
                 host.Call("CreateFolder");
-                Answering(DialogResult.Yes, () => host.Call("DeleteFolder"));
+                new Ui { Answer = DialogResult.Yes }.Run(() => host.Call("DeleteFolder"), form => form.Close());
             }
             Assert.True(RulesConfig.DoesFolderExist("New Folder", Guid.Empty));
 
@@ -164,27 +163,9 @@ namespace Tests
             using (PageHost host = new PageHost(7))
             {
                 host.Call("SelectFolder", created.Id, null);
-                Answering(DialogResult.Yes, () => host.Call("DeleteFolder"));
+                new Ui { Answer = DialogResult.Yes }.Run(() => host.Call("DeleteFolder"), form => form.Close());
             }
             Assert.False(RulesConfig.DoesFolderExist("New Folder", Guid.Empty));
-        }
-
-        /// <summary>
-        /// runs the action, giving the answer to each message box it shows
-        /// </summary>
-        static void Answering(DialogResult answer, Action action)
-        {
-            using (Timer timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += delegate
-                {
-                    foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
-                        if (form.Modal)
-                            form.DialogResult = answer;
-                };
-                timer.Start();
-                action();
-            }
         }
 
         /// <summary>
