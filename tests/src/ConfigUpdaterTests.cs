@@ -9,6 +9,7 @@ namespace Tests
     using CommonUtils.PropertyPage;
     using UpdaterLib;
     using Xunit;
+    using static Ui;
 
     public class ConfigUpdaterTests
     {
@@ -20,11 +21,6 @@ namespace Tests
         /// </summary>
         public class InHome : MarshalByRefObject
         {
-            static T Find<T>(Control parent, string name) where T : Control
-            {
-                return (T)parent.Controls.Find(name, true)[0];
-            }
-
             static string Text(Control parent, string name)
             {
                 return Find<Control>(parent, name).Text;

@@ -14,6 +14,7 @@ namespace Tests
     using selmcrmi.ProfilesSettings;
     using selmcrmi.RulesConfig;
     using Xunit;
+    using static Ui;
 
     /// <summary>
     /// The rule dialogs of the scanning profiles page (008) and the action profiles store.
@@ -29,11 +30,6 @@ namespace Tests
             Directory.CreateDirectory(selmcrmi.Config.DataFolder);
             foreach (string file in new[] { "ActionProfiles.xml", "RulesConfig.xml", "LogTables.xml" })
                 File.Copy(Path.Combine(Home.Built, "Data", file), Path.Combine(selmcrmi.Config.DataFolder, file), true);
-        }
-
-        static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
         }
 
         static void Click(Control parent, string name)

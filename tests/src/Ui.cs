@@ -56,6 +56,12 @@ namespace Tests
             }
         }
 
+        /// <summary>the control of that name inside the parent</summary>
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
         static IEnumerable<Form> OpenForms()
         {
             foreach (Form form in Application.OpenForms)
