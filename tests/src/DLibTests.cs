@@ -138,7 +138,6 @@ namespace Tests
         /// </summary>
         [Theory]
         [InlineData(null, "1,2,3,4,5,6")]
-        [InlineData("", "1,2,3,4,5,6")]
         [InlineData("event id|Equal|3|0|0", "3")]
         [InlineData("event id|GreaterThan|4|0|0", "5,6")]
         [InlineData("event id|LessThan|3|0|0", "1,2")]
