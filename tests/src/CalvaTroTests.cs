@@ -93,6 +93,25 @@ namespace Tests
             return true;
         }
 
+        /// <summary>runs the action with the file holding the content, then puts back what it held (or removes it)</summary>
+        static void WithFile(string file, string content, Action action)
+        {
+            string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, content);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                if (saved == null)
+                    File.Delete(file);
+                else
+                    File.WriteAllText(file, saved);
+            }
+        }
+
         /// <summary>the menu item with this id (Mono's Items.Find does not look into drop-downs)</summary>
         ToolStripMenuItem Menu(string id)
         {
@@ -185,23 +204,12 @@ namespace Tests
         public void OffersANewerBuildOnlyAboveTheInstalledBuildAndCumulativePatches(int served, string history, bool offered)
         {
             Start(Config);
-            string historyFile = UpdaterLib.Configuration.UpdateHistoryFilePath;
-            string saved = File.Exists(historyFile) ? File.ReadAllText(historyFile) : null;
-            Directory.CreateDirectory(Path.GetDirectoryName(historyFile));
-            File.WriteAllText(historyFile, "<UpdateHistory>" + history + "</UpdateHistory>");
-            try
+            WithFile(UpdaterLib.Configuration.UpdateHistoryFilePath, "<UpdateHistory>" + history + "</UpdateHistory>", () =>
             {
                 // the reply of the update server, as CheckForUpdatesService hands it on
                 typeof(FrmMain).GetField("productInformation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new TestProduct());
                 typeof(FrmMain).GetMethod("checkForUpdatesService_BuildData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { served, null });
-            }
-            finally
-            {
-                if (saved == null)
-                    File.Delete(historyFile);
-                else
-                    File.WriteAllText(historyFile, saved);
-            }
+            });
 
             bool visible;
             string text;
@@ -214,22 +222,9 @@ namespace Tests
         public void TheStartHandsTheSignedInUsersRightsToThePages()
         {
             Start(Config);
-            string usersFile = selmcrmi.UsersSettings.UsersManager.UsersFilePath;
-            string saved = File.Exists(usersFile) ? File.ReadAllText(usersFile) : null;
-            Directory.CreateDirectory(Path.GetDirectoryName(usersFile));
-            File.WriteAllText(usersFile, "<Users><User><Id>7</Id><Name>" + Environment.UserName +
-                "</Name><Rights><Right key='Options.AutoUpdate' value='3' /></Rights></User></Users>");
-            try
-            {
-                new esmui.AppInitializer().RunInitialization(controller);
-            }
-            finally
-            {
-                if (saved == null)
-                    File.Delete(usersFile);
-                else
-                    File.WriteAllText(usersFile, saved);
-            }
+            WithFile(selmcrmi.UsersSettings.UsersManager.UsersFilePath, "<Users><User><Id>7</Id><Name>" + Environment.UserName +
+                "</Name><Rights><Right key='Options.AutoUpdate' value='3' /></Rights></User></Users>",
+                () => new esmui.AppInitializer().RunInitialization(controller));
 
             UserRightsPolicy rights = (UserRightsPolicy)controller.GetSharedObject("loginUserRightsPolicy");
             Assert.Equal(3, rights.GetRightPolicy("Options.AutoUpdate"));
