@@ -2,8 +2,8 @@ namespace CfgConnector
 {
     using System;
     using System.IO;
-    using System.Xml.Serialization;
     using CfgLib.ScanItems;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The link between the console and the service: the scan-now requests queued by the console, one
@@ -48,8 +48,7 @@ namespace CfgConnector
                 ScanItem item;
                 try
                 {
-                    using (StreamReader reader = new StreamReader(file))
-                        item = (ScanItem)new XmlSerializer(typeof(ScanItem)).Deserialize(reader);
+                    item = ObjectUtils.ObjectFromXMLFile<ScanItem>(file);
                     File.Delete(file);
                 }
                 catch (IOException)

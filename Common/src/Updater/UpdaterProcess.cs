@@ -1,8 +1,7 @@
 namespace Updater
 {
     using System.Collections.Generic;
-    using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
     using UpdaterLib;
 
     /// <summary>
@@ -16,11 +15,7 @@ namespace Updater
         /// </summary>
         public List<UpdatePackage> LoadUpdateHistory(string productSignature, AutoUpdateConfiguration configuration)
         {
-            string path = Configuration.UpdateHistoryFilePath;
-            if (!File.Exists(path))
-                return new List<UpdatePackage>();
-            using (StreamReader reader = new StreamReader(path))
-                return (List<UpdatePackage>)new XmlSerializer(typeof(List<UpdatePackage>), new XmlRootAttribute("UpdateHistory")).Deserialize(reader);
+            return ObjectUtils.ObjectFromXMLFileOrNew<List<UpdatePackage>>(Configuration.UpdateHistoryFilePath, "UpdateHistory");
         }
     }
 }

@@ -2,7 +2,7 @@ namespace UpdaterLib
 {
     using System.Collections.Generic;
     using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// Reads and writes the files of the automatic update.
@@ -14,17 +14,13 @@ namespace UpdaterLib
         /// </summary>
         public AutoUpdateConfiguration LoadAutoUpdateConfiguration(string path)
         {
-            if (!File.Exists(path))
-                return new AutoUpdateConfiguration();
-            using (StreamReader reader = new StreamReader(path))
-                return (AutoUpdateConfiguration)new XmlSerializer(typeof(AutoUpdateConfiguration)).Deserialize(reader);
+            return ObjectUtils.ObjectFromXMLFileOrNew<AutoUpdateConfiguration>(path);
         }
 
         public void SaveAutoUpdateConfiguration(string path, AutoUpdateConfiguration configuration)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (StreamWriter writer = new StreamWriter(path))
-                new XmlSerializer(typeof(AutoUpdateConfiguration)).Serialize(writer, configuration);
+            ObjectUtils.ObjectToXMLFile(path, configuration);
         }
 
         /// <summary>
@@ -33,8 +29,7 @@ namespace UpdaterLib
         /// </summary>
         public List<UpdatePackage> LoadMissingUpdates(string path)
         {
-            using (StreamReader reader = new StreamReader(path))
-                return (List<UpdatePackage>)new XmlSerializer(typeof(List<UpdatePackage>), new XmlRootAttribute("MissingUpdates")).Deserialize(reader);
+            return ObjectUtils.ObjectFromXMLFile<List<UpdatePackage>>(path, "MissingUpdates");
         }
     }
 }

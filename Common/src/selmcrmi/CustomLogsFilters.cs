@@ -3,7 +3,7 @@ namespace selmcrmi
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The custom Windows event logs to collect besides the standard ones, kept in
@@ -12,8 +12,6 @@ namespace selmcrmi
     public static class CustomLogsFilters
     {
         private static readonly object _lock = new object();
-
-        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<string>), new XmlRootAttribute("CustomLogsFilters"));
 
         private static string FilePath
         {
@@ -27,10 +25,7 @@ namespace selmcrmi
         {
             lock (_lock)
             {
-                if (!File.Exists(FilePath))
-                    return new List<string>();
-                using (StreamReader reader = new StreamReader(FilePath))
-                    return (List<string>)_serializer.Deserialize(reader);
+                return ObjectUtils.ObjectFromXMLFileOrNew<List<string>>(FilePath, "CustomLogsFilters");
             }
         }
 
@@ -45,8 +40,7 @@ namespace selmcrmi
                 if (logs.Exists(l => string.Equals(l, logName, StringComparison.OrdinalIgnoreCase)))
                     return;
                 logs.Add(logName);
-                using (StreamWriter writer = new StreamWriter(FilePath))
-                    _serializer.Serialize(writer, logs);
+                ObjectUtils.ObjectToXMLFile(FilePath, logs, "CustomLogsFilters");
             }
         }
     }

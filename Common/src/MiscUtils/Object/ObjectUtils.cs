@@ -1,5 +1,7 @@
 namespace MiscUtils.Object
 {
+    using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.IO.Compression;
     using System.Runtime.Serialization.Formatters.Binary;
@@ -45,6 +47,49 @@ namespace MiscUtils.Object
                 new XmlSerializer(obj.GetType()).Serialize(writer, obj);
                 return writer.ToString();
             }
+        }
+
+        private static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
+
+        /// <summary>
+        /// the serializer of the type under that root element (the type's own when root is null), made once
+        /// </summary>
+        private static XmlSerializer Serializer(Type type, string root)
+        {
+            lock (serializers)
+            {
+                string id = type.AssemblyQualifiedName + "|" + root;
+                XmlSerializer serializer;
+                if (!serializers.TryGetValue(id, out serializer))
+                    serializers[id] = serializer = root == null ? new XmlSerializer(type) : new XmlSerializer(type, new XmlRootAttribute(root));
+                return serializer;
+            }
+        }
+
+        /// <summary>
+        /// the object kept as XML in that file, under the root element named root (the type's own when null)
+        /// </summary>
+        public static T ObjectFromXMLFile<T>(string path, string root = null)
+        {
+            using (StreamReader reader = new StreamReader(path))
+                return (T)Serializer(typeof(T), root).Deserialize(reader);
+        }
+
+        /// <summary>
+        /// as ObjectFromXMLFile; a missing file gives a new T
+        /// </summary>
+        public static T ObjectFromXMLFileOrNew<T>(string path, string root = null) where T : new()
+        {
+            return File.Exists(path) ? ObjectFromXMLFile<T>(path, root) : new T();
+        }
+
+        /// <summary>
+        /// writes the object as XML to that file, under the root element named root (the type's own when null)
+        /// </summary>
+        public static void ObjectToXMLFile<T>(string path, T obj, string root = null)
+        {
+            using (StreamWriter writer = new StreamWriter(path))
+                Serializer(typeof(T), root).Serialize(writer, obj);
         }
     }
 }

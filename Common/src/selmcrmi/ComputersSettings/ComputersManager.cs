@@ -4,8 +4,8 @@ namespace selmcrmi.ComputersSettings
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Xml.Serialization;
     using Logger;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The computers and their groups, read from &lt;data folder&gt;\computers.xml (a serialized List of
@@ -28,8 +28,7 @@ namespace selmcrmi.ComputersSettings
             string path = Path.Combine(Config.DataFolder, "computers.xml");
             try
             {
-                using (StreamReader reader = new StreamReader(path))
-                    groups = (List<ComputerGroupInfo>)new XmlSerializer(typeof(List<ComputerGroupInfo>)).Deserialize(reader);
+                groups = ObjectUtils.ObjectFromXMLFile<List<ComputerGroupInfo>>(path);
                 foreach (ComputerGroupInfo group in groups)
                     foreach (ComputerInfo computer in group.Computers)
                         computer.GroupId = group.Id;

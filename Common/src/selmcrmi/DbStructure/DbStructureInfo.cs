@@ -3,7 +3,7 @@ namespace selmcrmi.DbStructure
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The log kinds of the event store, kept in Data\LogTables.xml: the Windows logs shipped and the
@@ -12,8 +12,6 @@ namespace selmcrmi.DbStructure
     public static class DbStructureInfo
     {
         private static readonly object _lock = new object();
-
-        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<LogTableInfo>), new XmlRootAttribute("LogTables"));
 
         private static string FilePath
         {
@@ -27,10 +25,7 @@ namespace selmcrmi.DbStructure
         {
             lock (_lock)
             {
-                if (!File.Exists(FilePath))
-                    return new List<LogTableInfo>();
-                using (StreamReader reader = new StreamReader(FilePath))
-                    return (List<LogTableInfo>)_serializer.Deserialize(reader);
+                return ObjectUtils.ObjectFromXMLFileOrNew<List<LogTableInfo>>(FilePath, "LogTables");
             }
         }
 
@@ -63,8 +58,7 @@ namespace selmcrmi.DbStructure
             {
                 List<LogTableInfo> logs = GetLogTables();
                 logs.Add(info);
-                using (StreamWriter writer = new StreamWriter(FilePath))
-                    _serializer.Serialize(writer, logs);
+                ObjectUtils.ObjectToXMLFile(FilePath, logs, "LogTables");
             }
         }
 

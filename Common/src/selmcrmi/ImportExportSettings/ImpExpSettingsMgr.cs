@@ -3,6 +3,7 @@ namespace selmcrmi.ImportExportSettings
     using System.Collections.Generic;
     using System.IO;
     using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The data maintenance settings: on or off, the schedule and the import and export jobs, kept in
@@ -33,11 +34,7 @@ namespace selmcrmi.ImportExportSettings
         /// </summary>
         public static void ReloadData()
         {
-            Settings read = new Settings();
-            if (File.Exists(SettingsFile))
-                using (StreamReader reader = new StreamReader(SettingsFile))
-                    read = (Settings)new XmlSerializer(typeof(Settings)).Deserialize(reader);
-            settings = read;
+            settings = ObjectUtils.ObjectFromXMLFileOrNew<Settings>(SettingsFile);
         }
 
         public static bool ImportExportEnabled

@@ -3,7 +3,7 @@ namespace selmcrmi.ProfilesSettings
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// The store of the action profiles, kept in Data\ActionProfiles.xml. Every call reads the file,
@@ -14,8 +14,6 @@ namespace selmcrmi.ProfilesSettings
     {
         private static readonly object _lock = new object();
 
-        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(List<ActionProfile>), new XmlRootAttribute("ActionProfiles"));
-
         private static string FilePath
         {
             get { return Path.Combine(Config.DataFolder, "ActionProfiles.xml"); }
@@ -25,20 +23,14 @@ namespace selmcrmi.ProfilesSettings
         {
             lock (_lock)
             {
-                if (!File.Exists(FilePath))
-                    return new List<ActionProfile>();
-                using (StreamReader reader = new StreamReader(FilePath))
-                    return (List<ActionProfile>)_serializer.Deserialize(reader);
+                return ObjectUtils.ObjectFromXMLFileOrNew<List<ActionProfile>>(FilePath, "ActionProfiles");
             }
         }
 
         private static void Save(List<ActionProfile> profiles)
         {
             lock (_lock)
-            {
-                using (StreamWriter writer = new StreamWriter(FilePath))
-                    _serializer.Serialize(writer, profiles);
-            }
+                ObjectUtils.ObjectToXMLFile(FilePath, profiles, "ActionProfiles");
         }
 
         /// <summary>

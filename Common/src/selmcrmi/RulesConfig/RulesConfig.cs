@@ -4,6 +4,7 @@ namespace selmcrmi.RulesConfig
     using System.Collections.Generic;
     using System.IO;
     using System.Xml.Serialization;
+    using MiscUtils.Object;
     using selmcrmi.ESMSettings.Data;
 
     /// <summary>
@@ -40,8 +41,6 @@ namespace selmcrmi.RulesConfig
 
         private static readonly object _lock = new object();
 
-        private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(RulesConfig));
-
         [XmlArrayItem("Folder")]
         public List<RuleFolder> Folders = new List<RuleFolder>();
 
@@ -60,20 +59,14 @@ namespace selmcrmi.RulesConfig
         {
             lock (_lock)
             {
-                if (!File.Exists(FilePath))
-                    return new RulesConfig();
-                using (StreamReader reader = new StreamReader(FilePath))
-                    return (RulesConfig)_serializer.Deserialize(reader);
+                return ObjectUtils.ObjectFromXMLFileOrNew<RulesConfig>(FilePath);
             }
         }
 
         private void Save()
         {
             lock (_lock)
-            {
-                using (StreamWriter writer = new StreamWriter(FilePath))
-                    _serializer.Serialize(writer, this);
-            }
+                ObjectUtils.ObjectToXMLFile(FilePath, this);
         }
 
         private RuleFolder FindFolder(Guid id)

@@ -3,7 +3,7 @@ namespace selmcrmi.UsersSettings
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using System.Xml.Serialization;
+    using MiscUtils.Object;
 
     /// <summary>
     /// Reads the users of the product from Data\users.xml.
@@ -30,10 +30,7 @@ namespace selmcrmi.UsersSettings
         /// </summary>
         private static List<User> Load(string path)
         {
-            if (!File.Exists(path))
-                return new List<User>();
-            using (StreamReader reader = new StreamReader(path))
-                return (List<User>)new XmlSerializer(typeof(List<User>), new XmlRootAttribute("Users")).Deserialize(reader);
+            return ObjectUtils.ObjectFromXMLFileOrNew<List<User>>(path, "Users");
         }
 
         /// <summary>
