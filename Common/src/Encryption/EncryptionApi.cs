@@ -1,9 +1,9 @@
 namespace Encryption
 {
     using System;
-    using System.IO;
     using System.Security.Cryptography;
     using System.Text;
+    using EncryptionModule;
     using selmcrmi;
 
     /// <summary>
@@ -26,21 +26,8 @@ namespace Encryption
         /// </summary>
         public static string EncryptStringForAnon(string value)
         {
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = DeriveKey(EncryptionSettings.ComposePasswords(EncryptionSettings.Password1, EncryptionSettings.Password2));
-                aes.GenerateIV();
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    ms.Write(aes.IV, 0, aes.IV.Length);
-                    using (CryptoStream cs = new CryptoStream(ms, aes.CreateEncryptor(), CryptoStreamMode.Write))
-                    {
-                        byte[] plain = Encoding.UTF8.GetBytes(value ?? "");
-                        cs.Write(plain, 0, plain.Length);
-                    }
-                    return Convert.ToBase64String(ms.ToArray());
-                }
-            }
+            byte[] key = DeriveKey(EncryptionSettings.ComposePasswords(EncryptionSettings.Password1, EncryptionSettings.Password2));
+            return Encrypter.Encrypt(key, value ?? "");
         }
 
         /// <summary>
@@ -58,19 +45,7 @@ namespace Encryption
         {
             if (decryptionKey == null)
                 throw new InvalidOperationException("Anonymization decryption was not initialized");
-            byte[] data = Convert.FromBase64String(value);
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = decryptionKey;
-                byte[] iv = new byte[aes.BlockSize / 8];
-                Array.Copy(data, iv, iv.Length);
-                aes.IV = iv;
-                using (ICryptoTransform decryptor = aes.CreateDecryptor())
-                {
-                    byte[] plain = decryptor.TransformFinalBlock(data, iv.Length, data.Length - iv.Length);
-                    return Encoding.UTF8.GetString(plain);
-                }
-            }
+            return Encrypter.Decrypt(decryptionKey, value);
         }
     }
 }

@@ -17,10 +17,25 @@ namespace EncryptionModule
         /// </summary>
         public static string Encrypt(string text)
         {
-            if (string.IsNullOrEmpty(text))
-                return "";
-            using (Aes aes = CreateAes())
+            return string.IsNullOrEmpty(text) ? "" : Encrypt(Key(), text);
+        }
+
+        /// <summary>
+        /// gives back the text that Encrypt was given
+        /// </summary>
+        public static string Decrypt(string encrypted)
+        {
+            return string.IsNullOrEmpty(encrypted) ? "" : Decrypt(Key(), encrypted);
+        }
+
+        /// <summary>
+        /// AES with that key: base64 of a new IV followed by the cipher text of the UTF-8 text
+        /// </summary>
+        internal static string Encrypt(byte[] key, string text)
+        {
+            using (Aes aes = Aes.Create())
             {
+                aes.Key = key;
                 aes.GenerateIV();
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -36,37 +51,26 @@ namespace EncryptionModule
         }
 
         /// <summary>
-        /// gives back the text that Encrypt was given
+        /// the text that Encrypt(key, text) was given; throws when the key is wrong
         /// </summary>
-        public static string Decrypt(string encrypted)
+        internal static string Decrypt(byte[] key, string encrypted)
         {
-            if (string.IsNullOrEmpty(encrypted))
-                return "";
             byte[] all = Convert.FromBase64String(encrypted);
-            using (Aes aes = CreateAes())
+            using (Aes aes = Aes.Create())
             {
+                aes.Key = key;
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Array.Copy(all, iv, iv.Length);
                 aes.IV = iv;
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    using (CryptoStream cs = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Write))
-                    {
-                        cs.Write(all, iv.Length, all.Length - iv.Length);
-                    }
-                    return Encoding.UTF8.GetString(ms.ToArray());
-                }
+                using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(all, iv.Length, all.Length - iv.Length));
             }
         }
 
-        private static Aes CreateAes()
+        private static byte[] Key()
         {
-            Aes aes = Aes.Create();
             using (Rfc2898DeriveBytes key = new Rfc2898DeriveBytes("EncryptionModule.Encrypter", _salt, 1000))
-            {
-                aes.Key = key.GetBytes(32);
-            }
-            return aes;
+                return key.GetBytes(32);
         }
     }
 }
