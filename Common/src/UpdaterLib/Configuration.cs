@@ -50,7 +50,7 @@ namespace UpdaterLib
 
         private static string AutoUpdateFolder
         {
-            get { return Path.Combine(Path.Combine(HomeFolder, "Data"), "AutoUpdate"); }
+            get { return Path.Combine(selmcrmi.Config.DataFolder, "AutoUpdate"); }
         }
     }
 }
