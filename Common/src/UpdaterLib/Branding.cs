@@ -1,6 +1,5 @@
 namespace UpdaterLib
 {
-    using System.IO;
     using System.Xml;
 
     /// <summary>
@@ -13,12 +12,7 @@ namespace UpdaterLib
         /// </summary>
         public string GetProperty(string name)
         {
-            string path = Path.Combine(selmcrmi.Config.DataFolder, "branding.xml");
-            if (!File.Exists(path))
-                return null;
-            XmlDocument doc = new XmlDocument();
-            doc.Load(path);
-            XmlNode node = doc.DocumentElement.SelectSingleNode(name);
+            XmlNode node = selmcrmi.Config.DataFileNode("branding.xml", "/*/" + name);
             return node == null ? null : node.InnerText;
         }
 

@@ -2,6 +2,7 @@ namespace selmcrmi
 {
     using System.IO;
     using System.Linq;
+    using System.Xml;
 
     /// <summary>
     /// Folders of the installed product. The data folder is &lt;home&gt;\Data.
@@ -14,6 +15,19 @@ namespace selmcrmi
         public static string DataFolder
         {
             get { return Path.Combine(UpdaterLib.Configuration.HomeFolder, "Data"); }
+        }
+
+        /// <summary>
+        /// the node at that XPath in that settings file of the data folder; null when the file or the node is missing
+        /// </summary>
+        internal static XmlNode DataFileNode(string file, string xpath)
+        {
+            string path = Path.Combine(DataFolder, file);
+            if (!File.Exists(path))
+                return null;
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            return doc.SelectSingleNode(xpath);
         }
 
         /// <summary>

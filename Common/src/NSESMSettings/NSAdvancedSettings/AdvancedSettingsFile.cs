@@ -1,6 +1,5 @@
 namespace NSESMSettings.NSAdvancedSettings
 {
-    using System.IO;
     using System.Xml;
 
     /// <summary>
@@ -13,12 +12,7 @@ namespace NSESMSettings.NSAdvancedSettings
         /// </summary>
         internal static string Read(string setting)
         {
-            string path = Path.Combine(selmcrmi.Config.DataFolder, "ESMSettings.xml");
-            if (!File.Exists(path))
-                return null;
-            XmlDocument doc = new XmlDocument();
-            doc.Load(path);
-            XmlNode node = doc.SelectSingleNode("/ESMSettings/AdvancedSettings/" + setting);
+            XmlNode node = selmcrmi.Config.DataFileNode("ESMSettings.xml", "/ESMSettings/AdvancedSettings/" + setting);
             return node == null ? null : node.InnerText;
         }
     }

@@ -1,7 +1,6 @@
 namespace NSGeneralSettings.NSAlertingOptions.NSEmail.NSServers
 {
     using System.Collections.Generic;
-    using System.IO;
     using System.Xml;
 
     /// <summary>
@@ -20,12 +19,7 @@ namespace NSGeneralSettings.NSAlertingOptions.NSEmail.NSServers
 
         internal static XmlElement Load(string key)
         {
-            string path = Path.Combine(selmcrmi.Config.DataFolder, "GeneralSettings.xml");
-            if (!File.Exists(path))
-                return null;
-            XmlDocument doc = new XmlDocument();
-            doc.Load(path);
-            XmlElement servers = (XmlElement)doc.SelectSingleNode("/GeneralSettings/AlertingOptions/Email/Servers");
+            XmlElement servers = (XmlElement)selmcrmi.Config.DataFileNode("GeneralSettings.xml", "/GeneralSettings/AlertingOptions/Email/Servers");
             if (servers == null || key == null)
                 return servers;
             foreach (XmlElement server in servers.GetElementsByTagName("Server"))
