@@ -110,6 +110,10 @@ namespace UpdateInstaller
                     try
                     {
                         applicationToStop.Kill();
+                        // The kill ends the process a moment later. Mono's WaitForExit does not wait for a
+                        // process that it did not start, so the wait (10 s at most) polls it.
+                        for (int wait = 0; wait < 100 && !applicationToStop.WaitForExit(100); wait++)
+                            System.Threading.Thread.Sleep(100);
                     }
                     catch (Exception ex)
                     {

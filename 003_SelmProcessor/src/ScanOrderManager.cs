@@ -1340,10 +1340,10 @@ namespace SelmProcessor
                         case global::CfgLib.ScanItems.ScanItem.ItemType.Computer:
                             if (lstComputerIDsToScanNow.Contains(si.ItemId))
                                 continue;
-                            // A Reset item is stored as 's' and any other item as 'r'. The value
-                            // is read back at 1164, where 'r' clears
+                            // A Reset item is stored as 'r' and any other item as 's'. The value
+                            // is read back when the scan orders are made, where 'r' clears
                             // ResumeFromTheLastCollectedEvent.
-                            lstComputerIDsToScanNow[si.ItemId.ToString()] = si.Reset ? 's' : 'r';
+                            lstComputerIDsToScanNow[si.ItemId.ToString()] = si.Reset ? 'r' : 's';
                             LANDETROLog.LogInfo("Computer ID to scan now {0}, entry {1}", si.ItemId, si.Reset ? "r" : "s");
                             break;
                         case global::CfgLib.ScanItems.ScanItem.ItemType.LogFolder:

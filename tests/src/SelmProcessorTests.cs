@@ -99,6 +99,17 @@ namespace Tests
                 manager.MaintenanceTimerElapsed(null, null);
             }
 
+            /// <summary>reads the scan-now queue as the order loop does on a scan-now signal; the entries it made</summary>
+            public Hashtable ScanNow()
+            {
+                ReaderWriterLock syncLock = (ReaderWriterLock)this["syncLock"];
+                syncLock.AcquireWriterLock(10000);
+                typeof(ScanOrderManager).GetMethod("FillComputersToScanNow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+                Hashtable entries = new Hashtable((Hashtable)this["lstComputerIDsToScanNow"]);
+                syncLock.ReleaseWriterLock();
+                return entries;
+            }
+
             public string Log()
             {
                 return File.ReadAllText(Logger.LANDETROLog.LogFile);
@@ -139,6 +150,31 @@ namespace Tests
                     Dictionary<string, DateTime> nextScans = service.NextScans();
                     Assert.Equal(due.AddHours(1), nextScans["due group"]);
                     Assert.False(nextScans.ContainsKey("later group"));
+                });
+            }
+        }
+
+        [Fact]
+        public void ReadsTheScanNowQueuePastABrokenItem()
+        {
+            using (Home home = new Home())
+            {
+                string queue = home["Data\\Operational\\ScanItems"];
+                Guid reset = Guid.NewGuid(), resume = Guid.NewGuid();
+                home.In<Service>("SelmProcessor", service =>
+                {
+                    service.Start();
+                    Directory.CreateDirectory(queue);
+                    File.WriteAllText(Path.Combine(queue, "001_broken.xml"), "<ScanItem><Type>");
+                    File.WriteAllText(Path.Combine(queue, "002.xml"), "<ScanItem><Type>Computer</Type><ItemId>" + reset + "</ItemId><Reset>true</Reset></ScanItem>");
+                    File.WriteAllText(Path.Combine(queue, "003.xml"), "<ScanItem><Type>Computer</Type><ItemId>" + resume + "</ItemId><Reset>false</Reset></ScanItem>");
+                    Hashtable entries = service.ScanNow();
+                    service.Stop();
+
+                    // 'r' makes the scan start over, 's' resumes from the last collected event
+                    Assert.Equal('r', entries[reset.ToString()]);
+                    Assert.Equal('s', entries[resume.ToString()]);
+                    Assert.Equal(new[] { Path.Combine(queue, "001_broken.xml.bad") }, Directory.GetFiles(queue));
                 });
             }
         }

@@ -3,6 +3,7 @@ namespace CfgConnector
     using System;
     using System.IO;
     using CfgLib.ScanItems;
+    using Logger;
     using MiscUtils.Object;
 
     /// <summary>
@@ -54,6 +55,13 @@ namespace CfgConnector
                 catch (IOException)
                 {
                     // taken by another reader meanwhile
+                    continue;
+                }
+                catch (Exception ex)
+                {
+                    // a file that does not deserialize is set aside, so that the requests behind it are read
+                    LANDETROLog.LogError("Scan item {0} cannot be read, set aside as {0}.bad: {1}", file, ex.Message);
+                    File.Move(file, file + ".bad");
                     continue;
                 }
                 return item;
