@@ -3581,6 +3581,7 @@ namespace DLibM
                             catch (Exception e)
                             {
                                 LANDETROLog.LogError(e.Message);
+                                continue;
                             }
 
                             m_cf.CloseFile();
@@ -3928,8 +3929,8 @@ namespace DLibM
         }
 
         /// <summary>
-        /// Every record becomes a row, but a duplicate description_id is simply not written to it.
-        /// The row is still inserted with the other fields.
+        /// Every record becomes a row, except a record whose description_id is in the table already
+        /// or came earlier in the block, which is skipped, as is a record without one.
         /// </summary>
         private void ImportDescriptionsFromFile(IDTable table, List<List<string>> dataBlock)
         {
@@ -3978,7 +3979,10 @@ namespace DLibM
                     }
                 }
 
-                rowsToInsert.Add(row);
+                if (row.GetValue("description id") != null)
+                {
+                    rowsToInsert.Add(row);
+                }
             }
 
             if (rowsToInsert.Count > 0)
@@ -5465,7 +5469,7 @@ namespace DLibM
             {
                 m_filterLines = filterLines;
                 Stream stream;
-                BinaryReader readBinary;
+                BinaryReader readBinary = null;
                 DRow insertRow;
                 int bytesToRead = 0, index = 0;
                 string tableName = string.Empty;
@@ -5495,15 +5499,25 @@ namespace DLibM
                     Console.WriteLine("Processing file {0} out of {1}", fileIndex, filesToProcess.Count);
                     Console.WriteLine("Processing file: {0}", fName);
 
-                    stream = new FileStream(file, FileMode.Open, FileAccess.Read);
-                    if (!String.IsNullOrEmpty(password))
+                    int version = 0;
+                    try
                     {
-                        stream = new EncryptedStream(stream, password);
+                        stream = new FileStream(file, FileMode.Open, FileAccess.Read);
+                        if (!String.IsNullOrEmpty(password))
+                        {
+                            stream = new EncryptedStream(stream, password);
+                        }
+
+                        readBinary = new BinaryReader(stream);
+                        version = readBinary.ReadInt32();
+                    }
+                    catch (Exception ex)
+                    {
+                        // An empty or unreadable file is refused below as a file of another version.
+                        LANDETROLog.LogWarning("File {0} cannot be read: {1}", fName, ex.Message);
                     }
 
-                    readBinary = new BinaryReader(stream);
                     List<DRow> rowsToInsert = new List<DRow>();
-                    int version = readBinary.ReadInt32();
                     if (version != m_RWToFileVersionNo)
                     {
                         Console.WriteLine("Version of this file {0} is incorrect: {1}! This issue can be caused by:" +

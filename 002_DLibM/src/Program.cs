@@ -3,6 +3,7 @@ namespace DLibM
     using System;
     using System.Collections.Generic;
     using System.Data.SqlClient;
+    using System.IO;
     using System.Linq;
     using System.Text.RegularExpressions;
     using Filtering;
@@ -62,7 +63,10 @@ namespace DLibM
                     case "sqlimport":
                         if (!Require(cmdParams, "server", "database", "dbauth"))
                             return 2;
-                        new Processor(CreateSqlConnection(cmdParams), filter).ImportFromSql(cmdParams.HasParameter("anonpass1"), cmdParams.FetchParamValue("anonpass1"), cmdParams.FetchParamValue("anonpass2"), Logs(cmdParams), filter);
+                        SqlConnection connection = CreateSqlConnection(cmdParams);
+                        connection.Open();
+                        connection.Close();
+                        new Processor(connection, filter).ImportFromSql(cmdParams.HasParameter("anonpass1"), cmdParams.FetchParamValue("anonpass1"), cmdParams.FetchParamValue("anonpass2"), Logs(cmdParams), filter);
                         return 0;
                     case "v1import":
                         new Processor(filter).ImportFromDlib(cmdParams.HasParameter("anonpass1"), cmdParams.FetchParamValue("anonpass1"), cmdParams.FetchParamValue("anonpass2"), cmdParams.FetchParamValue("sourcePath") ?? "(main)", cmdParams.FetchParamValue("sourceName"), filter);
@@ -70,8 +74,9 @@ namespace DLibM
                     case "expimport":
                         if (!Require(cmdParams, "folder"))
                             return 2;
+                        int legacyFiles = CountFiles(cmdParams, "*.exp");
                         new Processor(filter).ImportFromLegacyFiles(CreateImportJob(cmdParams), Logs(cmdParams), filter);
-                        return 0;
+                        return legacyFiles == 0 || CountFiles(cmdParams, "*.exp") < legacyFiles ? 0 : 1;
                     case "export":
                         if (!Require(cmdParams, "file"))
                             return 2;
@@ -83,8 +88,9 @@ namespace DLibM
                     case "import":
                         if (!Require(cmdParams, "folder"))
                             return 2;
+                        int files = CountFiles(cmdParams, "*.dat");
                         new Processor(filter).ImportFromFile(cmdParams.FetchParamValue("folder"), cmdParams.FetchParamValue("password"), filter);
-                        return 0;
+                        return files == 0 || CountFiles(cmdParams, "*.dat") < files ? 0 : 1;
                     default:
                         Console.WriteLine(Usage);
                         return 2;
@@ -190,6 +196,16 @@ namespace DLibM
             job.Password1 = cmdParams.FetchParamValue("anonpass1");
             job.Password2 = cmdParams.FetchParamValue("anonpass2");
             return job;
+        }
+
+        /// <summary>
+        /// the number of files of the pattern in -folder, that a job has still to import; -1 when
+        /// there is no such folder
+        /// </summary>
+        private static int CountFiles(Params cmdParams, string pattern)
+        {
+            string folder = cmdParams.FetchParamValue("folder");
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern).Length : -1;
         }
 
         private static List<string> Logs(Params cmdParams)

@@ -36,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LegacyFilesImportThenExportAndImportOfTheExportGiveTheSameRows()
+        public void LegacyFilesImportThenExportAndFilteredImportOfTheExportGiveTheSameRows()
         {
             using (Home first = new Home())
             using (Home second = new Home())
@@ -44,8 +44,11 @@ namespace Tests
                 string output;
                 Directory.CreateDirectory(first["exp"]);
                 WriteExp(first["exp/week1.exp"], "pw", "descriptions", Descriptions, "events", Security);
+                WriteExp(first["exp/week2.exp"], "pw", "descriptions", Descriptions);
+                WriteExp(first["exp/other.exp"], "other", "events", Security);
                 Assert.Equal(0, first.Run("DLibM.exe", "-job=expimport -folder=" + first["exp"] + " -password=pw -logs=security", out output));
                 Assert.True(File.Exists(first["exp/week1.exp.imported"]), output);
+                Assert.True(File.Exists(first["exp/other.exp"]), output);
                 List<string> events = Rows(first["Data/DLib"], "main", "events");
                 List<string> descriptions = Rows(first["Data/DLib"], "main", "descriptions");
                 Assert.Equal(2, descriptions.Count);
@@ -60,10 +63,27 @@ namespace Tests
                 Assert.Contains("SHA256=" + sha256, File.ReadAllText(first["out/week1.dat.hash"]));
                 Assert.Empty(Rows(first["Data/DLib"], "main", "events"));
 
-                Assert.Equal(0, second.Run("DLibM.exe", "-job=import -folder=" + first["out"] + " -password=secret", out output));
+                File.WriteAllBytes(first["out/x.dat"], new byte[0]);
+                Assert.Equal(0, second.Run("DLibM.exe", "-job=import -folder=" + first["out"] + " -password=secret -filter=\"monitored machine = DC1\"", out output));
                 Assert.True(File.Exists(first["out/week1.dat.imported"]), output);
-                Assert.Equal(events, Rows(second["Data/DLib"], "main", "events"));
+                Assert.Contains("Version of this file x.dat is incorrect", output);
+                Assert.Equal(events.Take(1), Rows(second["Data/DLib"], "main", "events"));
                 Assert.Equal(descriptions, Rows(second["Data/DLib"], "main", "descriptions"));
+            }
+        }
+
+        [Fact]
+        public void ImportsThatImportNothingEndWith1()
+        {
+            using (Home home = new Home())
+            {
+                string output;
+                Directory.CreateDirectory(home["in"]);
+                File.WriteAllBytes(home["in/x.dat"], new byte[0]);
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=import -folder=" + home["in"], out output));
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=import -folder=" + home["none"], out output));
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=sqlimport -server=127.0.0.1,1 -database=x -dbauth=sql", out output));
+                Assert.Contains("Job sqlimport failed", output);
             }
         }
 

@@ -18,13 +18,15 @@ namespace DLibCommon.FilterEval
     /// </summary>
     public class FilterEvaluator
     {
+        private readonly IDTable table;
         private List<FilterLine> lines = new List<FilterLine>();
 
         /// <summary>
-        /// an evaluator for rows of the table; a line of a field the table lacks matches nothing
+        /// an evaluator for rows of the table; a line of a field the table lacks is left out
         /// </summary>
         public FilterEvaluator(IDTable table)
         {
+            this.table = table;
         }
 
         /// <summary>
@@ -41,7 +43,7 @@ namespace DLibCommon.FilterEval
             }
             if (open != 0)
                 throw new ArgumentException(string.Format("The filter leaves {0} bracket(s) open.", open));
-            lines = filter ?? new List<FilterLine>();
+            lines = (filter ?? new List<FilterLine>()).Where(line => table.Info.HasCol(line.FieldName)).ToList();
         }
 
         public bool IsMatch(DataRow row)

@@ -9,7 +9,7 @@ namespace DLibCommon.Storage.Streams
     /// A stream encrypted with a password: AES-256 in counter mode, the key derived from the
     /// password and a random salt. The inner stream starts with the salt and the counter's nonce
     /// (HeaderSize bytes), then holds the data, byte for byte, so Length, Position and Seek work
-    /// as on plain data. An empty inner stream is given a new header; one with data is read.
+    /// as on plain data. An empty writable inner stream is given a new header; any other is read.
     /// A wrong password is not detected here: it reads as other bytes.
     /// </summary>
     public class EncryptedStream : Stream
@@ -27,7 +27,7 @@ namespace DLibCommon.Storage.Streams
         {
             this.inner = inner;
             byte[] salt = new byte[16];
-            if (inner.Length == 0)
+            if (inner.Length == 0 && inner.CanWrite)
             {
                 salt = PasswordKey.NewSalt();
                 Array.Copy(PasswordKey.NewSalt(), nonce, 16);
