@@ -82,7 +82,7 @@ namespace Tests
                 File.WriteAllBytes(home["in/x.dat"], new byte[0]);
                 Assert.Equal(1, home.Run("DLibM.exe", "-job=import -folder=" + home["in"], out output));
                 Assert.Equal(1, home.Run("DLibM.exe", "-job=import -folder=" + home["none"], out output));
-                Assert.Equal(1, home.Run("DLibM.exe", "-job=sqlimport -server=127.0.0.1,1 -database=x -dbauth=sql", out output));
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=sqlimport -server=localhost,1 -database=x -dbauth=sql", out output));
                 Assert.Contains("Job sqlimport failed", output);
             }
         }
