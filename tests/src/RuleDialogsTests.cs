@@ -174,17 +174,30 @@ namespace Tests
             Assert.Equal(60, rule.ThresholdInterval);
             Assert.Equal(1, rule.Filter.Lines[0].OpenedBracketsCount);
             Assert.Equal(1, rule.Filter.Lines[0].ClosedBracketsCount);
+        }
 
-            // read-only: OK closes the dialog but writes nothing into the rule
-            dlg = new DRuleProperties();
-            dlg.Initialize(false, true, rule);
-            result = new Ui().Show(dlg, form =>
-            {
-                Find<TextBox>(form, "edName").Text = "Changed";
-                ((Button)form.AcceptButton).PerformClick();
-            });
-            Assert.Equal(DialogResult.OK, result);
-            Assert.Equal("Target renamed", rule.Name);
+        [Fact]
+        public void AddingAConditionKeepsTheBracketsOfTheFirstLine()
+        {
+            Rule rule = new Rule { FolderId = CustomRules, Name = "Grouped", Priority = 1 };
+            rule.LogFormats.Add("windows");
+            rule.Filter.Lines.Add(new FilterLine { FieldName = "event id", StringValue = "4625", OpenedBracketsCount = 1, ClosedBracketsCount = 1 });
+            RulesConfig.SaveSingleRule(rule);
+            Ui ui = new Ui();
+            using (ScanningProfilesTests.PageHost host = new ScanningProfilesTests.PageHost(3))
+                ui.Run(() => host.page.OnRequest("idWinBrowser", "editRule", rule), form =>
+                {
+                    Find<TabControl>(form, "tabProperties").SelectedTab = Find<TabPage>(form, "tabPageConditions");
+                    Click(form, "btnAdd");
+                    ((Button)form.AcceptButton).Focus();        // leaves the grid
+                    ((Button)form.AcceptButton).PerformClick();
+                    form.Close();                               // refused: stays open
+                });
+
+            Assert.Empty(ui.Messages);
+            FilterLine first = StoredRule(CustomRules, "Grouped").Filter.Lines[0];
+            Assert.Equal(1, first.OpenedBracketsCount);
+            Assert.Equal(1, first.ClosedBracketsCount);
         }
 
         [Fact]
@@ -199,6 +212,12 @@ namespace Tests
                 row.SetValue("log name", "Security");
                 row.SetValue("event id", 4625);
                 Ui ui = new Ui();
+                // right 1: the dialog opens read-only; its OK gives the rights message and saves nothing
+                using (ScanningProfilesTests.PageHost host = new ScanningProfilesTests.PageHost(1))
+                    ui.Run(() => host.page.OnRequest("idWinBrowser", "createRule", row), form => ((Button)form.AcceptButton).PerformClick());
+                Assert.Contains("rights", Assert.Single(ui.Messages));
+                Assert.Empty(RulesConfig.GetRulesForFolder(CustomRules));
+                ui.Messages.Clear();
                 using (ScanningProfilesTests.PageHost host = new ScanningProfilesTests.PageHost(3))
                 {
                     ui.Run(() => host.page.OnRequest("idWinBrowser", "createRule", row), form => ((Button)form.AcceptButton).PerformClick());

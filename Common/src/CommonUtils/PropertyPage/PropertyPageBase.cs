@@ -6,7 +6,8 @@ namespace CommonUtils.PropertyPage
 
     /// <summary>
     /// The property dialog: tabs above, OK and Cancel beneath. OK asks every ValidateData handler in turn,
-    /// raises SaveData unless the page is read-only or holds nothing to save, and closes with OK.
+    /// raises SaveData unless the page holds nothing to save, and closes with OK; on a read-only page
+    /// it shows the rights message and closes with Cancel.
     /// </summary>
     public class PropertyPageBase : Form
     {
@@ -61,6 +62,12 @@ namespace CommonUtils.PropertyPage
 
         private void OK_Click(object sender, EventArgs e)
         {
+            if (IsReadOnly)
+            {
+                MsgBox.Show("You do not have enough rights for this operation.", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                DialogResult = DialogResult.Cancel;
+                return;
+            }
             if (ValidateData != null)
             {
                 foreach (ValidateDataDelegate validate in ValidateData.GetInvocationList())
@@ -69,7 +76,7 @@ namespace CommonUtils.PropertyPage
                         return;
                 }
             }
-            if (!IsReadOnly && (IsDirty || IsNew) && SaveData != null)
+            if ((IsDirty || IsNew) && SaveData != null)
             {
                 SaveData(IsNew, this);
                 IsDirty = false;

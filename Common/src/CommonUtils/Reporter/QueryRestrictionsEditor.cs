@@ -89,6 +89,8 @@ namespace CommonUtils.Reporter
             grid.Rows.Clear();
             foreach (FilterLine line in _conditions)
                 grid.Rows.Add(line.OpenedBracketsCount.ToString(), line.FieldName, line.FieldOperator.ToString(), line.StringValue, line.ClosedBracketsCount.ToString());
+            // under Mono with EditOnEnter the refill starts editing the first cell with an empty box: end it uncommitted
+            grid.CancelEdit();
             _filling = false;
             btnRemove.Enabled = _conditions.Count > 0;
         }
