@@ -10,8 +10,8 @@ using System.Text;
 using DLibCommon;
 using DLibCommon.Row;
 using DLibConnector;
-
 using Logger;
+
 namespace EvtMgrs
 {
     /// <summary>

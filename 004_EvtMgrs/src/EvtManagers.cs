@@ -1,8 +1,8 @@
 using LANDETRO.Selenium.Events;
 using LANDETRO.Events.Common;
 using selmcrmi;
-
 using Logger;
+
 namespace EvtMgrs
 {
     /// <summary>

@@ -8,8 +8,8 @@ using System.Net;
 using System.Threading;
 using selmcrmi;
 using selmcrmi.ComputersSettings;
-
 using Logger;
+
 namespace EvtMgrs
 {
     /// <summary>

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-
-
 using Logger;
+
+
 namespace EvtMgrs
 {
     /// <summary>

@@ -118,8 +118,7 @@ namespace CalvaTro
             }
 
             //build parts list
-            if (settings.Configuration.PageParts != null)
-            foreach (SettingsConfigurationModule module in settings.Configuration.PageParts)
+            foreach (SettingsConfigurationModule module in settings.Configuration.PageParts ?? new SettingsConfigurationModule[0])
             {
                 page = BuildPageData(module, pluginLoader);
                 pagesParts.Add(page);

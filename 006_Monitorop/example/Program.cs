@@ -21,6 +21,11 @@ namespace MonitoropExample
 		static void Main(string[] args)
 		{
 			string job = args.Length > 0 ? args[0] : "scan";
+			if ((job == "flush" || job == "reset") && args.Length < 2)
+			{
+				Console.WriteLine("usage: MonitoropExample.exe [flush N | reset <machine>|% | show]");
+				return;
+			}
 			if (job == "scan")
 			{
 				MonitorDataManager.StartWCFMonitoringService(null);

@@ -11,7 +11,6 @@ namespace System.Data.SqlServerCe
 
     public enum CommitMode
     {
-        Deferred,
         Immediate
     }
 
@@ -98,7 +97,6 @@ namespace System.Data.SqlServerCe
 
         public string CommandText
         {
-            get { return inner.CommandText; }
             set
             {
                 inner.CommandText = convertDate.Replace(value, m => "'" + DateTime.ParseExact(m.Groups[1].Value, "yyyy-M-d H:m:s", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'");

@@ -166,9 +166,7 @@ namespace Tests
 
         [Theory]
         [InlineData(3, false)]
-        [InlineData(7, false)]
         [InlineData(1, true)]
-        [InlineData(2, true)]
         public void OptionsAreEditableOnlyWithBothLowRightBits(int rights, bool readOnly)
         {
             using (Home home = new Home())

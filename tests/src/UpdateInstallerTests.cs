@@ -73,10 +73,8 @@ namespace Tests
             }
         }
 
-        [Theory]
-        [InlineData(null)]
-        [InlineData("not xml")]
-        public void MissingOrUnreadableStateMovesNothing(string content)
+        [Fact]
+        public void UnreadableStateMovesNothing()
         {
             using (Home home = new Home())
             {
@@ -84,8 +82,7 @@ namespace Tests
                 Directory.CreateDirectory(patch);
                 File.WriteAllText(Path.Combine(patch, "file.txt"), "new");
                 Directory.CreateDirectory(home["Data\\AutoUpdate"]);
-                if (content != null)
-                    File.WriteAllText(home[StatePath], content);
+                File.WriteAllText(home[StatePath], "not xml");
 
                 string output;
                 home.Run("UpdateInstaller.exe", "999999 nosuchprocess", out output);

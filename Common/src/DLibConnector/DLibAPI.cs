@@ -18,6 +18,7 @@ namespace DLibConnector
     {
         private static readonly Dictionary<string, FileDBase> opened = new Dictionary<string, FileDBase>();
         private static string mainId;
+        private static readonly DLibServer server = new DLibServer();
 
         public delegate void DatabaseChangedHandler();
 
@@ -30,7 +31,10 @@ namespace DLibConnector
         /// <summary>
         /// the store's server (the store itself)
         /// </summary>
-        public static DLibServer Server { get; } = new DLibServer();
+        public static DLibServer Server
+        {
+            get { return server; }
+        }
 
         public static bool DBaseExists(string path, string name)
         {
@@ -118,17 +122,11 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// whether the store that host names is served here and its main database opens;
-        /// otherwise false, with the reason
+        /// Whether the main database opens; otherwise false, with the reason
         /// </summary>
         public static bool GetDependencies(string host, out string errorMessage)
         {
             errorMessage = string.Empty;
-            if (!string.Equals(host, DLibClient.ServerHost, StringComparison.OrdinalIgnoreCase))
-            {
-                errorMessage = "The event store runs on " + DLibClient.ServerHost + ", not on " + host + ".";
-                return false;
-            }
             try
             {
                 GetMainDBase();

@@ -18,7 +18,7 @@ namespace DLibConnector
     {
         private const string InfoFile = "dbase.info";
 
-        private static readonly Dictionary<string, DColInfo[]> StandardTables = new Dictionary<string, DColInfo[]>
+        internal static readonly Dictionary<string, DColInfo[]> StandardTables = new Dictionary<string, DColInfo[]>
         {
             {
                 "events", Columns(TypeCode.String, "log format", "log name")

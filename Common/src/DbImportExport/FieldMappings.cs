@@ -5,6 +5,7 @@ namespace DbImportExport
     using System.Collections.Generic;
     using System.Data.SqlClient;
     using System.Linq;
+    using DLibConnector;
 
     /// <summary>
     /// Name tables for moving data of the older product (its SQL database, older store and export
@@ -12,19 +13,6 @@ namespace DbImportExport
     /// </summary>
     public static class FieldMappings
     {
-        /// <summary>
-        /// the event store's columns that older data fills
-        /// </summary>
-        private static readonly string[] StoreColumns =
-        {
-            "log format", "log name", "date", "time", "event id", "description id", "action", "importance",
-            "in work hours", "severity", "facility", "snmp version", "isadmin", "session id", "entry id",
-            "statement id", "return code", "session cpu", "proxy session id", "instance number", "scn", "dbid",
-            "logoff lread", "logoff pread", "logoff lwrite", "duration", "database id", "transaction id",
-            "trap data", "monitored machine", "computer", "user sid", "source device", "version", "software",
-            "file name", "description", "source hash", "template", "flags", "os version"
-        };
-
         /// <summary>
         /// Position of a value in the system tags string -> column.
         /// </summary>
@@ -43,7 +31,8 @@ namespace DbImportExport
         public static Dictionary<string, string> NameMapper()
         {
             Dictionary<string, string> map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (string column in StoreColumns)
+            // the event store's columns, which older data fills
+            foreach (string column in FileDBase.StandardTables.Values.SelectMany(columns => columns).Select(info => info.Name))
             {
                 map[column] = column;
                 map[column.Replace(' ', '_')] = column;

@@ -7,7 +7,13 @@ namespace Filtering
     /// </summary>
     public class Filter
     {
-        public List<FilterLine> Lines { get; set; } = new List<FilterLine>();
+        private List<FilterLine> lines = new List<FilterLine>();
+
+        public List<FilterLine> Lines
+        {
+            get { return lines; }
+            set { lines = value; }
+        }
 
         /// <summary>
         /// a copy whose lines can be edited without touching this filter

@@ -28,6 +28,9 @@ namespace selmcrmi.ImportExportSettings
     /// </summary>
     public class ImpExpJob
     {
+        private Location sourceLocation = new Location();
+        private Location destinationLocation = new Location();
+
         public Guid Id { get; set; }
 
         public string Name { get; set; }
@@ -38,11 +41,19 @@ namespace selmcrmi.ImportExportSettings
 
         public LocationType SourceLocType { get; set; }
 
-        public Location SourceLocation { get; set; } = new Location();
+        public Location SourceLocation
+        {
+            get { return sourceLocation; }
+            set { sourceLocation = value; }
+        }
 
         public LocationType DestinationLocType { get; set; }
 
-        public Location DestinationLocation { get; set; } = new Location();
+        public Location DestinationLocation
+        {
+            get { return destinationLocation; }
+            set { destinationLocation = value; }
+        }
 
         /// <summary>
         /// password of the files the job reads or writes
