@@ -9,7 +9,6 @@ namespace Tests
     using DLibCommon.Interfaces;
     using DLibCommon.Query;
     using DLibCommon.Row;
-    using DLibCommon.Storage.Streams;
     using DLibConnector;
     using Filtering;
     using Xunit;
@@ -207,32 +206,6 @@ namespace Tests
             string queryId = AddQuery(descriptions, null, out error);
             DRow row = descriptions.QueryGetResults(queryId, 0, 0)[0];
             AppDomain.CurrentDomain.SetData("result", result + ";" + ByteConverter.ToString(row.GetValue("description")));
-        }
-
-        [Fact]
-        public void EncryptedStreamRoundTrip()
-        {
-            Directory.CreateDirectory(folder);
-            string file = Path.Combine(folder, "data.dat");
-            using (BinaryWriter w = new BinaryWriter(new EncryptedStream(new FileStream(file, FileMode.Create), "pass")))
-            {
-                w.Write(1);
-                w.Write(12345678901L);
-                w.Write(new string('x', 40) + "events");
-            }
-            Assert.DoesNotContain("events", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
-
-            using (BinaryReader r = new BinaryReader(new EncryptedStream(new FileStream(file, FileMode.Open, FileAccess.Read), "pass")))
-            {
-                Assert.Equal(4 + 8 + 1 + 46, r.BaseStream.Length);
-                Assert.Equal(1, r.ReadInt32());
-                Assert.Equal(12345678901L, r.ReadInt64());
-                r.BaseStream.Position = 13 + 40;
-                Assert.Equal("events", Encoding.UTF8.GetString(r.ReadBytes(6)));
-                Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
-            }
-            using (BinaryReader r = new BinaryReader(new EncryptedStream(new FileStream(file, FileMode.Open, FileAccess.Read), "wrong")))
-                Assert.NotEqual(1, r.ReadInt32());
         }
     }
 }

@@ -95,7 +95,7 @@ namespace Tests
                 Find<TreeView>(form, "logsCheckTreeView").Nodes[0].Nodes["Security"].Checked = true;
                 steps.Next();                                   // to the conditions
                 steps.Next();                                   // none: asked, answered No
-                stayedOn = steps.Pages.IndexOf(steps.CurrentPage);
+                stayedOn = steps.Pages.FindIndex(page => page.Visible);
                 Control editor = Find<Control>(form, "queryRestrictionsEditor");
                 Click(editor, "btnAdd");
                 Find<DataGridView>(editor, "grid").Rows[0].Cells[3].Value = "4740";

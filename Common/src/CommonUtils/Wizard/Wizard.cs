@@ -43,14 +43,6 @@ namespace CommonUtils.Wizard
         /// </summary>
         public List<WizardPage> Pages { get; private set; }
 
-        /// <summary>
-        /// the page shown
-        /// </summary>
-        public WizardPage CurrentPage
-        {
-            get { return _current; }
-        }
-
         public bool BackEnabled
         {
             get { return _backEnabled; }
