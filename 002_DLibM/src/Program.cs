@@ -18,7 +18,7 @@ namespace DLibM
     public static class Program
     {
         /// <summary>
-        /// the log kinds of the older product, imported when -logs is not given
+        /// The log kinds of the older product, imported when -logs is not given
         /// </summary>
         private static readonly string[] AllLogs = { "system", "application", "custom", "directory", "dns", "security", "filereplication", "oracle", "snmp", "sql", "syslog", "text" };
 
@@ -185,7 +185,7 @@ namespace DLibM
         }
 
         /// <summary>
-        /// the job that imports the ".exp" files of -folder
+        /// The job that imports the ".exp" files of -folder
         /// </summary>
         private static ImpExpJob CreateImportJob(Params cmdParams)
         {
@@ -199,7 +199,7 @@ namespace DLibM
         }
 
         /// <summary>
-        /// the number of files of the pattern in -folder, that a job has still to import; -1 when
+        /// The number of files of the pattern in -folder, that a job has still to import; -1 when
         /// there is no such folder
         /// </summary>
         private static int CountFiles(Params cmdParams, string pattern)
@@ -215,7 +215,7 @@ namespace DLibM
         }
 
         /// <summary>
-        /// true when every named parameter has a value; else names the first missing one
+        /// True when every named parameter has a value; else names the first missing one
         /// </summary>
         private static bool Require(Params cmdParams, params string[] names)
         {

@@ -72,7 +72,7 @@ namespace LANDETRO.Events.Common
         }
 
         /// <summary>
-        /// the value of the Computer insertion string of the first event whose description fits the text
+        /// The value of the Computer insertion string of the first event whose description fits the text
         /// </summary>
         public string GetComputer(string _eventDescription)
         {

@@ -14,7 +14,9 @@ namespace CalvaTro
         string MainPageCaption { get; set; }
         string MainPageId { get; set; }
 
-        /// <summary>-1 when the page has no splitter</summary>
+        /// <summary>
+        /// -1 when the page has no splitter
+        /// </summary>
         int SplitterPosition { get; set; }
         string ToolTipText { get; set; }
 

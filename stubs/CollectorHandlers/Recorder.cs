@@ -42,7 +42,9 @@ namespace CollectorHandlers
             }
         }
 
-        /// <summary>the licence limits held, with the machines collected from beyond them</summary>
+        /// <summary>
+        /// The licence limits held, with the machines collected from beyond them
+        /// </summary>
         private ArrayList Notification()
         {
             ArrayList answer = new ArrayList();

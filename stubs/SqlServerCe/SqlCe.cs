@@ -18,7 +18,9 @@ namespace System.Data.SqlServerCe
     {
         internal readonly SqliteConnection Inner;
 
-        /// <summary>keeps the data source only: like SQL Server Compact, opening a missing file fails</summary>
+        /// <summary>
+        /// Keeps the data source only: like SQL Server Compact, opening a missing file fails
+        /// </summary>
         public SqlCeConnection(string connectionString)
         {
             DbConnectionStringBuilder given = new DbConnectionStringBuilder { ConnectionString = connectionString };
@@ -73,7 +75,9 @@ namespace System.Data.SqlServerCe
             Inner.Commit();
         }
 
-        /// <summary>disposing a transaction that was not committed rolls it back</summary>
+        /// <summary>
+        /// Disposing a transaction that was not committed rolls it back
+        /// </summary>
         public void Dispose()
         {
             Inner.Dispose();

@@ -10,7 +10,9 @@ namespace Tests
     using CommonUtils;
     using Xunit;
 
-    /// <summary>the product the tests host: its data folder is a temporary one</summary>
+    /// <summary>
+    /// The product the tests host: its data folder is a temporary one
+    /// </summary>
     public class TestProduct : IProductInformation
     {
         public static string Data;
@@ -25,7 +27,9 @@ namespace Tests
         public string DownloadLocation { get { return "http://software.updates.example/download"; } }
     }
 
-    /// <summary>the plugin page of the tests (the only [Page] in this assembly)</summary>
+    /// <summary>
+    /// The plugin page of the tests (the only [Page] in this assembly)
+    /// </summary>
     [Page]
     public class TestPage : PageControl
     {
@@ -93,7 +97,9 @@ namespace Tests
             return true;
         }
 
-        /// <summary>runs the action with the file holding the content, then puts back what it held (or removes it)</summary>
+        /// <summary>
+        /// Runs the action with the file holding the content, then puts back what it held (or removes it)
+        /// </summary>
         static void WithFile(string file, string content, Action action)
         {
             string saved = File.Exists(file) ? File.ReadAllText(file) : null;
@@ -112,7 +118,9 @@ namespace Tests
             }
         }
 
-        /// <summary>the menu item with this id (Mono's Items.Find does not look into drop-downs)</summary>
+        /// <summary>
+        /// The menu item with this id (Mono's Items.Find does not look into drop-downs)
+        /// </summary>
         ToolStripMenuItem Menu(string id)
         {
             foreach (ToolStripMenuItem top in form.MainMenuStrip.Items)

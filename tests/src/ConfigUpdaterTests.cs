@@ -26,14 +26,18 @@ namespace Tests
                 return Find<Control>(parent, name).Text;
             }
 
-            /// <summary>the texts of the history and missing updates boxes of a new page</summary>
+            /// <summary>
+            /// The texts of the history and missing updates boxes of a new page
+            /// </summary>
             public string[] Lists()
             {
                 using (var page = new ConfigUpdater.ConfigUpdater())
                     return new[] { Text(page, "txUpdHistory"), Text(page, "txMissingUpdates") };
             }
 
-            /// <summary>is the options dialog that the page's context menu opens read-only for these rights</summary>
+            /// <summary>
+            /// Is the options dialog that the page's context menu opens read-only for these rights
+            /// </summary>
             public bool OpensReadOnly(int rights)
             {
                 IFramework framework = new Controller(null);
@@ -62,7 +66,9 @@ namespace Tests
 
             static readonly string[] Checks = { "ckCheckForUpdates", "ckShowMsgs", "checkBoxUseProxy", "checkBoxProxyAuth" };
 
-            /// <summary>changes every option in the dialog and presses OK, then shows what a new dialog loads</summary>
+            /// <summary>
+            /// Changes every option in the dialog and presses OK, then shows what a new dialog loads
+            /// </summary>
             public string[] ChangeSaveAndReopen()
             {
                 using (var dialog = new ConfigUpdater.DConfig())

@@ -147,7 +147,9 @@ namespace Tests
             }
         }
 
-        /// <summary>the rows a query over the whole table gives, each as "column=value|..."</summary>
+        /// <summary>
+        /// The rows a query over the whole table gives, each as "column=value|..."
+        /// </summary>
         static List<string> Rows(string path, string name, string table, string password = null)
         {
             IDTable dtable = DLibAPI.DBaseOpen(new DConnectionInfo() { Path = path, Name = name, IsEncrypted = password != null, EncryptionPassword = password }).GetTable(table);
@@ -168,7 +170,9 @@ namespace Tests
             return rows;
         }
 
-        /// <summary>inserts one row: column, value, column, value ...</summary>
+        /// <summary>
+        /// Inserts one row: column, value, column, value ...
+        /// </summary>
         static void Insert(IDTable table, params object[] columnsAndValues)
         {
             DRow row = table.NewRow();
@@ -183,7 +187,9 @@ namespace Tests
             Assert.True(table.Insert(new List<DRow>() { row }));
         }
 
-        /// <summary>writes a legacy export file: blocks of UTF-16 text in a compound file, encrypted with the password</summary>
+        /// <summary>
+        /// Writes a legacy export file: blocks of UTF-16 text in a compound file, encrypted with the password
+        /// </summary>
         static void WriteExp(string file, string password, params string[] namesAndBlocks)
         {
             MemoryStream plain = new MemoryStream();
@@ -208,7 +214,9 @@ namespace Tests
                 plain.WriteTo(stream);
         }
 
-        /// <summary>writes an older-format database, tables given as name, columns "name:TypeCode", rows: values of those types</summary>
+        /// <summary>
+        /// Writes an older-format database, tables given as name, columns "name:TypeCode", rows: values of those types
+        /// </summary>
         static void WriteV1(string file, params object[] tables)
         {
             using (BinaryWriter writer = new BinaryWriter(File.Create(file)))

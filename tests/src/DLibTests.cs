@@ -32,7 +32,9 @@ namespace Tests
             return DLibAPI.DBaseOpen(new DConnectionInfo { Path = folder, Name = name, IsEncrypted = password != null, EncryptionPassword = password });
         }
 
-        /// <summary>inserts events with ids 1..n, log names cycling system/application/security, date 2024-01-id</summary>
+        /// <summary>
+        /// Inserts events with ids 1..n, log names cycling system/application/security, date 2024-01-id
+        /// </summary>
         static void InsertEvents(IDTable events, int first, int n)
         {
             string[] logs = { "system", "application", "security" };
@@ -73,7 +75,9 @@ namespace Tests
             return new FilterLine { FieldName = field, FieldOperator = op, StringValue = value, OpenedBracketsCount = open, ClosedBracketsCount = close };
         }
 
-        /// <summary>runs the job in another AppDomain, given the test's folder as "folder"; returns what it set as "result"</summary>
+        /// <summary>
+        /// Runs the job in another AppDomain, given the test's folder as "folder"; returns what it set as "result"
+        /// </summary>
         object InOtherProcess(CrossAppDomainDelegate job)
         {
             AppDomain other = AppDomain.CreateDomain("other", null, AppDomain.CurrentDomain.SetupInformation);

@@ -16,7 +16,9 @@ namespace Tests
 
     public class EvtMgrsTests
     {
-        /// <summary>the dashboard cache with its save step run at once instead of on its thread's 30 s turn</summary>
+        /// <summary>
+        /// The dashboard cache with its save step run at once instead of on its thread's 30 s turn
+        /// </summary>
         class DashboardCache : GraphicsCacheMgr
         {
             public void Save(string table, string connectionString)
@@ -33,7 +35,9 @@ namespace Tests
             }
         }
 
-        /// <summary>a descriptions manager that shows the template it loaded</summary>
+        /// <summary>
+        /// A descriptions manager that shows the template it loaded
+        /// </summary>
         class Descriptions : DescriptionsMgr
         {
             public string Template(int id)

@@ -11,7 +11,9 @@ namespace Tests
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "home_" + Guid.NewGuid().ToString("N"));
 
-        /// <summary>the home folder that the build made (the tests are built into its tests\ folder)</summary>
+        /// <summary>
+        /// The home folder that the build made (the tests are built into its tests\ folder)
+        /// </summary>
         public static string Built
         {
             get { return Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')); }
@@ -30,7 +32,9 @@ namespace Tests
             get { return Path.Combine(Folder, relative.Replace('\\', Path.DirectorySeparatorChar)); }
         }
 
-        /// <summary>runs a program of the home folder with mono, from the home folder; returns its exit code</summary>
+        /// <summary>
+        /// Runs a program of the home folder with mono, from the home folder; returns its exit code
+        /// </summary>
         public int Run(string exe, string arguments, out string output)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + this[exe] + "\" " + arguments);
@@ -47,7 +51,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// runs the steps on a T made in an application domain (named as the log file it writes) whose base
+        /// Runs the steps on a T made in an application domain (named as the log file it writes) whose base
         /// folder is this copy, so that its home folder (UpdaterLib.Configuration.HomeFolder) is this copy, as
         /// for a program run here
         /// </summary>

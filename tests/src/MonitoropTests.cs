@@ -22,7 +22,9 @@ namespace Tests
             Directory.Delete(selmcrmi.Config.DataFolder_Operational, true);
         }
 
-        /// <summary>one batch: the gateway is started, fed and stopped (the writer writes on shutdown)</summary>
+        /// <summary>
+        /// One batch: the gateway is started, fed and stopped (the writer writes on shutdown)
+        /// </summary>
         static void Write(params object[] notifications)
         {
             MonitorDataManager.StartWCFMonitoringService(null);

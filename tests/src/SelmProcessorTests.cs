@@ -31,7 +31,9 @@ namespace Tests
                 get { return typeof(ScanOrderManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager); }
             }
 
-            /// <summary>runs OnStart as the service host does; the message box it shows is closed as a user would</summary>
+            /// <summary>
+            /// Runs OnStart as the service host does; the message box it shows is closed as a user would
+            /// </summary>
             public string StartRefused()
             {
                 service = new SelmProc();
@@ -66,7 +68,9 @@ namespace Tests
                     Thread.Sleep(100);
             }
 
-            /// <summary>puts the groups into the order schedule, as the settings check builds them, and runs one pass</summary>
+            /// <summary>
+            /// Puts the groups into the order schedule, as the settings check builds them, and runs one pass
+            /// </summary>
             public void IssueOrders(DateTime due)
             {
                 ScheduleGroup[] groups = { Group("due group", due, "pc-due"), Group("later group", DateTime.Now.AddHours(1), "pc-later") };
@@ -99,7 +103,9 @@ namespace Tests
                 manager.MaintenanceTimerElapsed(null, null);
             }
 
-            /// <summary>reads the scan-now queue as the order loop does on a scan-now signal; the entries it made</summary>
+            /// <summary>
+            /// Reads the scan-now queue as the order loop does on a scan-now signal; the entries it made
+            /// </summary>
             public Hashtable ScanNow()
             {
                 ReaderWriterLock syncLock = (ReaderWriterLock)this["syncLock"];
@@ -120,7 +126,9 @@ namespace Tests
                 return new GroupStats.GroupStatsMgr().GetGroupInfos();
             }
 
-            /// <summary>stops the order loop and hands on the messages still queued</summary>
+            /// <summary>
+            /// Stops the order loop and hands on the messages still queued
+            /// </summary>
             public void Stop()
             {
                 manager.stopProcessingOrders = true;

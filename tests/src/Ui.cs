@@ -24,7 +24,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// runs the action; each form it opens goes to the handler, from the message loop
+        /// Runs the action; each form it opens goes to the handler, from the message loop
         /// </summary>
         public void Run(Action action, Action<Form> handler)
         {
@@ -56,7 +56,9 @@ namespace Tests
             }
         }
 
-        /// <summary>the control of that name inside the parent</summary>
+        /// <summary>
+        /// The control of that name inside the parent
+        /// </summary>
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];

@@ -49,7 +49,9 @@ namespace CalvaTro.UI
             get { return tree.Nodes; }
         }
 
-        /// <summary>setting it selects the node, which raises AfterSelect</summary>
+        /// <summary>
+        /// Setting it selects the node, which raises AfterSelect
+        /// </summary>
         public TreeNode SelectedNode
         {
             get { return tree.SelectedNode; }
@@ -116,7 +118,9 @@ namespace CalvaTro.UI
             tree.DoDragDrop(data, allowedEffects);
         }
 
-        /// <summary>a screen point in the tree's coordinates</summary>
+        /// <summary>
+        /// A screen point in the tree's coordinates
+        /// </summary>
         public Point TreePointToClient(Point point)
         {
             return tree.PointToClient(point);

@@ -18,10 +18,14 @@ namespace CalvaTro.UI_Controls
         private BottomNoteType type;
         private bool isClickable;
 
-        /// <summary>the text was clicked while the note is clickable</summary>
+        /// <summary>
+        /// The text was clicked while the note is clickable
+        /// </summary>
         public event EventHandler ClickAction;
 
-        /// <summary>the close button was clicked</summary>
+        /// <summary>
+        /// The close button was clicked
+        /// </summary>
         public event EventHandler Close;
 
         public BottomNote()

@@ -56,7 +56,7 @@ namespace ScanningProfiles
         }
 
         /// <summary>
-        /// the name typed, without spaces around it
+        /// The name typed, without spaces around it
         /// </summary>
         public string ProfileName
         {
@@ -64,7 +64,7 @@ namespace ScanningProfiles
         }
 
         /// <summary>
-        /// shows the profile to edit, or an empty one for a new profile (null)
+        /// Shows the profile to edit, or an empty one for a new profile (null)
         /// </summary>
         public void Initialize(ActionProfile profile)
         {

@@ -41,7 +41,7 @@ namespace ScanningProfiles
         }
 
         /// <summary>
-        /// the checked formats
+        /// The checked formats
         /// </summary>
         public List<string> Formats
         {

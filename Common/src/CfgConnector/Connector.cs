@@ -13,7 +13,7 @@ namespace CfgConnector
     public class Connector
     {
         /// <summary>
-        /// the connector of this machine
+        /// The connector of this machine
         /// </summary>
         public static readonly Connector Svc = new Connector();
 
@@ -32,7 +32,7 @@ namespace CfgConnector
         }
 
         /// <summary>
-        /// true while requests wait
+        /// True while requests wait
         /// </summary>
         public bool ScanItems_HasItems()
         {
@@ -40,7 +40,7 @@ namespace CfgConnector
         }
 
         /// <summary>
-        /// takes the oldest request off the queue; null when none waits
+        /// Takes the oldest request off the queue; null when none waits
         /// </summary>
         public ScanItem ScanItems_GetItem()
         {

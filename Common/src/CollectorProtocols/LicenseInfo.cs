@@ -12,7 +12,9 @@ namespace CollectorProtocols
         public string licenseKey;
         public int serverNo;
         public int workstationNo;
-        /// <summary>names of the machines over the limit, comma separated</summary>
+        /// <summary>
+        /// Names of the machines over the limit, comma separated
+        /// </summary>
         public string machineList;
     }
 }

@@ -5,7 +5,9 @@ namespace CollectorProtocols
     /// </summary>
     public class MainTask
     {
-        /// <summary>the main task, "Main"</summary>
+        /// <summary>
+        /// The main task, "Main"
+        /// </summary>
         public static readonly MainTask Default = new MainTask("Main");
 
         public string Name { get; private set; }

@@ -17,9 +17,13 @@ namespace CollectorProtocols
         public bool ResumeFromTheLastCollectedEvent;
         public bool SaveExtendedTagsIntoGenericFields;
         public int NumberOfEventsToCollect;
-        /// <summary>names of the logs to collect</summary>
+        /// <summary>
+        /// Names of the logs to collect
+        /// </summary>
         public ArrayList ScanLogs;
-        /// <summary>the monitoring job id of each log, in the order of ScanLogs</summary>
+        /// <summary>
+        /// The monitoring job id of each log, in the order of ScanLogs
+        /// </summary>
         public ArrayList JobIDs;
     }
 }

@@ -28,7 +28,7 @@ namespace CommonUtils
             public bool RunChecks;
 
             /// <summary>
-            /// the names of the actions the profile takes, comma separated
+            /// The names of the actions the profile takes, comma separated
             /// </summary>
             public string ActionsText
             {

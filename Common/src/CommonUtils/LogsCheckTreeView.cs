@@ -22,12 +22,12 @@ namespace CommonUtils
         }
 
         /// <summary>
-        /// raised once the logs are first shown in the tree
+        /// Raised once the logs are first shown in the tree
         /// </summary>
         public event EventHandler AfterLoading;
 
         /// <summary>
-        /// names of the checked logs; setting null checks none
+        /// Names of the checked logs; setting null checks none
         /// </summary>
         public List<string> CheckedLogs
         {
@@ -49,7 +49,7 @@ namespace CommonUtils
         }
 
         /// <summary>
-        /// ids of the checked logs; setting checks those logs
+        /// Ids of the checked logs; setting checks those logs
         /// </summary>
         public List<Guid> CheckedLogsIds
         {
@@ -74,7 +74,7 @@ namespace CommonUtils
         }
 
         /// <summary>
-        /// a virtual log (all logs) is checked; this tree shows none
+        /// A virtual log (all logs) is checked; this tree shows none
         /// </summary>
         public bool IsVirtualLogChecked { get; set; }
 
@@ -83,7 +83,7 @@ namespace CommonUtils
         public bool ShowContextMenu { get; set; }
 
         /// <summary>
-        /// reads the logs again (after one was added), keeping the checked ones
+        /// Reads the logs again (after one was added), keeping the checked ones
         /// </summary>
         public void RefreshTree()
         {

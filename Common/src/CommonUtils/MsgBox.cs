@@ -21,7 +21,7 @@ namespace CommonUtils
         }
 
         /// <summary>
-        /// the system's warning sound (the type is the sound's kind; every kind gives the default beep)
+        /// The system's warning sound (the type is the sound's kind; every kind gives the default beep)
         /// </summary>
         public static void MessageBeep(int type)
         {

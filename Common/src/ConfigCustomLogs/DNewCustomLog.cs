@@ -44,7 +44,7 @@ namespace ConfigCustomLogs
         }
 
         /// <summary>
-        /// the log name typed, without spaces around it
+        /// The log name typed, without spaces around it
         /// </summary>
         public string LogName
         {

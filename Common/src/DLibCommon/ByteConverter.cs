@@ -42,7 +42,7 @@ namespace DLibCommon
         public static string ToString(byte[] value) { return Encoding.UTF8.GetString(value); }
 
         /// <summary>
-        /// the value of a cell of a column of the given type
+        /// The value of a cell of a column of the given type
         /// </summary>
         internal static object ToObject(byte[] value, TypeCode type)
         {
@@ -63,7 +63,7 @@ namespace DLibCommon
         }
 
         /// <summary>
-        /// the bytes of a value of one of the column types
+        /// The bytes of a value of one of the column types
         /// </summary>
         internal static byte[] FromObject(object value)
         {

@@ -8,7 +8,7 @@ namespace DLibCommon
     public static class DLibClient
     {
         /// <summary>
-        /// name of the machine that serves the store
+        /// Name of the machine that serves the store
         /// </summary>
         public static string ServerHost
         {

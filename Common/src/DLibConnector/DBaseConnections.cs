@@ -8,7 +8,7 @@ namespace DLibConnector
     public static class DBaseConnections
     {
         /// <summary>
-        /// the main database: "main" in &lt;data folder&gt;\DLib
+        /// The main database: "main" in &lt;data folder&gt;\DLib
         /// </summary>
         public static DFileStorage MainFileStorage
         {

@@ -10,7 +10,7 @@ namespace DLibConnector
         public string Name { get; set; }
 
         /// <summary>
-        /// whether a database that does not exist yet is created encrypted with EncryptionPassword
+        /// Whether a database that does not exist yet is created encrypted with EncryptionPassword
         /// </summary>
         public bool IsEncrypted { get; set; }
 

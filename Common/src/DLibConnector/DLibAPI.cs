@@ -23,13 +23,13 @@ namespace DLibConnector
         public delegate void DatabaseChangedHandler();
 
         /// <summary>
-        /// raised when the main database is found to be another database than before
+        /// Raised when the main database is found to be another database than before
         /// (its files were made anew)
         /// </summary>
         public static event DatabaseChangedHandler DatabaseChanged;
 
         /// <summary>
-        /// the store's server (the store itself)
+        /// The store's server (the store itself)
         /// </summary>
         public static DLibServer Server
         {
@@ -69,7 +69,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// the main database (DBaseConnections.MainFileStorage), created when missing
+        /// The main database (DBaseConnections.MainFileStorage), created when missing
         /// </summary>
         public static IDBase GetMainDBase()
         {
@@ -96,7 +96,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// the main "events" table's columns of the given names; throws for a name it lacks
+        /// The main "events" table's columns of the given names; throws for a name it lacks
         /// </summary>
         public static List<DColInfo> GetListDColInfo(List<string> names)
         {
@@ -140,7 +140,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// the database as opened in this process; opened anew when its files were made anew
+        /// The database as opened in this process; opened anew when its files were made anew
         /// </summary>
         internal static FileDBase Get(string path, string name)
         {

@@ -12,7 +12,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// answers when the main database's folder can be reached (it is made when missing); throws otherwise
+        /// Answers when the main database's folder can be reached (it is made when missing); throws otherwise
         /// </summary>
         public void Ping()
         {

@@ -67,7 +67,7 @@ namespace DLibConnector
         public DBaseMetadata Metadata { get; private set; }
 
         /// <summary>
-        /// the password that opens the tables; null for a database that is not encrypted
+        /// The password that opens the tables; null for a database that is not encrypted
         /// </summary>
         internal string Password
         {
@@ -90,7 +90,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// the id of the database in the folder, as its files say now
+        /// The id of the database in the folder, as its files say now
         /// </summary>
         internal static string ReadId(string folder)
         {
@@ -98,7 +98,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// creates the database with the standard tables, encrypted when a password is given
+        /// Creates the database with the standard tables, encrypted when a password is given
         /// </summary>
         internal static void Create(string path, string name, string password)
         {
@@ -119,7 +119,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// true when the password opens the database (any does when it is not encrypted); the
+        /// True when the password opens the database (any does when it is not encrypted); the
         /// tables are then read with it
         /// </summary>
         internal bool Unlock(string password)
@@ -139,7 +139,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// the locks held on the database; no job of the product takes one yet
+        /// The locks held on the database; no job of the product takes one yet
         /// </summary>
         public IEnumerable<KeyValuePair<string, int>> GetLocks()
         {

@@ -254,7 +254,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// writes an entry at the end of the file, then reads all entries not read yet, this one included
+        /// Writes an entry at the end of the file, then reads all entries not read yet, this one included
         /// </summary>
         private void Append(Action<BinaryWriter> write)
         {
@@ -272,7 +272,7 @@ namespace DLibConnector
         }
 
         /// <summary>
-        /// reads the entries added to the file since it was last read
+        /// Reads the entries added to the file since it was last read
         /// </summary>
         private void Sync()
         {

@@ -23,7 +23,7 @@ namespace DLibV1Connector
         }
 
         /// <summary>
-        /// the table of that name; a table the database lacks is empty
+        /// The table of that name; a table the database lacks is empty
         /// </summary>
         public DTable GetTable(string name)
         {

@@ -8,12 +8,12 @@ namespace DLibV1Connector
     public static class DBaseMgr
     {
         /// <summary>
-        /// extension of a database file: &lt;path&gt;\&lt;name&gt;.db1
+        /// Extension of a database file: &lt;path&gt;\&lt;name&gt;.db1
         /// </summary>
         public const string FileExtension = ".db1";
 
         /// <summary>
-        /// the older main database, &lt;data folder&gt;\DLibV1\main.db1
+        /// The older main database, &lt;data folder&gt;\DLibV1\main.db1
         /// </summary>
         public static DBase GetMainDBase()
         {

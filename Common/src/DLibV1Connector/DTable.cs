@@ -46,7 +46,7 @@ namespace DLibV1Connector
         }
 
         /// <summary>
-        /// rows from .. toInclusive, cut at the end of the table
+        /// Rows from .. toInclusive, cut at the end of the table
         /// </summary>
         public List<DRow> GetRows(long from, long toInclusive)
         {
@@ -54,7 +54,7 @@ namespace DLibV1Connector
         }
 
         /// <summary>
-        /// the numbers of count rows from start on, cut at the end of the table
+        /// The numbers of count rows from start on, cut at the end of the table
         /// </summary>
         public List<long> GetRowIds(long start, long count)
         {

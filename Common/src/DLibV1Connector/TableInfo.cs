@@ -13,7 +13,7 @@ namespace DLibV1Connector
         public List<KeyValuePair<string, TypeCode>> Columns { get; } = new List<KeyValuePair<string, TypeCode>>();
 
         /// <summary>
-        /// the column's number, or -1 when the table has no such column
+        /// The column's number, or -1 when the table has no such column
         /// </summary>
         public short GetColNoByName(string name)
         {

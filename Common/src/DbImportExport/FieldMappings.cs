@@ -50,7 +50,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// key of an extended tag -> column
+        /// Key of an extended tag -> column
         /// </summary>
         public static Dictionary<string, string> HashToNameMapper()
         {
@@ -62,7 +62,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// key of an extended tag of SQL Server audit records -> column
+        /// Key of an extended tag of SQL Server audit records -> column
         /// </summary>
         public static Dictionary<string, string> SqlExtTagMapper()
         {
@@ -119,7 +119,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// older columns that are not copied as columns (lower case): tag strings and bookkeeping
+        /// Older columns that are not copied as columns (lower case): tag strings and bookkeeping
         /// </summary>
         public static List<string> IgnoredColumnsMapper()
         {
@@ -142,7 +142,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// positions of the system tags that anonymization encrypts (computer, user sid)
+        /// Positions of the system tags that anonymization encrypts (computer, user sid)
         /// </summary>
         public static List<int> SysIndexesAnonymized()
         {
@@ -150,7 +150,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// a tag name as a column name: trimmed, lower case
+        /// A tag name as a column name: trimmed, lower case
         /// </summary>
         public static string SanitizeFieldName(string name)
         {
@@ -158,7 +158,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// the names as store columns and as older SQL columns (both lower case): the lists are
+        /// The names as store columns and as older SQL columns (both lower case): the lists are
         /// checked against both
         /// </summary>
         private static List<string> BothSpellings(params string[] names)

@@ -15,7 +15,7 @@ namespace DbImportExport
     public static class JobRunner
     {
         /// <summary>
-        /// runs one import or export job; each line the tool writes goes to progress. Waiting for it, jobDone
+        /// Runs one import or export job; each line the tool writes goes to progress. Waiting for it, jobDone
         /// gets the job's id when the tool ends well, and false comes back when it failed.
         /// </summary>
         public static bool RunImportExportJob(ImpExpJob job, bool showWindow, bool waitForExit, Action<Guid> jobDone, Action<string> progress)
@@ -42,7 +42,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// starts a new main database; the current one is kept under an archive name
+        /// Starts a new main database; the current one is kept under an archive name
         /// </summary>
         public static void RotateMainDatabase()
         {
@@ -55,7 +55,7 @@ namespace DbImportExport
         }
 
         /// <summary>
-        /// the tool's command line for the job: an export writes a new .dat file into its destination folder,
+        /// The tool's command line for the job: an export writes a new .dat file into its destination folder,
         /// an import reads the .dat files of its source folder; between the main database and another
         /// database (folder\name) the job is a merge
         /// </summary>

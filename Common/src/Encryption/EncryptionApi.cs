@@ -22,7 +22,7 @@ namespace Encryption
         }
 
         /// <summary>
-        /// encrypts with the passwords of the settings
+        /// Encrypts with the passwords of the settings
         /// </summary>
         public static string EncryptStringForAnon(string value)
         {
@@ -31,7 +31,7 @@ namespace Encryption
         }
 
         /// <summary>
-        /// sets the key for DecryptStringForAnon (the ComposePasswords result of the two passwords)
+        /// Sets the key for DecryptStringForAnon (the ComposePasswords result of the two passwords)
         /// </summary>
         public static void InitializeAnonDecryption(string composedPasswords)
         {
@@ -39,7 +39,7 @@ namespace Encryption
         }
 
         /// <summary>
-        /// decrypts a value of EncryptStringForAnon; throws when the key is wrong or was not initialized
+        /// Decrypts a value of EncryptStringForAnon; throws when the key is wrong or was not initialized
         /// </summary>
         public static string DecryptStringForAnon(string value)
         {

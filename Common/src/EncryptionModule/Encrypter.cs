@@ -13,7 +13,7 @@ namespace EncryptionModule
         private static readonly byte[] _salt = Encoding.ASCII.GetBytes("EncryptionModule.Settings");
 
         /// <summary>
-        /// encrypts a text: base64 of the IV followed by the cipher text; empty stays empty
+        /// Encrypts a text: base64 of the IV followed by the cipher text; empty stays empty
         /// </summary>
         public static string Encrypt(string text)
         {
@@ -21,7 +21,7 @@ namespace EncryptionModule
         }
 
         /// <summary>
-        /// gives back the text that Encrypt was given
+        /// Gives back the text that Encrypt was given
         /// </summary>
         public static string Decrypt(string encrypted)
         {
@@ -51,7 +51,7 @@ namespace EncryptionModule
         }
 
         /// <summary>
-        /// the text that Encrypt(key, text) was given; throws when the key is wrong
+        /// The text that Encrypt(key, text) was given; throws when the key is wrong
         /// </summary>
         internal static string Decrypt(byte[] key, string encrypted)
         {

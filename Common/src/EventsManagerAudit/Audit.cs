@@ -4,7 +4,7 @@ namespace EventsManagerAudit
     using System.IO;
 
     /// <summary>
-    /// groups of the audited configuration changes (the codes that the pages pass as numbers: 3 create, 4 delete, 5 change)
+    /// Groups of the audited configuration changes (the codes that the pages pass as numbers: 3 create, 4 delete, 5 change)
     /// </summary>
     public enum DB_LogOpGroup
     {
@@ -12,7 +12,7 @@ namespace EventsManagerAudit
     }
 
     /// <summary>
-    /// audited actions named by their kind
+    /// Audited actions named by their kind
     /// </summary>
     public enum AuditType
     {
@@ -27,7 +27,7 @@ namespace EventsManagerAudit
         private static readonly object _lock = new object();
 
         /// <summary>
-        /// full path of the audit log
+        /// Full path of the audit log
         /// </summary>
         public static string LogFile
         {
@@ -35,7 +35,7 @@ namespace EventsManagerAudit
         }
 
         /// <summary>
-        /// records a change of the configuration under its group code
+        /// Records a change of the configuration under its group code
         /// </summary>
         public static void LogInfoDB(int group, string text)
         {
@@ -53,7 +53,7 @@ namespace EventsManagerAudit
         }
 
         /// <summary>
-        /// records an information line
+        /// Records an information line
         /// </summary>
         public static void LogInfo(string format, params object[] args)
         {

@@ -8,11 +8,17 @@ namespace Filtering
         Equal,
         GreaterThan,
         LessThan,
-        /// <summary>the field's text holds the value (case ignored)</summary>
+        /// <summary>
+        /// The field's text holds the value (case ignored)
+        /// </summary>
         Contains,
-        /// <summary>the value is a pattern: % any text, _ one character (case ignored)</summary>
+        /// <summary>
+        /// The value is a pattern: % any text, _ one character (case ignored)
+        /// </summary>
         Like,
-        /// <summary>the value is a comma separated list; the field equals one of its items</summary>
+        /// <summary>
+        /// The value is a comma separated list; the field equals one of its items
+        /// </summary>
         InSet
     }
 }

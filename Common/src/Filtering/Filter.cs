@@ -16,7 +16,7 @@ namespace Filtering
         }
 
         /// <summary>
-        /// a copy whose lines can be edited without touching this filter
+        /// A copy whose lines can be edited without touching this filter
         /// </summary>
         public Filter Clone()
         {

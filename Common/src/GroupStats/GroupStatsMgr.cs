@@ -18,7 +18,7 @@ namespace GroupStats
         }
 
         /// <summary>
-        /// group name to its next scan time
+        /// Group name to its next scan time
         /// </summary>
         public Dictionary<string, DateTime> GetGroupInfos()
         {
@@ -33,7 +33,7 @@ namespace GroupStats
         }
 
         /// <summary>
-        /// stores the next scan times
+        /// Stores the next scan times
         /// </summary>
         public void SetGroupInfos(Dictionary<string, DateTime> infos)
         {

@@ -13,7 +13,7 @@ namespace Logger
         private static string _logFile;
 
         /// <summary>
-        /// full path of this process' log file
+        /// Full path of this process' log file
         /// </summary>
         public static string LogFile
         {

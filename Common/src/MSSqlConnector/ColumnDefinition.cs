@@ -15,7 +15,7 @@ namespace MSSqlConnector
         public TypeCode DLibColumnType { get; set; }
 
         /// <summary>
-        /// the SQL Server type: unsigned and small types go to a signed type wide enough for them
+        /// The SQL Server type: unsigned and small types go to a signed type wide enough for them
         /// </summary>
         public string SqlType
         {
@@ -44,7 +44,7 @@ namespace MSSqlConnector
         }
 
         /// <summary>
-        /// the .NET type of the column in an insert DataTable
+        /// The .NET type of the column in an insert DataTable
         /// </summary>
         public Type DataType
         {

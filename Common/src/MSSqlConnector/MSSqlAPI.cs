@@ -11,7 +11,7 @@ namespace MSSqlConnector
     public static class MSSqlAPI
     {
         /// <summary>
-        /// event store column name -> SQL column name
+        /// Event store column name -> SQL column name
         /// </summary>
         public static Dictionary<string, string> CreateColumnMap(IEnumerable<ColumnDefinition> columns)
         {

@@ -9,7 +9,7 @@ namespace UpdaterLib
     public class AutoUpdateConfiguration
     {
         /// <summary>
-        /// how often the updater looks for updates
+        /// How often the updater looks for updates
         /// </summary>
         public enum UpdateInterval
         {
@@ -23,7 +23,9 @@ namespace UpdaterLib
         public bool OnlyNotify;
         public bool ShowMessagesInTheApplication;
 
-        /// <summary>mail the administrator about updates, through the server below</summary>
+        /// <summary>
+        /// Mail the administrator about updates, through the server below
+        /// </summary>
         public bool SendAlertsToAdministrator;
         public string UpdatesNotificationServerName;
         public string UpdatesNotificationServerPort;
@@ -31,7 +33,9 @@ namespace UpdaterLib
         public string UpdatesNotificationSenderName;
         public string UpdatesNotificationEmailTo;
 
-        /// <summary>download through a proxy; the user name and password are kept encrypted (EncryptionModule.Encrypter)</summary>
+        /// <summary>
+        /// Download through a proxy; the user name and password are kept encrypted (EncryptionModule.Encrypter)
+        /// </summary>
         public bool UseProxy;
         public string ProxyHost;
         public int ProxyPort;
@@ -40,7 +44,7 @@ namespace UpdaterLib
         public string ProxyPassword;
 
         /// <summary>
-        /// the product the updates are for: its signature in the branding
+        /// The product the updates are for: its signature in the branding
         /// </summary>
         public string GetProductCode()
         {

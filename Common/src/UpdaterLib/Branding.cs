@@ -17,7 +17,7 @@ namespace UpdaterLib
         }
 
         /// <summary>
-        /// the product's long name and signature, e.g. "Events Manager (ESM)"
+        /// The product's long name and signature, e.g. "Events Manager (ESM)"
         /// </summary>
         public override string ToString()
         {

@@ -10,7 +10,7 @@ namespace UpdaterLib
     public static class Configuration
     {
         /// <summary>
-        /// folder of the running executable
+        /// Folder of the running executable
         /// </summary>
         public static string HomeFolder
         {
@@ -25,7 +25,7 @@ namespace UpdaterLib
         }
 
         /// <summary>
-        /// the automatic update settings: Data\AutoUpdate\autoUpdateConfig.xml
+        /// The automatic update settings: Data\AutoUpdate\autoUpdateConfig.xml
         /// </summary>
         public static string UpdateConfigFilePath
         {
@@ -33,7 +33,7 @@ namespace UpdaterLib
         }
 
         /// <summary>
-        /// the updates installed so far: Data\AutoUpdate\updateHistory.xml
+        /// The updates installed so far: Data\AutoUpdate\updateHistory.xml
         /// </summary>
         public static string UpdateHistoryFilePath
         {
@@ -41,7 +41,7 @@ namespace UpdaterLib
         }
 
         /// <summary>
-        /// the updates found and not installed yet: Data\AutoUpdate\updatesMissing.xml
+        /// The updates found and not installed yet: Data\AutoUpdate\updatesMissing.xml
         /// </summary>
         public static string UpdatesMissingFilePath
         {

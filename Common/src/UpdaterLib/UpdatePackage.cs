@@ -8,24 +8,36 @@ namespace UpdaterLib
     [Serializable]
     public class UpdatePackage
     {
-        /// <summary>build number the patch brings the product to</summary>
+        /// <summary>
+        /// Build number the patch brings the product to
+        /// </summary>
         public string PatchID;
 
-        /// <summary>does the patch hold all earlier patches (a whole build)</summary>
+        /// <summary>
+        /// Does the patch hold all earlier patches (a whole build)
+        /// </summary>
         public bool CumulativePatch;
 
-        /// <summary>file of the update package</summary>
+        /// <summary>
+        /// File of the update package
+        /// </summary>
         public string FileName;
 
-        /// <summary>when the update was published</summary>
+        /// <summary>
+        /// When the update was published
+        /// </summary>
         public DateTime UpdateDate;
 
-        /// <summary>when the update was installed</summary>
+        /// <summary>
+        /// When the update was installed
+        /// </summary>
         public DateTime InstallDate;
 
         public string UpdateDescription;
 
-        /// <summary>a note about the update for the user; may be empty</summary>
+        /// <summary>
+        /// A note about the update for the user; may be empty
+        /// </summary>
         public string Message;
     }
 }

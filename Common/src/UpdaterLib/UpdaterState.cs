@@ -8,13 +8,19 @@ namespace UpdaterLib
     [Serializable]
     public class UpdaterState
     {
-        /// <summary>has the last update been completed</summary>
+        /// <summary>
+        /// Has the last update been completed
+        /// </summary>
         public bool UpdateInstalled;
 
-        /// <summary>how many retries are left</summary>
+        /// <summary>
+        /// How many retries are left
+        /// </summary>
         public int Retries;
 
-        /// <summary>folder holding the files of the update</summary>
+        /// <summary>
+        /// Folder holding the files of the update
+        /// </summary>
         public string UpdatePath;
     }
 }

@@ -13,13 +13,17 @@ namespace selmcrmi
     /// </summary>
     public static class ComputerTypes
     {
-        /// <summary>the computers of all groups</summary>
+        /// <summary>
+        /// The computers of all groups
+        /// </summary>
         public static int ComputersCount
         {
             get { return new ComputersManager().GetComputersGroups().Sum(group => group.Computers.Count); }
         }
 
-        /// <summary>the computers of all groups that the collectors found to be servers</summary>
+        /// <summary>
+        /// The computers of all groups that the collectors found to be servers
+        /// </summary>
         public static int ServersCount
         {
             get

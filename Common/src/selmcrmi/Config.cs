@@ -10,7 +10,7 @@ namespace selmcrmi
     public static class Config
     {
         /// <summary>
-        /// the data folder: settings and data files of the product
+        /// The data folder: settings and data files of the product
         /// </summary>
         public static string DataFolder
         {
@@ -18,7 +18,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the node at that XPath in that settings file of the data folder; null when the file or the node is missing
+        /// The node at that XPath in that settings file of the data folder; null when the file or the node is missing
         /// </summary>
         internal static XmlNode DataFileNode(string file, string xpath)
         {
@@ -31,7 +31,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the operational data folder (&lt;data&gt;\Operational): what the programs record as they run, such as the
+        /// The operational data folder (&lt;data&gt;\Operational): what the programs record as they run, such as the
         /// monitoring statistics. It is created when missing.
         /// </summary>
         public static string DataFolder_Operational
@@ -40,7 +40,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// general files of the product, such as mail templates: &lt;data&gt;\General
+        /// General files of the product, such as mail templates: &lt;data&gt;\General
         /// </summary>
         public static string GeneralFolder
         {
@@ -48,7 +48,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the ids of the data maintenance jobs still to run (&lt;operational data&gt;\DbMaintenance\pendingJobs.xml)
+        /// The ids of the data maintenance jobs still to run (&lt;operational data&gt;\DbMaintenance\pendingJobs.xml)
         /// </summary>
         public static string DataFolder_OperationalDbMaintenance_PendingJobsFile
         {
@@ -63,7 +63,7 @@ namespace selmcrmi
         #region Operational dashboard cache: one database per cache table, each with its blank copy
 
         /// <summary>
-        /// folder of the dashboard cache databases
+        /// Folder of the dashboard cache databases
         /// </summary>
         public static string DataFolder_OperationalDashboard
         {
@@ -94,7 +94,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// full paths of the cache databases whose name starts with baseDbName, newest first
+        /// Full paths of the cache databases whose name starts with baseDbName, newest first
         /// </summary>
         public static string[] GetDbFiles(string baseDbName)
         {

@@ -9,7 +9,7 @@ namespace selmcrmi
     public static class ConfigMgr
     {
         /// <summary>
-        /// the last change the console made: the newest write among the settings files (*.xml) of the data folder
+        /// The last change the console made: the newest write among the settings files (*.xml) of the data folder
         /// </summary>
         public static DateTime LastUIActivity
         {
@@ -27,7 +27,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the settings held in memory are read again from their files
+        /// The settings held in memory are read again from their files
         /// </summary>
         public static void RefreshSettings()
         {
@@ -35,7 +35,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// when the service last worked; kept across restarts
+        /// When the service last worked; kept across restarts
         /// </summary>
         public static DateTime LastServiceActivity
         {

@@ -19,7 +19,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the custom logs to collect
+        /// The custom logs to collect
         /// </summary>
         private static List<string> GetCustomLogFilters()
         {
@@ -30,7 +30,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// adds a log to collect (once)
+        /// Adds a log to collect (once)
         /// </summary>
         public static void AddCustomLogFilter(string logName)
         {

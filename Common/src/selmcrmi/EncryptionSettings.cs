@@ -32,7 +32,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// whether sensitive event fields are stored encrypted
+        /// Whether sensitive event fields are stored encrypted
         /// </summary>
         public static bool AnonymizeData
         {
@@ -50,7 +50,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the anonymization key made of the two passwords
+        /// The anonymization key made of the two passwords
         /// </summary>
         public static string ComposePasswords(string password1, string password2)
         {

@@ -5,7 +5,9 @@ namespace selmcrmi
     /// </summary>
     public static class FormatUtils
     {
-        /// <summary>date and time, e.g. 2024-03-02 08:30:00</summary>
+        /// <summary>
+        /// Date and time, e.g. 2024-03-02 08:30:00
+        /// </summary>
         public const string FormatDateTime = "yyyy-MM-dd HH:mm:ss";
     }
 }

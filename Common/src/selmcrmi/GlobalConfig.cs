@@ -9,7 +9,7 @@ namespace selmcrmi
     public class GlobalConfig
     {
         /// <summary>
-        /// the data folder, the same as Config.DataFolder
+        /// The data folder, the same as Config.DataFolder
         /// </summary>
         public string DataFolder
         {
@@ -17,7 +17,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// today at the time of day when the daily digests go out (setting General.TimeToSendDigests, "HH:mm")
+        /// Today at the time of day when the daily digests go out (setting General.TimeToSendDigests, "HH:mm")
         /// </summary>
         public static DateTime TimeToSendDigests
         {

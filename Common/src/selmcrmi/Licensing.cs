@@ -11,16 +11,24 @@ namespace selmcrmi
     /// </summary>
     public class Licensing
     {
-        /// <summary>the licence key, empty when none is installed</summary>
+        /// <summary>
+        /// The licence key, empty when none is installed
+        /// </summary>
         public string LicenseKey { get; private set; }
 
-        /// <summary>the key was seen in use where it should not be</summary>
+        /// <summary>
+        /// The key was seen in use where it should not be
+        /// </summary>
         public bool SuspectKey { get; private set; }
 
-        /// <summary>the key is known to be forged</summary>
+        /// <summary>
+        /// The key is known to be forged
+        /// </summary>
         public bool HackedKey { get; private set; }
 
-        /// <summary>the last day the key was found valid (UTC)</summary>
+        /// <summary>
+        /// The last day the key was found valid (UTC)
+        /// </summary>
         public DateTime LastValidDate { get; private set; }
 
         public Licensing()

@@ -17,7 +17,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// true when the operation may run in this hour (day 0 is Monday, hour 0 to 23)
+        /// True when the operation may run in this hour (day 0 is Monday, hour 0 to 23)
         /// </summary>
         public bool this[int day, int hour]
         {

@@ -15,17 +15,21 @@ namespace selmcrmi
         private static Dictionary<string, string> _values;
 
         /// <summary>
-        /// settings of the main database
+        /// Settings of the main database
         /// </summary>
         public static class Database
         {
-            /// <summary>the main database is rotated</summary>
+            /// <summary>
+            /// The main database is rotated
+            /// </summary>
             public static bool RotationEnabled
             {
                 get { return bool.Parse(Get("Database.RotationEnabled", "false")); }
             }
 
-            /// <summary>the rotation runs after each data maintenance</summary>
+            /// <summary>
+            /// The rotation runs after each data maintenance
+            /// </summary>
             public static bool RotateAfterMaintenance
             {
                 get { return bool.Parse(Get("Database.RotateAfterMaintenance", "false")); }
@@ -33,7 +37,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the value of a setting, or the default when the file does not name it
+        /// The value of a setting, or the default when the file does not name it
         /// </summary>
         public static string Get(string name, string defaultValue)
         {
@@ -57,7 +61,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// forgets the values read, so the next read takes the file as it is now
+        /// Forgets the values read, so the next read takes the file as it is now
         /// </summary>
         public static void Reload()
         {

@@ -10,7 +10,7 @@ namespace selmcrmi
     public class ResStrings
     {
         /// <summary>
-        /// the module whose texts this object gives
+        /// The module whose texts this object gives
         /// </summary>
         public string Module { get; private set; }
 
@@ -20,7 +20,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the text of the id in the module, or null when the module has no such text
+        /// The text of the id in the module, or null when the module has no such text
         /// </summary>
         public string GetString(string id)
         {

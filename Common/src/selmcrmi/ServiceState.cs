@@ -15,25 +15,31 @@ namespace selmcrmi
         private static readonly object _lock = new object();
 
         /// <summary>
-        /// the scheduled data maintenance
+        /// The scheduled data maintenance
         /// </summary>
         public static class DbOpsStateVars
         {
-            /// <summary>when the maintenance last started</summary>
+            /// <summary>
+            /// When the maintenance last started
+            /// </summary>
             public static DateTime LastRun
             {
                 get { return Get("DbOps.LastRun", DateTime.MinValue); }
                 set { Set("DbOps.LastRun", value); }
             }
 
-            /// <summary>the schedule start date that LastRun counts from</summary>
+            /// <summary>
+            /// The schedule start date that LastRun counts from
+            /// </summary>
             public static DateTime UsedScheduleDate
             {
                 get { return Get("DbOps.UsedScheduleDate", DateTime.MinValue); }
                 set { Set("DbOps.UsedScheduleDate", value); }
             }
 
-            /// <summary>1 once a maintenance ran through</summary>
+            /// <summary>
+            /// 1 once a maintenance ran through
+            /// </summary>
             public static int LastRunState
             {
                 get { return Get("DbOps.LastRunState", 0); }
@@ -42,7 +48,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the licence reminder mails
+        /// The licence reminder mails
         /// </summary>
         public static class NagwareStateVars
         {
@@ -60,11 +66,13 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the configured computers (Data\computers.xml)
+        /// The configured computers (Data\computers.xml)
         /// </summary>
         public static class ComputersInfo
         {
-            /// <summary>computers switched off in the configuration; they do not count against the licence</summary>
+            /// <summary>
+            /// Computers switched off in the configuration; they do not count against the licence
+            /// </summary>
             public static int DisabledMachinesCount
             {
                 get { return new ComputersSettings.ComputersManager().GetComputersGroups().SelectMany(group => group.Computers).Count(computer => !computer.Enabled); }

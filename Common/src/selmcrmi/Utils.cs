@@ -9,7 +9,7 @@ namespace selmcrmi
     public static class Utils
     {
         /// <summary>
-        /// the items joined by ", " (one item gives the item itself)
+        /// The items joined by ", " (one item gives the item itself)
         /// </summary>
         public static string StringArrayToString(List<string> items)
         {
@@ -17,7 +17,7 @@ namespace selmcrmi
         }
 
         /// <summary>
-        /// the comma separated items of the text, trimmed, empty ones left out
+        /// The comma separated items of the text, trimmed, empty ones left out
         /// </summary>
         public static List<string> StringToStringArray(string text)
         {

@@ -7,22 +7,34 @@ namespace CalvaTro.UI.ToolStrips
     /// </summary>
     public interface IColorTable
     {
-        /// <summary>borders and separator lines</summary>
+        /// <summary>
+        /// Borders and separator lines
+        /// </summary>
         Color BorderDark { get; }
 
-        /// <summary>the light edge of raised parts</summary>
+        /// <summary>
+        /// The light edge of raised parts
+        /// </summary>
         Color BorderLight { get; }
 
-        /// <summary>top of a strip's background</summary>
+        /// <summary>
+        /// Top of a strip's background
+        /// </summary>
         Color BackgroundBegin { get; }
 
-        /// <summary>bottom of a strip's background</summary>
+        /// <summary>
+        /// Bottom of a strip's background
+        /// </summary>
         Color BackgroundEnd { get; }
 
-        /// <summary>top of a selected or hovered item</summary>
+        /// <summary>
+        /// Top of a selected or hovered item
+        /// </summary>
         Color SelectedBegin { get; }
 
-        /// <summary>bottom of a selected or hovered item</summary>
+        /// <summary>
+        /// Bottom of a selected or hovered item
+        /// </summary>
         Color SelectedEnd { get; }
     }
 }

@@ -7,7 +7,9 @@ namespace CalvaTro.UI.ToolStrips
     /// </summary>
     public class TabStripButton : ToolStripButton
     {
-        /// <summary>the tab has been selected at least once</summary>
+        /// <summary>
+        /// The tab has been selected at least once
+        /// </summary>
         public bool TabSelected { get; set; }
     }
 }

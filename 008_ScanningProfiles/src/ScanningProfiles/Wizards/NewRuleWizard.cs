@@ -62,12 +62,12 @@ namespace ScanningProfiles.Wizards
         }
 
         /// <summary>
-        /// a custom log was added on the logs page
+        /// A custom log was added on the logs page
         /// </summary>
         public bool CustomLogAdded { get; private set; }
 
         /// <summary>
-        /// the rule takes this format, which the user cannot change
+        /// The rule takes this format, which the user cannot change
         /// </summary>
         public void SetMandatoryFormat(string format)
         {

@@ -15,11 +15,17 @@ namespace CfgLib.ScanItems
         }
 
         public ItemType Type;
-        /// <summary>the computer id, or the log folder id</summary>
+        /// <summary>
+        /// The computer id, or the log folder id
+        /// </summary>
         public Guid ItemId;
-        /// <summary>collect from the start, not from the last collected event</summary>
+        /// <summary>
+        /// Collect from the start, not from the last collected event
+        /// </summary>
         public bool Reset;
-        /// <summary>the computer of a log folder</summary>
+        /// <summary>
+        /// The computer of a log folder
+        /// </summary>
         public Guid MachineId;
     }
 }

@@ -15,12 +15,12 @@ namespace CommonUtils.PropertyPage
         public delegate bool ValidateDataDelegate();
 
         /// <summary>
-        /// writes the page into its data object; handlers run in the order they were added
+        /// Writes the page into its data object; handlers run in the order they were added
         /// </summary>
         public event SaveDataDelegate SaveData;
 
         /// <summary>
-        /// checks the page; the first handler that answers false keeps the dialog open
+        /// Checks the page; the first handler that answers false keeps the dialog open
         /// </summary>
         public event ValidateDataDelegate ValidateData;
 
@@ -34,22 +34,22 @@ namespace CommonUtils.PropertyPage
         }
 
         /// <summary>
-        /// the object that the page edits
+        /// The object that the page edits
         /// </summary>
         public object DataObject { get; set; }
 
         /// <summary>
-        /// the page edits an object that does not exist yet
+        /// The page edits an object that does not exist yet
         /// </summary>
         public bool IsNew { get; private set; }
 
         /// <summary>
-        /// the page holds changes not saved yet
+        /// The page holds changes not saved yet
         /// </summary>
         public bool IsDirty { get; set; }
 
         /// <summary>
-        /// the user may look but not save
+        /// The user may look but not save
         /// </summary>
         public bool IsReadOnly { get; set; }
 

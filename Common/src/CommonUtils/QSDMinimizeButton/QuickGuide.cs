@@ -16,7 +16,9 @@ namespace CommonUtils.QSDMinimizeButton
         private readonly LinkLabel linkOpen = new LinkLabel();
         private readonly Button buttonClose = new Button();
 
-        /// <summary>raised when the user closes the guide</summary>
+        /// <summary>
+        /// Raised when the user closes the guide
+        /// </summary>
         public event EventHandler closeControl;
 
         public QuickGuide()
@@ -45,7 +47,9 @@ namespace CommonUtils.QSDMinimizeButton
             set { labelDescription.Text = value; }
         }
 
-        /// <summary>the document the link opens</summary>
+        /// <summary>
+        /// The document the link opens
+        /// </summary>
         public string NavigateTo { get; set; }
 
         private void Open()

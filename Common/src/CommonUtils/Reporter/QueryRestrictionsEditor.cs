@@ -62,12 +62,12 @@ namespace CommonUtils.Reporter
         }
 
         /// <summary>
-        /// raised when the user changes the conditions
+        /// Raised when the user changes the conditions
         /// </summary>
         public event EventHandler DataChanged;
 
         /// <summary>
-        /// the filter lines edited; never null (setting null empties the list)
+        /// The filter lines edited; never null (setting null empties the list)
         /// </summary>
         public List<FilterLine> ConditionsList
         {
@@ -76,12 +76,12 @@ namespace CommonUtils.Reporter
         }
 
         /// <summary>
-        /// the user changed the conditions
+        /// The user changed the conditions
         /// </summary>
         public bool IsChanged { get; set; }
 
         /// <summary>
-        /// shows the lines of ConditionsList again
+        /// Shows the lines of ConditionsList again
         /// </summary>
         public void RefreshConditions()
         {

@@ -39,7 +39,7 @@ namespace CommonUtils.Wizard
         }
 
         /// <summary>
-        /// the pages in the order Next goes through them
+        /// The pages in the order Next goes through them
         /// </summary>
         public List<WizardPage> Pages { get; private set; }
 
@@ -62,7 +62,7 @@ namespace CommonUtils.Wizard
         }
 
         /// <summary>
-        /// all three buttons are disabled
+        /// All three buttons are disabled
         /// </summary>
         public bool IsDisableButtons
         {
@@ -71,7 +71,7 @@ namespace CommonUtils.Wizard
         }
 
         /// <summary>
-        /// leaves the current page forward: to the next page, or, from the last one, closes with OK
+        /// Leaves the current page forward: to the next page, or, from the last one, closes with OK
         /// </summary>
         public void Next()
         {
@@ -94,7 +94,7 @@ namespace CommonUtils.Wizard
         }
 
         /// <summary>
-        /// goes back to the page shown before
+        /// Goes back to the page shown before
         /// </summary>
         public void Back()
         {

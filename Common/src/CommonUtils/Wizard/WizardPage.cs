@@ -14,12 +14,12 @@ namespace CommonUtils.Wizard
         public bool IsFinishPage { get; set; }
 
         /// <summary>
-        /// raised when Next leaves this page; the handler may change the page that comes next
+        /// Raised when Next leaves this page; the handler may change the page that comes next
         /// </summary>
         public event PageEventHandler CloseFromNext;
 
         /// <summary>
-        /// raised when Next brings the wizard to this page
+        /// Raised when Next brings the wizard to this page
         /// </summary>
         public event EventHandler ShowFromNext;
 

@@ -22,7 +22,7 @@ namespace DLibCommon.FilterEval
         private List<FilterLine> lines = new List<FilterLine>();
 
         /// <summary>
-        /// an evaluator for rows of the table; a line of a field the table lacks is left out
+        /// An evaluator for rows of the table; a line of a field the table lacks is left out
         /// </summary>
         public FilterEvaluator(IDTable table)
         {
@@ -30,7 +30,7 @@ namespace DLibCommon.FilterEval
         }
 
         /// <summary>
-        /// takes the filter; throws ArgumentException when its brackets do not balance
+        /// Takes the filter; throws ArgumentException when its brackets do not balance
         /// </summary>
         public void Initialize(List<FilterLine> filter)
         {
@@ -77,7 +77,7 @@ namespace DLibCommon.FilterEval
         }
 
         /// <summary>
-        /// the order of the value and the text read as the value's type; null when the text
+        /// The order of the value and the text read as the value's type; null when the text
         /// cannot be read so
         /// </summary>
         private static int? Compare(object value, string text)

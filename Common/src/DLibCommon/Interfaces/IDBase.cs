@@ -9,19 +9,19 @@ namespace DLibCommon.Interfaces
     public interface IDBase
     {
         /// <summary>
-        /// identifier given when the database was created
+        /// Identifier given when the database was created
         /// </summary>
         string Id { get; }
 
         DBaseMetadata Metadata { get; }
 
         /// <summary>
-        /// the table, or null when the database has none of that name
+        /// The table, or null when the database has none of that name
         /// </summary>
         IDTable GetTable(string name);
 
         /// <summary>
-        /// the named locks held on the database, with their counts
+        /// The named locks held on the database, with their counts
         /// </summary>
         IEnumerable<KeyValuePair<string, int>> GetLocks();
 

@@ -18,14 +18,14 @@ namespace DLibCommon.Interfaces
         IDBase DBase { get; }
 
         /// <summary>
-        /// the table's columns as they are now
+        /// The table's columns as they are now
         /// </summary>
         DTableInfo Info { get; }
 
         int NumFixedCols { get; }
 
         /// <summary>
-        /// rows stored, deleted ones included
+        /// Rows stored, deleted ones included
         /// </summary>
         long RowCount { get; }
 
@@ -38,17 +38,17 @@ namespace DLibCommon.Interfaces
         string QueryAdd(List<FilterLine> filters, List<string> columns, out int error, out string errorText, EvaluationPolicy policy, QueryCompileMode compileMode);
 
         /// <summary>
-        /// runs the query over the table's current rows; the file store always runs it to its end
+        /// Runs the query over the table's current rows; the file store always runs it to its end
         /// </summary>
         void RunQuery(string queryId, bool wait);
 
         /// <summary>
-        /// the number of results, or an error: -3 the query has not run, -4 no such query
+        /// The number of results, or an error: -3 the query has not run, -4 no such query
         /// </summary>
         long QueryGetResultsCount(string queryId);
 
         /// <summary>
-        /// results from index first to last, both included (the range is cut to the results);
+        /// Results from index first to last, both included (the range is cut to the results);
         /// null when the query does not exist or has not run
         /// </summary>
         List<DRow> QueryGetResults(string queryId, long first, long last);
@@ -56,7 +56,7 @@ namespace DLibCommon.Interfaces
         void RemoveQuery(string queryId);
 
         /// <summary>
-        /// marks (or unmarks) the query's results deleted; 0 on success, else the error of
+        /// Marks (or unmarks) the query's results deleted; 0 on success, else the error of
         /// QueryGetResultsCount
         /// </summary>
         int MarkDeletedFlag(string queryId, bool deleted);
@@ -64,12 +64,12 @@ namespace DLibCommon.Interfaces
         bool Insert(List<DRow> rows);
 
         /// <summary>
-        /// inserts rows packed by RowUtils.PackRows
+        /// Inserts rows packed by RowUtils.PackRows
         /// </summary>
         void InsertPacked(byte[] packedRows);
 
         /// <summary>
-        /// adds a column after the fixed ones; the store keeps no indexes, so indexed changes nothing
+        /// Adds a column after the fixed ones; the store keeps no indexes, so indexed changes nothing
         /// </summary>
         void AddDynamicColumn(string name, TypeCode type, bool indexed);
 

@@ -11,7 +11,7 @@ namespace DLibCommon.Meta
         }
 
         /// <summary>
-        /// true when the database's files are encrypted with a password
+        /// True when the database's files are encrypted with a password
         /// </summary>
         public bool Encrypted { get; private set; }
     }

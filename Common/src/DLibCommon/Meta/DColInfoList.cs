@@ -17,7 +17,7 @@ namespace DLibCommon.Meta
         }
 
         /// <summary>
-        /// the fixed columns that every table of its kind has
+        /// The fixed columns that every table of its kind has
         /// </summary>
         public List<DColInfo> StandardColumns
         {

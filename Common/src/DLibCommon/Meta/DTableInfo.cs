@@ -33,7 +33,7 @@ namespace DLibCommon.Meta
         }
 
         /// <summary>
-        /// the column's number, or -1 when the table has no such column
+        /// The column's number, or -1 when the table has no such column
         /// </summary>
         public short GetColNoByName(string name)
         {

@@ -25,7 +25,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the table's columns as this row knows them
+        /// The table's columns as this row knows them
         /// </summary>
         public DTableInfo TableInfo { get; private set; }
 
@@ -44,7 +44,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the column's value, or null when the row has none or the table has no such column
+        /// The column's value, or null when the row has none or the table has no such column
         /// </summary>
         public byte[] GetValue(string column)
         {
@@ -85,7 +85,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the row's values with their column names and types
+        /// The row's values with their column names and types
         /// </summary>
         public DataRow ToDataRow()
         {
@@ -133,7 +133,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// brings the row to the table's current columns and drops values of no dynamic column
+        /// Brings the row to the table's current columns and drops values of no dynamic column
         /// </summary>
         public void PrepareForInsert()
         {
@@ -146,7 +146,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the cells of the row by column number, as the table stores them
+        /// The cells of the row by column number, as the table stores them
         /// </summary>
         internal byte[][] ToCells()
         {

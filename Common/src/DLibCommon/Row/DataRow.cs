@@ -18,7 +18,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// fills the lists (made when null) with the row's columns and values, in the same order
+        /// Fills the lists (made when null) with the row's columns and values, in the same order
         /// </summary>
         public void GetColumnsAndValues(ref List<string> cols, ref List<DataValue> vals)
         {
@@ -36,7 +36,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the column's value, or null when the row has none
+        /// The column's value, or null when the row has none
         /// </summary>
         public DataValue GetValue(string column)
         {

@@ -50,7 +50,7 @@ namespace DLibCommon.Row
         }
 
         /// <summary>
-        /// the flattened rows of what PackDataRows gave (a byte array)
+        /// The flattened rows of what PackDataRows gave (a byte array)
         /// </summary>
         public static List<DataRow> UnpackDataRows(object packed)
         {

@@ -8,7 +8,7 @@ namespace DLibCommon.Storage
         CFFooter Footer { get; }
 
         /// <summary>
-        /// the data of the block at that place in Footer.BlocksInfos
+        /// The data of the block at that place in Footer.BlocksInfos
         /// </summary>
         CFDataBlock ReadDataBlock(int index);
 

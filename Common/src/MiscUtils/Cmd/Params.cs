@@ -27,7 +27,7 @@ namespace MiscUtils.Cmd
         }
 
         /// <summary>
-        /// true when the parameter was given with a value
+        /// True when the parameter was given with a value
         /// </summary>
         public bool HasParameter(string name)
         {
@@ -35,7 +35,7 @@ namespace MiscUtils.Cmd
         }
 
         /// <summary>
-        /// the value of the parameter, or null when it was not given
+        /// The value of the parameter, or null when it was not given
         /// </summary>
         public string FetchParamValue(string name)
         {
@@ -44,7 +44,7 @@ namespace MiscUtils.Cmd
         }
 
         /// <summary>
-        /// true when the flag was given without a value
+        /// True when the flag was given without a value
         /// </summary>
         public bool HasSimpleParam(string name)
         {

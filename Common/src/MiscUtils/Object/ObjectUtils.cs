@@ -13,7 +13,7 @@ namespace MiscUtils.Object
     public static class ObjectUtils
     {
         /// <summary>
-        /// serializes a [Serializable] object and compresses it with deflate
+        /// Serializes a [Serializable] object and compresses it with deflate
         /// </summary>
         public static byte[] CompressObj(object obj)
         {
@@ -26,7 +26,7 @@ namespace MiscUtils.Object
         }
 
         /// <summary>
-        /// the object that CompressObj turned into these bytes
+        /// The object that CompressObj turned into these bytes
         /// </summary>
         public static object UncompressObj(byte[] data)
         {
@@ -52,7 +52,7 @@ namespace MiscUtils.Object
         private static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
 
         /// <summary>
-        /// the serializer of the type under that root element (the type's own when root is null), made once
+        /// The serializer of the type under that root element (the type's own when root is null), made once
         /// </summary>
         private static XmlSerializer Serializer(Type type, string root)
         {
@@ -67,7 +67,7 @@ namespace MiscUtils.Object
         }
 
         /// <summary>
-        /// the object kept as XML in that file, under the root element named root (the type's own when null)
+        /// The object kept as XML in that file, under the root element named root (the type's own when null)
         /// </summary>
         public static T ObjectFromXMLFile<T>(string path, string root = null)
         {
@@ -76,7 +76,7 @@ namespace MiscUtils.Object
         }
 
         /// <summary>
-        /// as ObjectFromXMLFile; a missing file gives a new T
+        /// As ObjectFromXMLFile; a missing file gives a new T
         /// </summary>
         public static T ObjectFromXMLFileOrNew<T>(string path, string root = null) where T : new()
         {
@@ -84,7 +84,7 @@ namespace MiscUtils.Object
         }
 
         /// <summary>
-        /// writes the object as XML to that file, under the root element named root (the type's own when null)
+        /// Writes the object as XML to that file, under the root element named root (the type's own when null)
         /// </summary>
         public static void ObjectToXMLFile<T>(string path, T obj, string root = null)
         {

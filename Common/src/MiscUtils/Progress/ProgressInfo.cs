@@ -10,7 +10,7 @@ namespace MiscUtils.Progress
         public int FinishedTasks { get; set; }
 
         /// <summary>
-        /// percent done, 0 to 100
+        /// Percent done, 0 to 100
         /// </summary>
         public int ProgressValue { get; set; }
 

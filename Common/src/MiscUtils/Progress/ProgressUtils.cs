@@ -11,7 +11,7 @@ namespace MiscUtils.Progress
         public static ProgressInfo ProgressInfo { get; set; }
 
         /// <summary>
-        /// writes "Progress: 40% [2/6] operation - secondary operation"
+        /// Writes "Progress: 40% [2/6] operation - secondary operation"
         /// </summary>
         public static void DisplayProgress()
         {

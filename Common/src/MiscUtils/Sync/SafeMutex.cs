@@ -17,7 +17,7 @@ namespace MiscUtils.Sync
         }
 
         /// <summary>
-        /// waits until this thread owns the mutex
+        /// Waits until this thread owns the mutex
         /// </summary>
         public bool WaitOne()
         {
@@ -32,7 +32,7 @@ namespace MiscUtils.Sync
         }
 
         /// <summary>
-        /// releases one ownership of this thread
+        /// Releases one ownership of this thread
         /// </summary>
         public void Release()
         {

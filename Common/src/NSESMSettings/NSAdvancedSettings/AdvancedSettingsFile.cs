@@ -8,7 +8,7 @@ namespace NSESMSettings.NSAdvancedSettings
     internal static class AdvancedSettingsFile
     {
         /// <summary>
-        /// the text of the setting at that path below AdvancedSettings, e.g. "SyslogSettings/Port"; null when not set
+        /// The text of the setting at that path below AdvancedSettings, e.g. "SyslogSettings/Port"; null when not set
         /// </summary>
         internal static string Read(string setting)
         {

@@ -11,7 +11,7 @@ namespace selmcrmi.Authentication
     public static class AuthenticationSettings
     {
         /// <summary>
-        /// id of the signed-in user; -1 when the account is not in the users file
+        /// Id of the signed-in user; -1 when the account is not in the users file
         /// </summary>
         public static int UserId
         {

@@ -11,7 +11,7 @@ namespace selmcrmi.Common
     public static class UserManual
     {
         /// <summary>
-        /// the page of a topic. A link is given as written in the file (a web address, or a path under
+        /// The page of a topic. A link is given as written in the file (a web address, or a path under
         /// the data folder starting with a separator); a manual topic as the full path of its page in
         /// &lt;data folder&gt;\Help.
         /// </summary>
@@ -31,7 +31,7 @@ namespace selmcrmi.Common
         }
 
         /// <summary>
-        /// opens a page of the manual (or a link) with the program the system has for it
+        /// Opens a page of the manual (or a link) with the program the system has for it
         /// </summary>
         public static void LaunchHelp(string page)
         {

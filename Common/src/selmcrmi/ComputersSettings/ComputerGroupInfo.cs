@@ -13,7 +13,7 @@ namespace selmcrmi.ComputersSettings
         public bool Enabled { get; set; }
 
         /// <summary>
-        /// seconds between scans; 5 or less means real time
+        /// Seconds between scans; 5 or less means real time
         /// </summary>
         public int ScanFrequency { get; set; }
         public bool EnableMonitoring { get; set; }

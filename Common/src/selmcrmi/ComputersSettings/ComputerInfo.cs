@@ -23,7 +23,7 @@ namespace selmcrmi.ComputersSettings
         public List<string> W3CFolders { get; set; }
 
         /// <summary>
-        /// id of the group that holds the computer (set when the file is read)
+        /// Id of the group that holds the computer (set when the file is read)
         /// </summary>
         [XmlIgnore]
         public Guid GroupId { get; set; }

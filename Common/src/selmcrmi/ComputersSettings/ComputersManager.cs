@@ -21,7 +21,7 @@ namespace selmcrmi.ComputersSettings
         }
 
         /// <summary>
-        /// reads the computers file again
+        /// Reads the computers file again
         /// </summary>
         private void Load()
         {
@@ -40,7 +40,7 @@ namespace selmcrmi.ComputersSettings
         }
 
         /// <summary>
-        /// the groups as the file holds them now (the service keeps one manager while the console edits the file)
+        /// The groups as the file holds them now (the service keeps one manager while the console edits the file)
         /// </summary>
         public IEnumerable<ComputerGroupInfo> GetComputersGroups()
         {
@@ -60,7 +60,7 @@ namespace selmcrmi.ComputersSettings
         }
 
         /// <summary>
-        /// the computer of that name, case-insensitive; null when unknown
+        /// The computer of that name, case-insensitive; null when unknown
         /// </summary>
         public ComputerInfo GetComputerByName(string name)
         {

@@ -19,7 +19,7 @@ namespace selmcrmi.DbStructure
         }
 
         /// <summary>
-        /// all known logs
+        /// All known logs
         /// </summary>
         public static List<LogTableInfo> GetLogTables()
         {
@@ -30,7 +30,7 @@ namespace selmcrmi.DbStructure
         }
 
         /// <summary>
-        /// the known log kind of that table name, or null
+        /// The known log kind of that table name, or null
         /// </summary>
         public static LogTableInfo GetLogTableInfoByName(string name)
         {
@@ -38,7 +38,7 @@ namespace selmcrmi.DbStructure
         }
 
         /// <summary>
-        /// the highest index of the logs of that type, 0 when there is none
+        /// The highest index of the logs of that type, 0 when there is none
         /// </summary>
         public static int GetMaxIndexForType(LogType type)
         {
@@ -50,7 +50,7 @@ namespace selmcrmi.DbStructure
         }
 
         /// <summary>
-        /// registers a log (such as a custom log) so the programs know it
+        /// Registers a log (such as a custom log) so the programs know it
         /// </summary>
         public static void AddLogTableInfo(LogTableInfo info)
         {
@@ -63,7 +63,7 @@ namespace selmcrmi.DbStructure
         }
 
         /// <summary>
-        /// the name of the log kind with that id, or null
+        /// The name of the log kind with that id, or null
         /// </summary>
         public static string GetLogNameFromId(Guid id)
         {

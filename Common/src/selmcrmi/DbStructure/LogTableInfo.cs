@@ -16,7 +16,9 @@ namespace selmcrmi.DbStructure
         [XmlAttribute]
         public string LogName = "";
 
-        /// <summary>name shown for the log; the log name when empty</summary>
+        /// <summary>
+        /// Name shown for the log; the log name when empty
+        /// </summary>
         [XmlAttribute]
         public string DisplayString = "";
 
@@ -26,7 +28,9 @@ namespace selmcrmi.DbStructure
         [XmlAttribute]
         public LogType Type;
 
-        /// <summary>number of the log, unique over the operational and extended logs</summary>
+        /// <summary>
+        /// Number of the log, unique over the operational and extended logs
+        /// </summary>
         [XmlAttribute]
         public int Index;
     }

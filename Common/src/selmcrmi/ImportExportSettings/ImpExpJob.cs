@@ -56,12 +56,12 @@ namespace selmcrmi.ImportExportSettings
         }
 
         /// <summary>
-        /// password of the files the job reads or writes
+        /// Password of the files the job reads or writes
         /// </summary>
         public string Password { get; set; }
 
         /// <summary>
-        /// true when anonymized fields are decrypted with Password1 and Password2
+        /// True when anonymized fields are decrypted with Password1 and Password2
         /// </summary>
         public bool DecryptAnonymizedData { get; set; }
 

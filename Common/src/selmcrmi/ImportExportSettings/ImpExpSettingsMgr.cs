@@ -12,7 +12,7 @@ namespace selmcrmi.ImportExportSettings
     public static class ImpExpSettingsMgr
     {
         /// <summary>
-        /// the settings file as it is written
+        /// The settings file as it is written
         /// </summary>
         [XmlRoot("ImportExportSettings")]
         public class Settings
@@ -30,7 +30,7 @@ namespace selmcrmi.ImportExportSettings
         }
 
         /// <summary>
-        /// reads the settings file again
+        /// Reads the settings file again
         /// </summary>
         public static void ReloadData()
         {

@@ -62,7 +62,9 @@ namespace selmcrmi.ProfilesSettings
         [XmlAttribute]
         public bool RunChecksOnComputer;
 
-        /// <summary>the check folders run on the computer with RunChecksOnComputer</summary>
+        /// <summary>
+        /// The check folders run on the computer with RunChecksOnComputer
+        /// </summary>
         [XmlElement("ChecksFolder")]
         public List<Guid> ChecksFoldersIds = new List<Guid>();
     }

@@ -34,7 +34,7 @@ namespace selmcrmi.ProfilesSettings
         }
 
         /// <summary>
-        /// all profiles, in the order they were added
+        /// All profiles, in the order they were added
         /// </summary>
         public static List<ActionProfile> GetActionProfiles()
         {
@@ -42,7 +42,7 @@ namespace selmcrmi.ProfilesSettings
         }
 
         /// <summary>
-        /// the profile with that Id, or null
+        /// The profile with that Id, or null
         /// </summary>
         public static ActionProfile GetActionProfileById(Guid id)
         {
@@ -50,7 +50,7 @@ namespace selmcrmi.ProfilesSettings
         }
 
         /// <summary>
-        /// the profile with that name (case ignored), or null
+        /// The profile with that name (case ignored), or null
         /// </summary>
         public static ActionProfile GetActionProfileByName(string name)
         {
@@ -58,7 +58,7 @@ namespace selmcrmi.ProfilesSettings
         }
 
         /// <summary>
-        /// stores a new profile; one without an Id gets a new one
+        /// Stores a new profile; one without an Id gets a new one
         /// </summary>
         public static void AddActionProfile(ActionProfile profile)
         {
@@ -73,7 +73,7 @@ namespace selmcrmi.ProfilesSettings
         }
 
         /// <summary>
-        /// replaces the stored profile of the same Id
+        /// Replaces the stored profile of the same Id
         /// </summary>
         public static void UpdateActionProfile(ActionProfile profile)
         {

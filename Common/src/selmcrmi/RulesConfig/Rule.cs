@@ -29,7 +29,9 @@ namespace selmcrmi.RulesConfig
             Unknown = Noise
         }
 
-        /// <summary>when the rule applies with respect to the normal operating time (NOT)</summary>
+        /// <summary>
+        /// When the rule applies with respect to the normal operating time (NOT)
+        /// </summary>
         public enum NOTTypes
         {
             Any = 0,
@@ -41,7 +43,9 @@ namespace selmcrmi.RulesConfig
             NotOff = OnlyOutsideNOT
         }
 
-        /// <summary>what is done with the matching events</summary>
+        /// <summary>
+        /// What is done with the matching events
+        /// </summary>
         public enum ActionTypes
         {
             IgnoreEvents = 0,
@@ -67,7 +71,9 @@ namespace selmcrmi.RulesConfig
         [XmlAttribute]
         public string Description = "";
 
-        /// <summary>order inside the folder, 1 first</summary>
+        /// <summary>
+        /// Order inside the folder, 1 first
+        /// </summary>
         [XmlAttribute]
         public int Priority;
 
@@ -83,32 +89,42 @@ namespace selmcrmi.RulesConfig
         [XmlAttribute]
         public ActionTypes ActionType;
 
-        /// <summary>the action profile used with ActionTypes.ProcessEventsWithProfile</summary>
+        /// <summary>
+        /// The action profile used with ActionTypes.ProcessEventsWithProfile
+        /// </summary>
         [XmlAttribute]
         public Guid ActionProfileId;
 
         [XmlAttribute]
         public bool ThresholdEnabled;
 
-        /// <summary>0: per event, 1: per rule</summary>
+        /// <summary>
+        /// 0: per event, 1: per rule
+        /// </summary>
         [XmlAttribute]
         public int ThresholdMode;
 
-        /// <summary>seconds</summary>
+        /// <summary>
+        /// Seconds
+        /// </summary>
         [XmlAttribute]
         public int ThresholdInterval;
 
         [XmlAttribute]
         public int ThresholdOccurences;
 
-        /// <summary>log formats the rule applies to (windows, syslog, text, sql, snmp, oracle, monitoring)</summary>
+        /// <summary>
+        /// Log formats the rule applies to (windows, syslog, text, sql, snmp, oracle, monitoring)
+        /// </summary>
         [XmlElement("LogFormat")]
         public List<string> LogFormats = new List<string>();
 
         [XmlElement("LogName")]
         public List<string> LogNames = new List<string>();
 
-        /// <summary>the conditions the events must meet</summary>
+        /// <summary>
+        /// The conditions the events must meet
+        /// </summary>
         public Filter Filter = new Filter();
 
         public override string ToString()

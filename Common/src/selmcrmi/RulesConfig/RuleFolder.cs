@@ -12,7 +12,9 @@ namespace selmcrmi.RulesConfig
         [XmlAttribute]
         public Guid Id = Guid.NewGuid();
 
-        /// <summary>the parent folder; Guid.Empty for a root folder</summary>
+        /// <summary>
+        /// The parent folder; Guid.Empty for a root folder
+        /// </summary>
         [XmlAttribute]
         public Guid ParentId;
 
@@ -22,11 +24,15 @@ namespace selmcrmi.RulesConfig
         [XmlAttribute]
         public string Description = "";
 
-        /// <summary>order among the sibling folders, 1 first</summary>
+        /// <summary>
+        /// Order among the sibling folders, 1 first
+        /// </summary>
         [XmlAttribute]
         public int Priority;
 
-        /// <summary>the child folders, filled by RulesConfig.RuleFoldersTree</summary>
+        /// <summary>
+        /// The child folders, filled by RulesConfig.RuleFoldersTree
+        /// </summary>
         [XmlIgnore]
         public List<RuleFolder> SubFolders = new List<RuleFolder>();
 

@@ -15,10 +15,14 @@ namespace selmcrmi.RulesConfig
     {
         #region -= FOLDERS THE PROGRAMS NAME =-
 
-        /// <summary>name of a folder showing the rules of all folders; no such folder is shipped</summary>
+        /// <summary>
+        /// Name of a folder showing the rules of all folders; no such folder is shipped
+        /// </summary>
         public const string FOLDER_ALL = "All Rules";
 
-        /// <summary>the root folders, one per log format</summary>
+        /// <summary>
+        /// The root folders, one per log format
+        /// </summary>
         public static readonly Dictionary<string, string> MANDATORY_LOG_FORMATS = new Dictionary<string, string>
         {
             { "Windows Event Log Rules", "windows" },
@@ -32,7 +36,9 @@ namespace selmcrmi.RulesConfig
 
         public static readonly List<string> DEFAULT_FOLDERS = new List<string>(MANDATORY_LOG_FORMATS.Keys);
 
-        /// <summary>folders that cannot be renamed, edited or deleted: the default folders and the custom rules folder</summary>
+        /// <summary>
+        /// Folders that cannot be renamed, edited or deleted: the default folders and the custom rules folder
+        /// </summary>
         public static readonly List<string> LOCKED_FOLDERS = new List<string>(DEFAULT_FOLDERS) { "Custom Rules" };
 
         #endregion

@@ -7,16 +7,24 @@ namespace selmcrmi.UsersSettings
     /// </summary>
     public class User
     {
-        /// <summary>unique id of the user</summary>
+        /// <summary>
+        /// Unique id of the user
+        /// </summary>
         public int Id;
 
-        /// <summary>account name of the user</summary>
+        /// <summary>
+        /// Account name of the user
+        /// </summary>
         public string Name;
 
-        /// <summary>where alerts for this user are mailed</summary>
+        /// <summary>
+        /// Where alerts for this user are mailed
+        /// </summary>
         public string EmailAddress;
 
-        /// <summary>what the user may do in the console</summary>
+        /// <summary>
+        /// What the user may do in the console
+        /// </summary>
         public UserRightsPolicy Rights = new UserRightsPolicy();
     }
 }

@@ -18,7 +18,7 @@ namespace selmcrmi.UsersSettings
         }
 
         /// <summary>
-        /// the file that holds the users
+        /// The file that holds the users
         /// </summary>
         public static string UsersFilePath
         {

@@ -5,7 +5,9 @@ namespace NSESMSettings.NSAdvancedSettings.NSPerformance
     /// </summary>
     public static class O_Performance
     {
-        /// <summary>the working set, in bytes, the processing service aims to stay below</summary>
+        /// <summary>
+        /// The working set, in bytes, the processing service aims to stay below
+        /// </summary>
         public static long MaxWorkingSet
         {
             get { return long.Parse(AdvancedSettingsFile.Read("Performance/MaxWorkingSet") ?? "1073741824"); }

@@ -5,19 +5,25 @@ namespace NSESMSettings.NSAdvancedSettings.NSSnmpTrapsSettings
     /// </summary>
     public static class O_SnmpTrapsSettings
     {
-        /// <summary>"1" when the listener takes traps over UDP</summary>
+        /// <summary>
+        /// "1" when the listener takes traps over UDP
+        /// </summary>
         public static string Enabled
         {
             get { return AdvancedSettingsFile.Read("SnmpTrapsSettings/Enabled") ?? "0"; }
         }
 
-        /// <summary>the UDP port</summary>
+        /// <summary>
+        /// The UDP port
+        /// </summary>
         public static string Port
         {
             get { return AdvancedSettingsFile.Read("SnmpTrapsSettings/Port") ?? "162"; }
         }
 
-        /// <summary>true when the listener takes traps over TCP</summary>
+        /// <summary>
+        /// True when the listener takes traps over TCP
+        /// </summary>
         public static bool TcpEnabled
         {
             get { return bool.Parse(AdvancedSettingsFile.Read("SnmpTrapsSettings/TcpEnabled") ?? "false"); }

@@ -5,19 +5,25 @@ namespace NSESMSettings.NSAdvancedSettings.NSSyslogSettings
     /// </summary>
     public static class O_SyslogSettings
     {
-        /// <summary>"1" when the listener takes UDP messages</summary>
+        /// <summary>
+        /// "1" when the listener takes UDP messages
+        /// </summary>
         public static string Enabled
         {
             get { return AdvancedSettingsFile.Read("SyslogSettings/Enabled") ?? "0"; }
         }
 
-        /// <summary>the UDP port</summary>
+        /// <summary>
+        /// The UDP port
+        /// </summary>
         public static string Port
         {
             get { return AdvancedSettingsFile.Read("SyslogSettings/Port") ?? "514"; }
         }
 
-        /// <summary>true when the listener takes TCP connections</summary>
+        /// <summary>
+        /// True when the listener takes TCP connections
+        /// </summary>
         public static bool TCPEnabled
         {
             get { return bool.Parse(AdvancedSettingsFile.Read("SyslogSettings/TCPEnabled") ?? "false"); }

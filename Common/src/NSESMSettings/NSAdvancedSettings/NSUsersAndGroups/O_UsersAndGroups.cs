@@ -6,7 +6,7 @@ namespace NSESMSettings.NSAdvancedSettings.NSUsersAndGroups
     public static class O_UsersAndGroups
     {
         /// <summary>
-        /// name of the user who administers the events manager (receives its alerts); null when not set
+        /// Name of the user who administers the events manager (receives its alerts); null when not set
         /// </summary>
         public static string EventsManagerAdministrator
         {

@@ -6,7 +6,7 @@ namespace landetro.NSM2012.Core
     public interface IMessageHandler
     {
         /// <summary>
-        /// handles one message; the answer goes back to a synchronous caller
+        /// Handles one message; the answer goes back to a synchronous caller
         /// </summary>
         object ProcessData(string name, object data);
     }

@@ -20,7 +20,7 @@ namespace landetro.NSM2012.Core
         private readonly Dictionary<string, Task> tasks = new Dictionary<string, Task>();
 
         /// <summary>
-        /// the queue and worker thread of one task
+        /// The queue and worker thread of one task
         /// </summary>
         private class Task
         {
@@ -35,7 +35,7 @@ namespace landetro.NSM2012.Core
         }
 
         /// <summary>
-        /// loads the handlers that the dependency file names
+        /// Loads the handlers that the dependency file names
         /// </summary>
         public void Initialize(string dependencyFile)
         {
@@ -62,7 +62,7 @@ namespace landetro.NSM2012.Core
         }
 
         /// <summary>
-        /// ends the task threads once their queued messages are handled, and drops the handlers
+        /// Ends the task threads once their queued messages are handled, and drops the handlers
         /// </summary>
         public void UnInitialize(object reserved)
         {
@@ -91,7 +91,7 @@ namespace landetro.NSM2012.Core
         }
 
         /// <summary>
-        /// hands a message to its handler; a synchronous call returns the handler's answer, an asynchronous one null
+        /// Hands a message to its handler; a synchronous call returns the handler's answer, an asynchronous one null
         /// </summary>
         public object ProcessData(string name, object data, bool synchronous, string taskName, bool urgent)
         {

@@ -8,11 +8,15 @@ namespace selmcrmi.ESMSettings.Data
     /// </summary>
     public class DObj
     {
-        /// <summary>id of the object</summary>
+        /// <summary>
+        /// Id of the object
+        /// </summary>
         [XmlAttribute]
         public Guid Id;
 
-        /// <summary>when the object was last saved (UTC)</summary>
+        /// <summary>
+        /// When the object was last saved (UTC)
+        /// </summary>
         [XmlAttribute]
         public DateTime LastModTime;
     }

@@ -10,7 +10,7 @@ namespace NSGeneralSettings.NSAlertingOptions.NSEmail.NSServers
     public static class O_Servers
     {
         /// <summary>
-        /// the servers as the file holds them now
+        /// The servers as the file holds them now
         /// </summary>
         public static D_Servers _DObj
         {
@@ -59,7 +59,7 @@ namespace NSGeneralSettings.NSAlertingOptions.NSEmail.NSServers
         public string SenderDisplayName;
 
         /// <summary>
-        /// the server with this key; empty values when there is none
+        /// The server with this key; empty values when there is none
         /// </summary>
         public C_Server(string key) : this(O_Servers.Load(key))
         {
