@@ -148,7 +148,8 @@ namespace SelmProcessor
 
             monitorEvent = InitEvent(ewMonEvtName);
             // Clears any signal left from before the service started.
-            monitorEvent.Reset();
+            if (monitorEvent != null)
+                monitorEvent.Reset();
 
             Thread thTimer = new System.Threading.Thread(TimerElapsed);
             thTimer.Start(null);            
@@ -311,7 +312,7 @@ namespace SelmProcessor
                 // configured hour, once the minute reaches the configured one. lastNotification is
                 // set only when an alert is actually sent, so a day with no machines over the
                 // limit is retried on each tick within that hour.
-                if ((lastNotification.Day != DateTime.Now.Day) && (DateTime.Now.Hour == selmcrmi.GlobalConfig.TimeToSendDigests.Hour) && (DateTime.Now.Minute >= selmcrmi.GlobalConfig.TimeToSendDigests.Minute))
+                if ((lastNotification.Date != DateTime.Now.Date) && (DateTime.Now.Hour == selmcrmi.GlobalConfig.TimeToSendDigests.Hour) && (DateTime.Now.Minute >= selmcrmi.GlobalConfig.TimeToSendDigests.Minute))
                 {
                     ArrayList ar = (ArrayList)serviceProvider.ProcessData("GetNotification", null, true, "Main", true);
                     string msg = "", sub = "";
@@ -543,7 +544,7 @@ namespace SelmProcessor
             // keep an eye on pending jobs
             SavePendingMaintenanceJobs();
 
-            for (int i = 0; i < allImpExpJobs.Count; i++)
+            for (int i = 0; i < allImpExpJobs.Count && !abortMaintenance; i++)
             {
                 if (!maintenanceJobsToRunById.Contains(allImpExpJobs[i].Id))
                     continue;
@@ -726,6 +727,9 @@ namespace SelmProcessor
                     evt.SetAccessControl(eventSec);
 
                     LANDETROLog.LogInfo("Updated event security.");
+
+                    // Open the event again with the rights needed to wait on and signal it.
+                    evt = EventWaitHandle.OpenExisting(eventName);
                 }
                 catch (UnauthorizedAccessException ex2)
                 {

@@ -193,11 +193,7 @@ namespace Tests
             using (Home home = new Home())
             {
                 Directory.CreateDirectory(home["export"]);
-                File.WriteAllText(home["Data\\toolcfg_impexp.xml"], "<ImportExportSettings><Enabled>true</Enabled><Schedule><StartDate>2000-01-01T00:00:00</StartDate>" +
-                    "<TimeFrame>FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF</TimeFrame><Interval>24</Interval></Schedule><Jobs><ImpExpJob><Id>" + Guid.NewGuid() +
-                    "</Id><Name>weekly</Name><Enabled>true</Enabled><JobType>Export</JobType><SourceLocType>Database</SourceLocType><DestinationLocType>Folder</DestinationLocType>" +
-                    "<DestinationLocation><LocationName>" + home["export"] + "</LocationName></DestinationLocation></ImpExpJob></Jobs></ImportExportSettings>");
-                File.WriteAllText(home["Data\\toolcfg_nvps.xml"], "<nvps><nvp name=\"General.TimeToSendDigests\" value=\"" + DateTime.Now.AddHours(2).ToString("HH:00") + "\" /></nvps>");
+                MaintenanceJobs(home, "weekly", home["export"]);
                 home.In<Service>("SelmProcessor", service =>
                 {
                     service.Start();
@@ -214,6 +210,40 @@ namespace Tests
                     Assert.Single(log.Split('\n').Where(line => line.Contains("Running DLibM.exe \"-job=export\"")));
                 });
             }
+        }
+
+        [Fact]
+        public void AbortsTheMaintenanceJobsAfterAFailedOne()
+        {
+            using (Home home = new Home())
+            {
+                Directory.CreateDirectory(home["export"]);
+                MaintenanceJobs(home, "failing", home["missing\\folder"], "weekly", home["export"]);
+                home.In<Service>("SelmProcessor", service =>
+                {
+                    service.Start();
+                    service.Maintenance();
+                    service.Stop();
+
+                    Assert.Contains("has failed. Aborting the rest of maintenance jobs", service.Log());
+                    Assert.Empty(Directory.GetFiles(home["export"]));
+                });
+            }
+        }
+
+        /// <summary>
+        /// Writes maintenance settings due now, with an export job for each name and folder pair, and a
+        /// digest time that is not due
+        /// </summary>
+        static void MaintenanceJobs(Home home, params string[] namesAndFolders)
+        {
+            string jobs = "";
+            for (int i = 0; i < namesAndFolders.Length; i += 2)
+                jobs += "<ImpExpJob><Id>" + Guid.NewGuid() + "</Id><Name>" + namesAndFolders[i] + "</Name><Enabled>true</Enabled><JobType>Export</JobType><SourceLocType>Database</SourceLocType>" +
+                    "<DestinationLocType>Folder</DestinationLocType><DestinationLocation><LocationName>" + namesAndFolders[i + 1] + "</LocationName></DestinationLocation></ImpExpJob>";
+            File.WriteAllText(home["Data\\toolcfg_impexp.xml"], "<ImportExportSettings><Enabled>true</Enabled><Schedule><StartDate>2000-01-01T00:00:00</StartDate>" +
+                "<TimeFrame>FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF</TimeFrame><Interval>24</Interval></Schedule><Jobs>" + jobs + "</Jobs></ImportExportSettings>");
+            File.WriteAllText(home["Data\\toolcfg_nvps.xml"], "<nvps><nvp name=\"General.TimeToSendDigests\" value=\"" + DateTime.Now.AddHours(2).ToString("HH:00") + "\" /></nvps>");
         }
 
         [Fact]
