@@ -352,7 +352,7 @@ namespace SelmProcessor
                 try
                 {
                     //we have something to do, do it
-                    if (CfgConnector.Connector.Svc.ScanItems_HasItems())
+                    if (manager != null && CfgConnector.Connector.Svc.ScanItems_HasItems())
                         manager.TimerElapsed(this);
 
                     // The countdown runs 10, 8, 6, 4, 2, 0, so CheckDigest runs on every sixth
@@ -403,7 +403,7 @@ namespace SelmProcessor
 
             // GetTickCount is the number of milliseconds since boot. Under 60 s means the machine
             // has just started, so startup waits 10 s first.
-            if (GetTickCount() < 60 * 1000)
+            if ((uint)GetTickCount() < 60 * 1000)
             {
                 System.Threading.Thread.Sleep(10000);
                 LANDETROLog.LogInfo("System reset. Waited a bit.. {0}", GetTickCount());
