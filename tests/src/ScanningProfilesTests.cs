@@ -168,6 +168,18 @@ namespace Tests
             Assert.False(RulesConfig.DoesFolderExist("New Folder", Guid.Empty));
         }
 
+        [Fact]
+        public void APageOverAnEmptyStoreLoadsWithNoFolder()
+        {
+            File.Delete(StorePath);
+            using (PageHost host = new PageHost(3))
+            {
+                Assert.Empty(host.Get<TreeNavigationPanel>("navRuleFolders").Nodes);
+                // the load ran to its end: the quick guide got its text
+                Assert.NotEmpty(host.Get<CommonUtils.QSDMinimizeButton.QuickGuide>("quickGuide").Title);
+            }
+        }
+
         /// <summary>
         /// The page in a shown window, its framework handing out rights for "ProcessingRules.Windows".
         /// </summary>

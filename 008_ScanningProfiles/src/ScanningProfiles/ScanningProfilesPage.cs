@@ -445,8 +445,8 @@ namespace ScanningProfiles
         #endregion
 
         /// <summary>
-        /// Reloads the rules of one folder into the virtual list. It assumes a folder node is
-        /// selected, because it reads SelectedNode.Tag to test for FOLDER_ALL.
+        /// Reloads the rules of one folder into the virtual list. It reads SelectedNode.Tag to test
+        /// for FOLDER_ALL; with no folder node selected the rule context menus stay on.
         /// </summary>
         private void LoadRulesList(Guid folderId)
         {
@@ -490,7 +490,7 @@ namespace ScanningProfiles
 
             // Rule context menus are turned off in the FOLDER_ALL folder, so rules cannot be
             // edited from that view.
-            if ((navRuleFolders.SelectedNode.Tag as RuleFolder).Name == RulesConfig.FOLDER_ALL)
+            if (navRuleFolders.SelectedNode != null && (navRuleFolders.SelectedNode.Tag as RuleFolder).Name == RulesConfig.FOLDER_ALL)
             {
                 lvRules.ContextMenuStrip = null;
             }
