@@ -301,8 +301,10 @@ namespace ScanningProfiles
                 EventsManagerAudit.Audit.LogInfoDB(AuditType.atAddCustomLog, 
                     System.String.Format(ScanningProfiles.Properties.Resources.AuditCreateCustomLog, l.LogName)
                     );
+                dlg.Dispose();
                 return true;
             }
+            dlg.Dispose();
             return false;
         }
 
@@ -335,6 +337,7 @@ namespace ScanningProfiles
                 txtLogFormats.Text = selmcrmi.Utils.StringArrayToString(dlg.Formats);
                 IsDirty = true;
             }
+            dlg.Dispose();
         }
 
         #endregion

@@ -1239,7 +1239,7 @@ namespace ScanningProfiles
             if (navRuleFolders.SelectedNode != null)
             {
                 if (navRuleFolders.SelectedNode.Tag is RuleFolder)
-                    if (RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Name))
+                    if (RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Text))
                     {
                         return;
                     }
@@ -1899,7 +1899,7 @@ namespace ScanningProfiles
         private void menuRenameFolder_Click(object sender, EventArgs e)
         {
             if (navRuleFolders.SelectedNode != null)
-                if (!RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Name))
+                if (!RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Text))
                 {
                     navRuleFolders.SelectedNode.BeginEdit();
                 }
@@ -2414,7 +2414,7 @@ namespace ScanningProfiles
                     if (info.Node != dragOverNode)
                     {
                         ClearDragSelection();
-                        if (e.Data.GetDataPresent(typeof(List<int>)) && info.Node.Parent == null)
+                        if (e.Data.GetDataPresent(typeof(List<Rule>)) && info.Node.Parent == null)
                         {
                             e.Effect = DragDropEffects.None;
                             timerExpandNode.Enabled = true;

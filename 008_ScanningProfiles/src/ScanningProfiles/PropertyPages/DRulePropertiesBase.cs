@@ -330,6 +330,7 @@ namespace ScanningProfiles.PropertyPages
                 Audit.LogInfoDB(5, String.Format(Resources.AuditUpdateActionProfile, actionProfile.Name));
                 Refresh();
             }
+            dlgEditActionProfile.Dispose();
         }
 
         /// <summary>
@@ -546,6 +547,7 @@ namespace ScanningProfiles.PropertyPages
             }
             else
                 cbActions.SelectedIndex = -1;
+            dlgEditActionProfile.Dispose();
         }
 
         private void SaveActionsPage()
