@@ -445,8 +445,8 @@ namespace ScanningProfiles
         #endregion
 
         /// <summary>
-        /// Reloads the rules of one folder into the virtual list. It assumes a folder node is
-        /// selected, because it reads SelectedNode.Tag to test for FOLDER_ALL.
+        /// Reloads the rules of one folder into the virtual list. It reads SelectedNode.Tag to test
+        /// for FOLDER_ALL; with no folder node selected the rule context menus stay on.
         /// </summary>
         private void LoadRulesList(Guid folderId)
         {
@@ -490,7 +490,7 @@ namespace ScanningProfiles
 
             // Rule context menus are turned off in the FOLDER_ALL folder, so rules cannot be
             // edited from that view.
-            if ((navRuleFolders.SelectedNode.Tag as RuleFolder).Name == RulesConfig.FOLDER_ALL)
+            if (navRuleFolders.SelectedNode != null && (navRuleFolders.SelectedNode.Tag as RuleFolder).Name == RulesConfig.FOLDER_ALL)
             {
                 lvRules.ContextMenuStrip = null;
             }
@@ -1239,7 +1239,7 @@ namespace ScanningProfiles
             if (navRuleFolders.SelectedNode != null)
             {
                 if (navRuleFolders.SelectedNode.Tag is RuleFolder)
-                    if (RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Name))
+                    if (RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Text))
                     {
                         return;
                     }
@@ -1899,7 +1899,7 @@ namespace ScanningProfiles
         private void menuRenameFolder_Click(object sender, EventArgs e)
         {
             if (navRuleFolders.SelectedNode != null)
-                if (!RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Name))
+                if (!RulesConfig.LOCKED_FOLDERS.Contains(navRuleFolders.SelectedNode.Text))
                 {
                     navRuleFolders.SelectedNode.BeginEdit();
                 }
@@ -2414,7 +2414,7 @@ namespace ScanningProfiles
                     if (info.Node != dragOverNode)
                     {
                         ClearDragSelection();
-                        if (e.Data.GetDataPresent(typeof(List<int>)) && info.Node.Parent == null)
+                        if (e.Data.GetDataPresent(typeof(List<Rule>)) && info.Node.Parent == null)
                         {
                             e.Effect = DragDropEffects.None;
                             timerExpandNode.Enabled = true;
