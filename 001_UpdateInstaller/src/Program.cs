@@ -208,8 +208,8 @@ namespace UpdateInstaller
         /// <summary>
         /// Moves every file from sourceFolder into destinationFolder, recursing into subfolders. An
         /// existing target file is first moved to the same relative path under backupFolder.
-        /// Exceptions are logged here and not rethrown, so the caller's catch never sees them, and
-        /// files moved before the error stay moved.
+        /// Exceptions are logged here and rethrown, so the caller keeps the update folder and the
+        /// state is not saved as installed; files moved before the error stay moved.
         /// </summary>
         static void CopyFiles(string sourceFolder, 
                               string destinationFolder,
@@ -271,6 +271,7 @@ namespace UpdateInstaller
             catch (Exception e)
             {
                 LANDETROLog.LogError("Copy files operation from {0} to {1} with backup in {2} failed! {3}", sourceFolder, destinationFolder, backupFolder, e.Message);
+                throw;
             }
         }
 
@@ -314,11 +315,13 @@ namespace UpdateInstaller
             try
             {
                 // The file is overwritten with the whole serialized state.
-                StreamWriter sw = new StreamWriter(updaterStateFilePath);
-                XmlSerializer ser = new XmlSerializer(typeof(UpdaterState));
+                using (StreamWriter sw = new StreamWriter(updaterStateFilePath))
+                {
+                    XmlSerializer ser = new XmlSerializer(typeof(UpdaterState));
 
-                ser.Serialize(sw, state);
-                sw.Close();
+                    ser.Serialize(sw, state);
+                    sw.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -335,17 +338,19 @@ namespace UpdateInstaller
         {
             try
             {
-                StreamReader sr = new StreamReader(updaterStateFilePath);
-                XmlSerializer ser = new XmlSerializer(typeof(UpdaterState));
-                XmlReaderSettings settings = new XmlReaderSettings();
-                // DTDs are refused and no resolver is set, so the XML cannot pull in external
-                // entities or files.
-                settings.DtdProcessing = DtdProcessing.Prohibit;
-                settings.XmlResolver = null;
-                UpdaterState result = (UpdaterState)ser.Deserialize(XmlReader.Create(sr, settings));
+                using (StreamReader sr = new StreamReader(updaterStateFilePath))
+                {
+                    XmlSerializer ser = new XmlSerializer(typeof(UpdaterState));
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    // DTDs are refused and no resolver is set, so the XML cannot pull in external
+                    // entities or files.
+                    settings.DtdProcessing = DtdProcessing.Prohibit;
+                    settings.XmlResolver = null;
+                    UpdaterState result = (UpdaterState)ser.Deserialize(XmlReader.Create(sr, settings));
 
-                sr.Close();
-                return result;
+                    sr.Close();
+                    return result;
+                }
             }
             catch (Exception ex)
             {

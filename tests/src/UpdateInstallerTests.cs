@@ -55,6 +55,27 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AFailedMoveKeepsTheUpdateFolderAndUsesARetry()
+        {
+            using (Home home = new Home())
+            {
+                string patch = home["patch"];
+                Directory.CreateDirectory(Path.Combine(patch, "sub"));
+                File.WriteAllText(Path.Combine(patch, "sub", "inner.txt"), "inner");
+                File.WriteAllText(home["sub"], "a file where the update has a folder");
+                WriteState(home, patch);
+
+                string output;
+                home.Run("UpdateInstaller.exe", "999999 nosuchprocess", out output);
+
+                Assert.True(File.Exists(Path.Combine(patch, "sub", "inner.txt")));
+                UpdaterState state = ReadState(home);
+                Assert.False(state.UpdateInstalled);
+                Assert.Equal(2, state.Retries);
+            }
+        }
+
         [Theory]
         [InlineData("123")]
         [InlineData("abc updater")]
