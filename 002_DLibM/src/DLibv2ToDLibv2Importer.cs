@@ -273,7 +273,9 @@ namespace DLibM {
                         res[i].FromDataRow(rows[i].ToDataRow(), info, dstTbl);
                     }
                     
-                    dstTbl.Insert(res);
+                    if (!dstTbl.Insert(res)) {
+                        throw new Exception("Error when inserting into table " + dstTbl.Name + ". Check dlib logs for details.");
+                    }
                     // Advances by the requested batch size, not rows.Count, so a short fetch is
                     // not retried.
                     dstCnt += (cnt + 1);

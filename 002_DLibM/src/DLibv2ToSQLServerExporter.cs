@@ -216,6 +216,7 @@ namespace DLibM
             if (!IsInstanceValid)
             {
                 LANDETROLog.LogError("Not initalized, aborting!");
+                return false;
             }
 
             try
@@ -547,15 +548,16 @@ namespace DLibM
         public void Shutdown()
         {
             // The guard keeps this from disconnecting a client that was never created, and makes a
-            // second call do nothing. If initialization failed after the SQL client connected,
-            // that connection is not disconnected here.
-            if (IsInstanceValid)
+            // second call do nothing. A client that connected before initialization failed is
+            // disconnected too.
+            if (sqlClient != null)
             {
                 LANDETROLog.LogInfo("Shutting down.");
 
                 IsInstanceValid = false;
 
                 sqlClient.DisconnectFromServer();
+                sqlClient = null;
             }
         }
         #endregion

@@ -803,12 +803,11 @@ namespace DLibM
                         object tmp = reader[column.ColumnName];
                         if (value == "trap data")
                         {
-                            // Trap data is stored in its converted form. The String branch below
-                            // then overwrites it with the raw text when the column type is String.
+                            // Trap data is stored in its converted form, which the typed branches
+                            // below do not overwrite.
                             rows[pos].SetValue("trap data", ConvertTrapDataFormat((string)tmp));
                         }
-
-                        if (info.Type == TypeCode.Int32)
+                        else if (info.Type == TypeCode.Int32)
                         {
                             if (tmp is int)
                             {
@@ -2551,6 +2550,7 @@ namespace DLibM
                 {
                     var newRow = newRows[j++];
                     tabName = ByteConverter.ToString(row.Values[(int)logNameColNo]);
+                    canFillExt = true;
                     if (tabName.ToLowerInvariant() == "security")
                     {
                         canFillExt = false;
@@ -3568,8 +3568,9 @@ namespace DLibM
                                         Program.DisplayProgressInfo(1, 1, 100, "Import failed!", "");
                                         Console.Write("Error when importing from legacy file {0}. \n", fileName);
                                         Console.Write(ex.Message);
-                                        // Returns without reaching CloseFile or the rename, so the
-                                        // file stays open and keeps its ".exp" name.
+                                        // Closes the file and returns without the rename, so the
+                                        // file keeps its ".exp" name.
+                                        m_cf.CloseFile();
                                         return;
                                     }
 
@@ -3639,12 +3640,11 @@ namespace DLibM
                             info = this.GetColumnInfo(colnumber);
                             if (info.Name == "trap data")
                             {
-                                // As in ProccessStandardColumns, the String branch below then
-                                // overwrites this with the raw value when the column is a String.
+                                // As in ProccessStandardColumns, the typed branches below do not
+                                // overwrite the converted value.
                                 rows[pos].SetValue("trap data", ConvertTrapDataFormat(value));
                             }
-
-                            if (info.Type == TypeCode.Int32)
+                            else if (info.Type == TypeCode.Int32)
                             {
                                 int intValue;
                                 if (int.TryParse(value, out intValue))
@@ -5056,6 +5056,8 @@ namespace DLibM
                 eventCount = this.GetDTableRowCount(tableEvents, m_filterLines, out eventQueryID, out errCode);
                 if (errCode != 0)
                 {
+                    stream.Close();
+                    File.Delete(path);
                     return errCode;
                 }
 
@@ -5063,6 +5065,8 @@ namespace DLibM
                 descriptionCount = this.GetDTableRowCount(tableDescriptions, null, out descriptionQueryID, out errCode);
                 if (errCode != 0)
                 {
+                    stream.Close();
+                    File.Delete(path);
                     return errCode;
                 }
 
@@ -5361,7 +5365,7 @@ namespace DLibM
                         rowIndex += rowsToRead.Count;
                         rowNumber += rowsToRead.Count;
                         aux += insertPercent;
-                        currentPercentValue += (int)Math.Floor(aux);
+                        currentPercentValue = (int)Math.Floor(aux);
                         Program.DisplayProgressInfo((int)totalTasks, finishedTasks, currentPercentValue, "Writing descriptions!", "");
                         Console.WriteLine(">>>Writing {0} records...", rowsToRead.Count);
                         currentRow += rowsToRead.Count;
@@ -5468,7 +5472,7 @@ namespace DLibM
             try
             {
                 m_filterLines = filterLines;
-                Stream stream;
+                Stream stream = null;
                 BinaryReader readBinary = null;
                 DRow insertRow;
                 int bytesToRead = 0, index = 0;
@@ -5526,6 +5530,11 @@ namespace DLibM
                         LANDETROLog.LogWarning("Version of this file {0} is incorrect: {1}! This issue can be caused by:" +
                                           " \n1.Decryption password is incorrect!" +
                                           " \n2.You are attempting to import an older or newer Dlib data structure", System.IO.Path.GetFileName(file), version.ToString());
+                        if (stream != null)
+                        {
+                            stream.Close();
+                        }
+
                         if (fileIndex == filesToProcess.Count)
                         {
                             Program.DisplayProgressInfo(1, 1, 100, "Import operation failed!", "");

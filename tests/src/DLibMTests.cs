@@ -147,6 +147,47 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void OlderSecurityRowsLeaveTheFieldColumnsOfLaterRows()
+        {
+            using (Home home = new Home())
+            {
+                Directory.CreateDirectory(home["v1"]);
+                WriteV1(home["v1/old.db1"],
+                    "evt", new[] { "log name:String", "event id:Int32", "anon fields:Int64", "ext tags:String", "rel exttags:String", "sys tags:String" },
+                    new[] { new object[] { "security", 4624, 0L, "%@usr@bob~usr~%", "", "" }, new object[] { "application", 1000, 0L, "%@usr@alice~usr~%", "", "" } });
+                string output;
+                Assert.Equal(0, home.Run("DLibM.exe", "-job=v1import -sourcePath=" + home["v1"] + " -sourceName=old", out output));
+                List<string> events = Rows(home["Data/DLib"], "main", "events");
+                Assert.DoesNotContain("field 00=bob", events[0]);
+                Assert.Contains("user name=alice|field 00=alice", events[1]);
+            }
+        }
+
+        [Fact]
+        public void LegacyTrapDataIsStoredConverted()
+        {
+            using (Home home = new Home())
+            {
+                Directory.CreateDirectory(home["exp"]);
+                WriteExp(home["exp/traps.exp"], "pw", "snmp_traps", "cols:2;bookmark,i;COMPUTER,s;TRAP_DATA,s~;~rows:1;r:1,RTR1;\"@uptime@12345~uptime~@ifIndex@2~ifIndex~\"");
+                string output;
+                Assert.Equal(0, home.Run("DLibM.exe", "-job=expimport -folder=" + home["exp"] + " -password=pw -logs=snmp", out output));
+                Assert.Contains("trap data=$uptime:12345$$ifIndex:2$", Rows(home["Data/DLib"], "main", "events").Single());
+            }
+        }
+
+        [Fact]
+        public void AnExportWhoseFilterFailsLeavesNoFile()
+        {
+            using (Home home = new Home())
+            {
+                string output;
+                Assert.Equal(1, home.Run("DLibM.exe", "-job=export -file=" + home["week.dat"] + " -filter=\"event name = 4624\"", out output));
+                Assert.False(File.Exists(home["week.dat"]), output);
+            }
+        }
+
         /// <summary>
         /// The rows a query over the whole table gives, each as "column=value|..."
         /// </summary>
