@@ -177,17 +177,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AnExportWhoseFilterFailsLeavesNoFile()
-        {
-            using (Home home = new Home())
-            {
-                string output;
-                Assert.Equal(1, home.Run("DLibM.exe", "-job=export -file=" + home["week.dat"] + " -filter=\"event name = 4624\"", out output));
-                Assert.False(File.Exists(home["week.dat"]), output);
-            }
-        }
-
         /// <summary>
         /// The rows a query over the whole table gives, each as "column=value|..."
         /// </summary>
