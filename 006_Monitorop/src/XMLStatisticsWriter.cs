@@ -153,7 +153,7 @@ namespace Monitorop
                 m_logStatsRS = DeseralizeLogStats();
 				m_logStatsRTRS = DeseralizeLogStatsRT();
 				m_messagesRS = DeseralizeMessages();  
-                m_messages = new Queue();
+                m_messages = m_messages ?? new Queue();
 				
 				
 				LANDETROLog.LogInfo("<< End deseralization ");
@@ -180,19 +180,27 @@ namespace Monitorop
 		{
 			
 			mutexSync.WaitOne();
+			try
+			{
 
 
-			LANDETROLog.LogInfo("Serialize Machine Stats >> ");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-			LANDETROLog.LogInfo("Count objects - machine stats {0}",list.Count);
-			FileStream fileStream = new FileStream(pathLogStats, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream ,System.IO.Compression.CompressionMode.Compress);
-			xmlSerializer.Serialize(gzipStream, list);
-			gzipStream.Close();
-			fileStream.Close();
+				LANDETROLog.LogInfo("Serialize Machine Stats >> ");
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+				LANDETROLog.LogInfo("Count objects - machine stats {0}",list.Count);
+				using (FileStream fileStream = new FileStream(pathLogStats, FileMode.Create))
+				using (GZipStream gzipStream = new GZipStream(fileStream ,System.IO.Compression.CompressionMode.Compress))
+				{
+					xmlSerializer.Serialize(gzipStream, list);
+					gzipStream.Close();
+					fileStream.Close();
+				}
 		
-			LANDETROLog.LogInfo(" << End");
-			mutexSync.Release();
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 
 
 		}
@@ -201,18 +209,26 @@ namespace Monitorop
 		{
 
 			mutexSync.WaitOne();
+			try
+			{
 
-			LANDETROLog.LogInfo("Serialize Machine Stats >> ");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-			LANDETROLog.LogInfo("Count objects - machine stats {0}", list.Count);
-			FileStream fileStream = new FileStream(pathLogStatsRT, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress);
-			xmlSerializer.Serialize(gzipStream, list);
-			gzipStream.Close();
-			fileStream.Close();
+				LANDETROLog.LogInfo("Serialize Machine Stats >> ");
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+				LANDETROLog.LogInfo("Count objects - machine stats {0}", list.Count);
+				using (FileStream fileStream = new FileStream(pathLogStatsRT, FileMode.Create))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress))
+				{
+					xmlSerializer.Serialize(gzipStream, list);
+					gzipStream.Close();
+					fileStream.Close();
+				}
 
-			LANDETROLog.LogInfo(" << End");
-			mutexSync.Release();
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 
 
 		}
@@ -220,18 +236,26 @@ namespace Monitorop
 		public void SerializeMessages(List<Message> list)
 		{
 			mutexSync.WaitOne();
+			try
+			{
 
-			LANDETROLog.LogInfo("Serialize Machine Stats >> ");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
-			LANDETROLog.LogInfo("Count objects - machine stats {0}",list.Count);
-			FileStream fileStream = new FileStream(pathMessages, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress);
-			xmlSerializer.Serialize(gzipStream, list);
-			gzipStream.Close();
-			fileStream.Close();
+				LANDETROLog.LogInfo("Serialize Machine Stats >> ");
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
+				LANDETROLog.LogInfo("Count objects - machine stats {0}",list.Count);
+				using (FileStream fileStream = new FileStream(pathMessages, FileMode.Create))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress))
+				{
+					xmlSerializer.Serialize(gzipStream, list);
+					gzipStream.Close();
+					fileStream.Close();
+				}
 			
-			LANDETROLog.LogInfo(" << End");
-			mutexSync.Release();
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 
 
 		}
@@ -247,17 +271,25 @@ namespace Monitorop
 				if (File.Exists(pathLogStats))
 				{
 					mutexSync.WaitOne();
-					LANDETROLog.LogInfo("Deserialize MachineStats >> ");
-					// check if exist the file and deserialize
-					XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-					FileStream fileStream = new FileStream(pathLogStats, FileMode.OpenOrCreate);
-					GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress);
-					LANDETROLog.LogInfo("Count objects - machine stats  {0}", resultList.Count);
-					resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
-					gzipStream.Close();
-					fileStream.Close();
-					LANDETROLog.LogInfo(" << End");
-					mutexSync.Release();
+					try
+					{
+						LANDETROLog.LogInfo("Deserialize MachineStats >> ");
+						// check if exist the file and deserialize
+						XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+						using (FileStream fileStream = new FileStream(pathLogStats, FileMode.OpenOrCreate))
+						using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress))
+						{
+							LANDETROLog.LogInfo("Count objects - machine stats  {0}", resultList.Count);
+							resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
+							gzipStream.Close();
+							fileStream.Close();
+						}
+						LANDETROLog.LogInfo(" << End");
+					}
+					finally
+					{
+						mutexSync.Release();
+					}
 				}
 			}
 			catch (Exception e)
@@ -276,17 +308,25 @@ namespace Monitorop
 				if (File.Exists(pathLogStatsRT))
 				{
 					mutexSync.WaitOne();
-					LANDETROLog.LogInfo("Deserialize machine stats RT >> ");
-					// check if exist the file and deserialize
-					XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-					FileStream fileStream = new FileStream(pathLogStatsRT, FileMode.OpenOrCreate);
-					GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress);
-					LANDETROLog.LogInfo("Count objects - machine stats rt  {0}", resultList.Count);
-					resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
-					gzipStream.Close();
-					fileStream.Close();
-					LANDETROLog.LogInfo(" << End");
-					mutexSync.Release();
+					try
+					{
+						LANDETROLog.LogInfo("Deserialize machine stats RT >> ");
+						// check if exist the file and deserialize
+						XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+						using (FileStream fileStream = new FileStream(pathLogStatsRT, FileMode.OpenOrCreate))
+						using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress))
+						{
+							LANDETROLog.LogInfo("Count objects - machine stats rt  {0}", resultList.Count);
+							resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
+							gzipStream.Close();
+							fileStream.Close();
+						}
+						LANDETROLog.LogInfo(" << End");
+					}
+					finally
+					{
+						mutexSync.Release();
+					}
 				}
 			}
 			catch (Exception e)
@@ -315,17 +355,25 @@ namespace Monitorop
 				if (File.Exists(pathMessages))
 				{
 					mutexSync.WaitOne();
-					LANDETROLog.LogInfo("Deserialize Messages >> ");
-					// check if exist the file and deserialize
-					XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
-					FileStream fileStream = new FileStream(pathMessages, FileMode.OpenOrCreate);
-					GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress);
-					LANDETROLog.LogInfo("Count objects - messsage  {0}", resultList.Count);
-					resultList = (List<Message>)xmlSerializer.Deserialize(gzipStream);
-					gzipStream.Close();
-					fileStream.Close();
-					LANDETROLog.LogInfo(" << End");
-					mutexSync.Release();
+					try
+					{
+						LANDETROLog.LogInfo("Deserialize Messages >> ");
+						// check if exist the file and deserialize
+						XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
+						using (FileStream fileStream = new FileStream(pathMessages, FileMode.OpenOrCreate))
+						using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress))
+						{
+							LANDETROLog.LogInfo("Count objects - messsage  {0}", resultList.Count);
+							resultList = (List<Message>)xmlSerializer.Deserialize(gzipStream);
+							gzipStream.Close();
+							fileStream.Close();
+						}
+						LANDETROLog.LogInfo(" << End");
+					}
+					finally
+					{
+						mutexSync.Release();
+					}
 				}
 			}
 			catch (Exception e)
@@ -392,6 +440,9 @@ namespace Monitorop
 				LANDETROLog.LogInfo("Writting messages to database.");
 			}
 
+			// The files are read, changed and written back as one step, so that a reset cannot
+			// come in between.
+			mutexSync.WaitOne();
 			if (m_messagesRS != null)
 			{
 				if (messages.Count > 200 ||
@@ -479,6 +530,7 @@ namespace Monitorop
 			{
 				machineStats.Clear();
 			}
+			mutexSync.Release();
 
 			if (!runThread)
 			{
@@ -652,16 +704,24 @@ namespace Monitorop
 			List<MachineStats> resultList = new List<MachineStats>();
 			
 			mutexSync.WaitOne();
-			LANDETROLog.LogInfo("Deserialize Machine Stats Today >> ");
-			// check if exist the file and deserialize
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress);
-			resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
-			gzipStream.Close();
-			fileStream.Close();
-			LANDETROLog.LogInfo(" << End");
-			mutexSync.Release();
+			try
+			{
+				LANDETROLog.LogInfo("Deserialize Machine Stats Today >> ");
+				// check if exist the file and deserialize
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress))
+				{
+					resultList = (List<MachineStats>)xmlSerializer.Deserialize(gzipStream);
+					gzipStream.Close();
+					fileStream.Close();
+				}
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 
 			return resultList;
 		}
@@ -670,20 +730,27 @@ namespace Monitorop
 		{
 
 			mutexSync.WaitOne();
+			try
+			{
   
-			string path = string.Format(pathTodayLogStats, year.ToString(), month.ToString(), day.ToString());
+				string path = string.Format(pathTodayLogStats, year.ToString(), month.ToString(), day.ToString());
 
-			LANDETROLog.LogInfo("Serialize Log Stats Today >> ");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-			LANDETROLog.LogInfo("Count objects - log stats {0}", messagesToWrite.Count);
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress);
-			xmlSerializer.Serialize(gzipStream, messagesToWrite);
-			gzipStream.Close();
-			fileStream.Close();
-			LANDETROLog.LogInfo(" << End");
-
-			mutexSync.Release();
+				LANDETROLog.LogInfo("Serialize Log Stats Today >> ");
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
+				LANDETROLog.LogInfo("Count objects - log stats {0}", messagesToWrite.Count);
+				using (FileStream fileStream = new FileStream(path, FileMode.Create))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress))
+				{
+					xmlSerializer.Serialize(gzipStream, messagesToWrite);
+					gzipStream.Close();
+					fileStream.Close();
+				}
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 		}
 
 		public List<Message> GetMessagesByDate(DateTime date)
@@ -716,19 +783,27 @@ namespace Monitorop
 		private void SerializeMessageToday(List<Message> messagesToWrite, int year, int month, int day)
 		{
 			mutexSync.WaitOne();
+			try
+			{
 			
-			string path = string.Format(pathTodayMessages, year.ToString(), month.ToString(), day.ToString());
+				string path = string.Format(pathTodayMessages, year.ToString(), month.ToString(), day.ToString());
 
-			LANDETROLog.LogInfo("Serialize Messages Today >> ");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
-			LANDETROLog.LogInfo("Count objects - messages {0}", messagesToWrite.Count);
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress);
-			xmlSerializer.Serialize(gzipStream, messagesToWrite);
-			gzipStream.Close();
-			fileStream.Close();
-			LANDETROLog.LogInfo("<< End");
-			mutexSync.Release();
+				LANDETROLog.LogInfo("Serialize Messages Today >> ");
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
+				LANDETROLog.LogInfo("Count objects - messages {0}", messagesToWrite.Count);
+				using (FileStream fileStream = new FileStream(path, FileMode.Create))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress))
+				{
+					xmlSerializer.Serialize(gzipStream, messagesToWrite);
+					gzipStream.Close();
+					fileStream.Close();
+				}
+				LANDETROLog.LogInfo("<< End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 		}
 
 		private List<Message> DeseralizeMessagesToday(int year, int month, int day)
@@ -741,17 +816,24 @@ namespace Monitorop
 			List<Message> resultList = new List<Message>();
 
 			mutexSync.WaitOne();
-			LANDETROLog.LogInfo("Deserialize Messages Today >> ");
-			// check if exist the file and deserialize
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate);
-			GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress);
-			resultList = (List<Message>)xmlSerializer.Deserialize(gzipStream);
-			gzipStream.Close();
-			fileStream.Close();
-			LANDETROLog.LogInfo(" << End");
-
-			mutexSync.Release();
+			try
+			{
+				LANDETROLog.LogInfo("Deserialize Messages Today >> ");
+				// check if exist the file and deserialize
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Message>));
+				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
+				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Decompress))
+				{
+					resultList = (List<Message>)xmlSerializer.Deserialize(gzipStream);
+					gzipStream.Close();
+					fileStream.Close();
+				}
+				LANDETROLog.LogInfo(" << End");
+			}
+			finally
+			{
+				mutexSync.Release();
+			}
 			return resultList;
 		}
 		#endregion
@@ -870,7 +952,7 @@ namespace Monitorop
 		/// </summary>
 		public void ResetMachineStats(string machine)
 		{
-			
+			mutexSync.WaitOne();
 			try
 			{
 				LoadInitialData();
@@ -910,6 +992,10 @@ namespace Monitorop
 			catch (Exception exc)
 			{
 				LANDETROLog.LogException(exc);
+			}
+			finally
+			{
+				mutexSync.Release();
 			}
 		}
 

@@ -96,6 +96,54 @@ namespace Tests
         }
 
         [Fact]
+        public void FilesThatShrinkAreWrittenWhole()
+        {
+            string stats = Path.Combine(selmcrmi.Config.DataFolder_Operational, "stats_logStats.xml.gz");
+            Write(Stats("PC1", Today, 10, 0, 0), Stats("PC2", Today, 20, 0, 0));
+            long before = new FileInfo(stats).Length;
+            new XMLStatisticsWriter(false).ResetMachineStats("PC1");
+            Assert.True(new FileInfo(stats).Length < before);
+
+            // at 3000 kept messages the oldest goes: a short message in place of a long one
+            string messages = Path.Combine(selmcrmi.Config.DataFolder_Operational, "stats_messages.xml.gz");
+            Write(Enumerable.Range(0, 3000).Select(i => (object)Msg(Guid.NewGuid() + " " + Guid.NewGuid(), MessageType.ERROR, Today)).ToArray());
+            before = new FileInfo(messages).Length;
+            Write(Msg("short", MessageType.ERROR, Today));
+            Assert.True(new FileInfo(messages).Length < before);
+            Assert.Equal("short", new XMLStatisticsWriter(false).DeseralizeMessages().Last().MessageText);
+        }
+
+        [Fact]
+        public void AFailedReadOrWriteLeavesTheFilesToOthers()
+        {
+            Write(Stats("PC1", Today, 10, 0, 0));
+            string stats = Path.Combine(selmcrmi.Config.DataFolder_Operational, "stats_logStats.xml.gz");
+            XMLStatisticsWriter writer = new XMLStatisticsWriter(false);
+            using (new FileStream(stats, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => writer.SerializeLogStats(new List<MachineStats>()));
+            Assert.True(System.Threading.Tasks.Task.Run(() => writer.DeseralizeLogStats()).Wait(5000));
+
+            File.WriteAllText(stats, "not a gzip file");
+            Assert.Empty(writer.DeseralizeLogStats());
+            Assert.True(System.Threading.Tasks.Task.Run(() => writer.DeseralizeLogStats()).Wait(5000));
+            new FileStream(stats, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
+        public void AResetOnARunningWriterKeepsWhatIsQueued()
+        {
+            Write(Stats("PC1", Today, 10, 0, 0));
+            XMLStatisticsWriter writer = new XMLStatisticsWriter(true);
+            writer.AddMessage(Stats("PC2", Today, 20, 0, 0));
+            writer.ResetMachineStats("PC1");
+            MonitorDataManager.FlushCompleted = false;
+            writer.ShutDown();
+            for (int i = 0; i < 100 && !MonitorDataManager.FlushCompleted; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "PC2" }, new XMLStatisticsWriter(false).DeseralizeLogStats().Select(s => s.Machine));
+        }
+
+        [Fact]
         public void ReadingWithoutFilesGivesEmptyLists()
         {
             XMLStatisticsWriter reader = new XMLStatisticsWriter(false);
