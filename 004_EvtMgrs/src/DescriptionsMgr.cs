@@ -209,6 +209,7 @@ namespace EvtMgrs
             {
                 LANDETROLog.LogError("ERROR: unexpected error loading descriptions from storage:{0}, {1}",
                     exception.Message, exception.InnerException != null ? exception.InnerException.Message : "");
+                throw;
             }
         }
 
@@ -265,7 +266,6 @@ namespace EvtMgrs
                             }
                             else
                             {
-                                lstDescriptions.Add(ce.cacheKey, ce);
                                 SaveDescriptionToInsertRowsList(lstRows, ce, currentRoww++);
                             }
                         }
@@ -276,17 +276,26 @@ namespace EvtMgrs
                     lstRows.RemoveRange(currentRoww, lstNewDescriptions.Count - currentRoww);
                     lstRows.TrimExcess();
 
-                    // Pending entries are cleared before the insert runs. If the insert throws,
-                    // they are already in lstDescriptions, so they are not retried and are not
-                    // written.
-                    lstNewDescriptions.Clear();
-                }
+                    // Pending entries move to lstDescriptions and are cleared only once the insert
+                    // has written them. If the insert fails, they stay pending for the next
+                    // synchronize.
+                    if (lstRows.Count > 0)
+                    {
+                        LANDETROLog.LogInfo("Saving {0} new descriptions into file storage.", lstRows.Count);
+                        if (!descriptionsTable.Insert(lstRows))
+                            return false;
+                        LANDETROLog.LogInfo("Saved {0} new descriptions into file storage.", lstRows.Count);
+                    }
 
-                if (lstRows.Count > 0)
-                {
-                    LANDETROLog.LogInfo("Saving {0} new descriptions into file storage.", lstRows.Count);
-                    descriptionsTable.Insert(lstRows);
-                    LANDETROLog.LogInfo("Saved {0} new descriptions into file storage.", lstRows.Count);
+                    lock (lstDescriptions)
+                    {
+                        foreach (DescriptionEntry ce in lstNewDescriptions.Values)
+                        {
+                            if (!lstDescriptions.ContainsKey(ce.cacheKey))
+                                lstDescriptions.Add(ce.cacheKey, ce);
+                        }
+                    }
+                    lstNewDescriptions.Clear();
                 }
 
                 return true;
@@ -514,6 +523,10 @@ namespace EvtMgrs
                 LANDETROLog.LogError("Could not query the remote computer! " + exl.Message);
                 success = false;
             }
+            finally
+            {
+                session.Dispose();
+            }
 
             return success;
         }
@@ -611,12 +624,13 @@ namespace EvtMgrs
                     }
                 }
                 // When no unused property fits, this falls back to the first property already
-                // placed whose value still fits, for values that appear more than once.
+                // placed whose value is the text at this point, for values that appear more than
+                // once.
                 if (!found)
                 {
                     foreach (var prop in rankRegestry)
                     {
-                        if (i + prop.Value.Length <= description.Length)
+                        if (i + prop.Value.Length <= description.Length && (templatePlaceholder.ToString() + prop.Value).Equals(description.Substring(0, i + prop.Value.Length)))
                         {
                             descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, prop.Value);
                             templatePlaceholder.Append(prop.Value);

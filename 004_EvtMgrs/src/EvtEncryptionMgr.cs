@@ -81,6 +81,7 @@ namespace EvtMgrs
             if (!int.TryParse(osParts[0], out major) || !int.TryParse(osParts[1], out minor))
             {
                 LANDETROLog.LogError("Cannot get anon flags for os {0}", _osVersion);
+                return flags;
             }
 
             // Multiplying by 2 keeps the low bit clear, and GetOSFromAnonimyzationFlags relies on
@@ -140,11 +141,12 @@ namespace EvtMgrs
         protected void LoadEventFieldDefinitions()
         {
             string path  = "";
+            StreamReader reader = null;
             try
             {
                 path = string.Format("{0}\\{1}", Config.DataFolder, ANONYMIZED_FIELDS_CONFIGURATION_FILE_NAME);
 
-                StreamReader reader = new StreamReader(path);
+                reader = new StreamReader(path);
 
                 string line = "";
 
@@ -217,6 +219,11 @@ namespace EvtMgrs
             catch (Exception e)
             {
                 LANDETROLog.LogError("ERROR: error loading the field definitions from {1}, error: {0}", e.Message, path);
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
             }
         }
 

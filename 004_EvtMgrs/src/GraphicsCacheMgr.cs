@@ -1321,6 +1321,7 @@ namespace EvtMgrs
                 this.maintainNSMDashboardCache.Name = "Maintain Dashboard NSM Cache";
                 this.maintainNSMDashboardCache.IsBackground = true;
                 this.maintainNSMDashboardCache.Start();
+                nsmConnection.Dispose();
 
                 LANDETROLog.LogInfo("GraphicsCacheMgr ctor NSM- Maintenance thread created. Initialization done.");
             }

@@ -244,15 +244,15 @@ namespace EvtMgrs
 
         private void AddObjectToMachine(ObjectInfo _objectInfo, string _machine)
         {
-            // The lookup and the store are not one atomic step. Two callers can each create a
-            // table for a new machine, and the later store replaces the earlier one along with
-            // anything added to it.
+            // The table is looked up again under the lock before a new one is stored, so two
+            // callers for a new machine end up with the same table.
             Hashtable lstObjects = GetObjectListForMachine(_machine);
             if(lstObjects==null)
             {
                 lstObjects = Hashtable.Synchronized(new Hashtable());
                 lock (openObjects)
                 {
+                    lstObjects = GetObjectListForMachine(_machine) ?? lstObjects;
                     openObjects[_machine] = lstObjects;
                 }
             }
@@ -271,15 +271,18 @@ namespace EvtMgrs
             LANDETROLog.LogInfo("Removing object {0} from machine {1}", _objectID, _machine);
             if (lstObjects != null)
             {
-                if (lstObjects.ContainsKey(_objectID))
+                lock (lstObjects.SyncRoot)
                 {
-                    oi = (ObjectInfo)lstObjects[_objectID];
-                    lstObjects.Remove(_objectID);
-                    LANDETROLog.LogInfo("Object {0} found on machine {1}, object name {2}", _objectID, _machine, oi.objectName);
-                }
-                else
-                {
-                    LANDETROLog.LogInfo("Object {0} NOT found on machine {1}", _objectID, _machine);                    
+                    if (lstObjects.ContainsKey(_objectID))
+                    {
+                        oi = (ObjectInfo)lstObjects[_objectID];
+                        lstObjects.Remove(_objectID);
+                        LANDETROLog.LogInfo("Object {0} found on machine {1}, object name {2}", _objectID, _machine, oi.objectName);
+                    }
+                    else
+                    {
+                        LANDETROLog.LogInfo("Object {0} NOT found on machine {1}", _objectID, _machine);                    
+                    }
                 }
             }
 

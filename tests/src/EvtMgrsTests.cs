@@ -56,6 +56,9 @@ namespace Tests
             Assert.False(mgr.AddDescription(ref id, 4624, 0, "6.1", hash, "again", ""));
             Assert.True(mgr.DoesDescriptionExist(4624, 0, hash, out found));
             Assert.Equal(id, found);
+            // a store file held by another program: the description stays pending until a synchronize writes it
+            using (new System.IO.FileStream(System.IO.Path.Combine(Config.DataFolder, "DLib", "main", "descriptions.dtb"), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                Assert.False(mgr.SynchronizeDescriptions());
             Assert.True(mgr.SynchronizeDescriptions());
 
             EvtManagers.OnDatabaseChanged();
