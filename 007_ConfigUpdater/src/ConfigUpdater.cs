@@ -89,10 +89,15 @@ namespace ConfigUpdater
                 {
                     AuditOperation.LogInfo("AutoUpdate : run Updater", "");
 
-                    DConfig dialg = new DConfig();
-                    // This remote request does not go through CanRunUpdate and writes no database
-                    // audit entry.
-                    dialg.RunWorker();
+                    // The page may not have been selected yet, so the rights are fetched here, and
+                    // the request goes through the same check and database audit as the link.
+                    userRights = (UserRightsPolicy)Framework.GetSharedObject("loginUserRightsPolicy");
+                    if (CanRunUpdate())
+                    {
+                        DConfig dialg = new DConfig();
+                        dialg.RunWorker();
+                        Audit.LogInfoDB(5, "Configuration - Options - Update Runned");
+                    }
                 }
             }
 

@@ -310,26 +310,33 @@ namespace ConfigUpdater
         /// </summary>
         private void bwRunUpdater_DoWork(object sender, DoWorkEventArgs e)
         {
-            Process p = new Process ();
-            string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            
-            p.StartInfo.FileName = assemblyDirectory + @"\ProcessOutputViewer.exe" ;
-            // With the assembly in C:\App, the arguments are /title:"Auto Update"
-            // /process:"C:\App\Updater.exe " /arguments:"/InstallNow /DisplayProgress".
-            p.StartInfo.Arguments = "/title:\"Auto Update\" /process:\"" + assemblyDirectory + @"\Updater.exe " +  "\" /arguments:\"/InstallNow /DisplayProgress\"";
-            p.Start ();
-            p.WaitForExit ();
+            using (Process p = new Process ())
+            {
+                string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                
+                p.StartInfo.FileName = assemblyDirectory + @"\ProcessOutputViewer.exe" ;
+                // With the assembly in C:\App, the arguments are /title:"Auto Update"
+                // /process:"C:\App\Updater.exe " /arguments:"/InstallNow /DisplayProgress".
+                p.StartInfo.Arguments = "/title:\"Auto Update\" /process:\"" + assemblyDirectory + @"\Updater.exe " +  "\" /arguments:\"/InstallNow /DisplayProgress\"";
+                p.Start ();
+                p.WaitForExit ();
+            }
         }
 
         /// <summary>
-        /// This runs back on the thread that started the worker. NewUpdates is set true whatever
-        /// the updater's outcome, including when DoWork threw.
+        /// This runs back on the thread that started the worker. When DoWork threw, for example
+        /// because the viewer could not start, its error is shown and NewUpdates is left unset.
         /// </summary>
         private void bwRunUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.btUpdate.Text = "Update Now";
             this.btUpdate.Enabled = true;
                         
+            if (e.Error != null)
+            {
+                MsgBox.Show(e.Error.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             this.NewUpdates = true;
         }
 

@@ -40,10 +40,7 @@ namespace Tests
             /// </summary>
             public bool OpensReadOnly(int rights)
             {
-                IFramework framework = new Controller(null);
-                UserRightsPolicy policy = new UserRightsPolicy();
-                policy.Rights.Add(new UserRightsPolicy.Right { Key = "Options.AutoUpdate", Value = rights });
-                framework.SetSharedObject("loginUserRightsPolicy", policy);
+                IFramework framework = Framework(rights);
                 bool readOnly = false;
                 using (var page = new ConfigUpdater.ConfigUpdater())
                 using (Timer timer = new Timer { Interval = 50 })
@@ -62,6 +59,42 @@ namespace Tests
                     page.ContextMenuStrip.Items[0].PerformClick();
                 }
                 return readOnly;
+            }
+
+            /// <summary>
+            /// A framework whose signed-in user has these auto update rights
+            /// </summary>
+            static IFramework Framework(int rights)
+            {
+                IFramework framework = new Controller(null);
+                UserRightsPolicy policy = new UserRightsPolicy();
+                policy.Rights.Add(new UserRightsPolicy.Right { Key = "Options.AutoUpdate", Value = rights });
+                framework.SetSharedObject("loginUserRightsPolicy", policy);
+                return framework;
+            }
+
+            /// <summary>
+            /// Sends a page that was never selected the run-updater request for these rights and waits
+            /// for the updater run it starts (or a message box); returns the message boxes shown
+            /// </summary>
+            public string[] RequestsRunUpdater(int rights)
+            {
+                Ui ui = new Ui();
+                string calls = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "ProcessOutputViewer.calls.log");
+                using (var page = new ConfigUpdater.ConfigUpdater())
+                {
+                    page.Framework = Framework(rights);
+                    ui.Run(() =>
+                    {
+                        page.OnRequest("otherModule", "select", "runUpdater");
+                        for (int i = 0; i < 300 && ui.Messages.Count == 0 && !(File.Exists(calls) && File.ReadAllText(calls).Contains("exit code")); i++)
+                        {
+                            System.Threading.Thread.Sleep(100);
+                            Application.DoEvents();
+                        }
+                    }, form => form.Close());
+                }
+                return ui.Messages.ToArray();
             }
 
             static readonly string[] Checks = { "ckCheckForUpdates", "ckShowMsgs", "checkBoxUseProxy", "checkBoxProxyAuth" };
@@ -167,6 +200,23 @@ namespace Tests
                 Assert.DoesNotContain("s3cret", File.ReadAllText(home[Config]));
                 Assert.Equal(" s3cret ", EncryptionModule.Encrypter.Decrypt(saved.ProxyPassword));
                 Assert.Contains("[5] Configuration - Options - Update settings changed", File.ReadAllText(home["Logs\\audit.log"]));
+            }
+        }
+
+        [Theory]
+        [InlineData(3, true)]
+        [InlineData(1, false)]
+        public void RunUpdaterRequestRunsAndIsAuditedOnlyWithBothLowRightBits(int rights, bool runs)
+        {
+            using (Home home = new Home())
+            {
+                string[] messages = null;
+                home.In<InHome>("home", page => messages = page.RequestsRunUpdater(rights));
+
+                string[] audit = File.ReadAllLines(home["Logs\\audit.log"]);
+                Assert.Equal(runs ? 2 : 1, audit.Count(line => line.EndsWith("AutoUpdate : run Updater")));   // the request's line, then the started run's
+                Assert.Equal(runs, audit.Any(line => line.EndsWith("[5] Configuration - Options - Update Runned")));
+                Assert.Equal(runs ? 0 : 1, messages.Count(m => m.Contains("You do not have enough rights")));
             }
         }
 
