@@ -6,7 +6,7 @@ namespace CalvaTro
     /// <summary>
     /// Supports the object pattern for disposable objects. 
     /// </summary>
-    public abstract class AppDisposable
+    public abstract class AppDisposable : IDisposable
     {
         #region Fields
 
@@ -140,13 +140,12 @@ namespace CalvaTro
                         LANDETROLog.LogException(ex);
                     }
                 }
-            }
 
-            // Finish, mark this instance as disposed
-            _disposed = true;
-            // This sits outside the _disposed check, so Disposed is raised on each call, repeated
-            // calls included.
-            this.OnDisposed();
+                // Finish, mark this instance as disposed
+                _disposed = true;
+                // Inside the _disposed check, so Disposed is raised once, on the first call.
+                this.OnDisposed();
+            }
         }
         #endregion
     }

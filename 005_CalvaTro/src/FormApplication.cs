@@ -309,12 +309,12 @@ namespace CalvaTro
             // If no user matches the signed-in id, the title falls back to the product name alone.
             User user = userManager.GetUserById(selmcrmi.Authentication.AuthenticationSettings.UserId);
 
-            if (this.MainFormSize != null)
+            if (!this.MainFormSize.IsEmpty)
             {
                 mainFormInstance.Size = this.MainFormSize;
             }
 
-            if (this.MinMainFormSize != null)
+            if (!this.MinMainFormSize.IsEmpty)
             {
                 mainFormInstance.MinimumSize = this.MinMainFormSize;
             }
@@ -377,10 +377,12 @@ namespace CalvaTro
             // Administrators.
             get
             {
-                System.Security.Principal.WindowsIdentity user = System.Security.Principal.WindowsIdentity.GetCurrent();
-                System.Security.Principal.WindowsPrincipal principal = new System.Security.Principal.WindowsPrincipal(user);
+                using (System.Security.Principal.WindowsIdentity user = System.Security.Principal.WindowsIdentity.GetCurrent())
+                {
+                    System.Security.Principal.WindowsPrincipal principal = new System.Security.Principal.WindowsPrincipal(user);
 
-                return principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+                    return principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+                }
             }
         }
 

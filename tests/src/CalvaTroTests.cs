@@ -130,6 +130,50 @@ namespace Tests
             return null;
         }
 
+        /// <summary>
+        /// The console's start in an application domain of its own, since it makes its own Controller
+        /// and the services of the process
+        /// </summary>
+        public class InDomain : MarshalByRefObject
+        {
+            /// <summary>
+            /// The size of the main window that a start which sets no size makes
+            /// </summary>
+            public System.Drawing.Size MainFormSize()
+            {
+                FormApplication<esmui.ProductInformation> application = new FormApplication<esmui.ProductInformation>();
+                application.GetType().GetMethod("CreateMainForm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(application, null);
+                using (Form main = application.MainForm)
+                    return main.Size;
+            }
+
+            /// <summary>
+            /// Is a service disposed when the services are disposed as an IDisposable
+            /// </summary>
+            public bool DisposesTheServicesAsIDisposable()
+            {
+                bool disposed = false;
+                System.ComponentModel.Component service = new System.ComponentModel.Component();
+                service.Disposed += delegate { disposed = true; };
+                ServicesManager.Instance.RegisterSingleton(service);
+                using ((IDisposable)ServicesManager.Instance)
+                {
+                }
+                return disposed;
+            }
+        }
+
+        [Fact]
+        public void MainWindowKeepsItsDefaultSizeWhenTheStartSetsNoneAndServicesAreDisposable()
+        {
+            using (Home home = new Home())
+                home.In<InDomain>("home", start =>
+                {
+                    Assert.Equal(form.Size, start.MainFormSize());
+                    Assert.True(start.DisposesTheServicesAsIDisposable());
+                });
+        }
+
         [Fact]
         public void BuildsPagesAndMenusFromTheConfiguration()
         {
@@ -209,6 +253,9 @@ namespace Tests
         [InlineData(1200, "", false)]
         [InlineData(1205, "<UpdatePackage><PatchID>1205</PatchID><CumulativePatch>true</CumulativePatch></UpdatePackage>", false)]
         [InlineData(1205, "<UpdatePackage><PatchID>1210</PatchID><CumulativePatch>false</CumulativePatch></UpdatePackage>", true)]
+        [InlineData(10000, "<UpdatePackage><PatchID>9999</PatchID><CumulativePatch>true</CumulativePatch></UpdatePackage>", true)]
+        [InlineData(10000, "<UpdatePackage><PatchID>10000</PatchID><CumulativePatch>true</CumulativePatch></UpdatePackage>" +
+            "<UpdatePackage><PatchID>9999</PatchID><CumulativePatch>true</CumulativePatch></UpdatePackage>", false)]
         public void OffersANewerBuildOnlyAboveTheInstalledBuildAndCumulativePatches(int served, string history, bool offered)
         {
             Start(Config);

@@ -20,8 +20,11 @@ namespace CalvaTro.Services
 
             try
             {
-                TextReader reader = new StreamReader(filePath);
-                Settings settingsAttempt2 = (Settings)x.Deserialize(reader);
+                Settings settingsAttempt2;
+                using (TextReader reader = new StreamReader(filePath))
+                {
+                    settingsAttempt2 = (Settings)x.Deserialize(reader);
+                }
 
                 // Configuration and Pages are required, while PageParts and MenuItems may be null.
                 if (settingsAttempt2 == null ||

@@ -196,9 +196,11 @@ namespace CalvaTro.UI
                 {
                    LANDETROLog.LogInfo("Compare buildNumber {0} to max installed patch build number {1}", buildNumber, lastUpdate);
                
-                    // Compared as text against the patch ID. Build 1205 against patch "1200" shows
-                    // the notice; against "1205" it does not.
-                    if (buildNumber.ToString().CompareTo(lastUpdate) > 0)
+                    // Compared as a number against the patch ID (no cumulative patch, or one that is
+                    // not a number, leaves only the check above). Build 10000 against patch "9999"
+                    // shows the notice; against "10000" it does not.
+                    long lastBuild;
+                    if (!long.TryParse(lastUpdate, out lastBuild) || buildNumber > lastBuild)
                     {
                     
                         string text = frameworkController.LoadString("DownloadNewerBuild");
@@ -223,7 +225,8 @@ namespace CalvaTro.UI
         //functie pentru determinarea build number-ului maxim al update-urilor installate
         private string GetLastUpdate(List<UpdatePackage> updateHistory)
         {
-            // Only cumulative patches count, and the highest PatchID by string comparison wins.
+            // Only cumulative patches count, and the highest PatchID in number order (a longer string
+            // of digits first) wins.
             // Returns an empty string if no patch is cumulative. An exception, such as a null list
             // or a null PatchID, is logged, and the value found so far is returned.
             LANDETROLog.LogInfo("Get the max build number of the installed patches");
@@ -234,7 +237,7 @@ namespace CalvaTro.UI
                 {
                     if (u.CumulativePatch)
                     {
-                        if (u.PatchID.CompareTo(lastUpdate) >= 0)
+                        if (u.PatchID.Length > lastUpdate.Length || u.PatchID.Length == lastUpdate.Length && u.PatchID.CompareTo(lastUpdate) >= 0)
                             lastUpdate = u.PatchID;
                     }
                 }

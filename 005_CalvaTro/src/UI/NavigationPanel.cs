@@ -54,7 +54,10 @@ namespace CalvaTro.UI
         {
             // The colour table is read on every paint, so a theme change shows on the next
             // repaint. Only the invalidated area is filled.
-            e.Graphics.FillRectangle(new SolidBrush(DisplayInformation.ColorTable.BorderDark), e.ClipRectangle);
+            using (SolidBrush brush = new SolidBrush(DisplayInformation.ColorTable.BorderDark))
+            {
+                e.Graphics.FillRectangle(brush, e.ClipRectangle);
+            }
         }
     }
 }

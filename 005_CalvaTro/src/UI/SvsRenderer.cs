@@ -28,6 +28,7 @@ namespace CalvaTro.UI
 
         protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e)
         {
+            Font itemFont = e.TextFont;
             if (boldSelection)
             {
 
@@ -41,6 +42,9 @@ namespace CalvaTro.UI
 
 
             base.OnRenderItemText(e);    
+            // The font made above for this paint only
+            if (e.TextFont != itemFont)
+                e.TextFont.Dispose();
         }
     }
 
