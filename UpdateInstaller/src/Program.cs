@@ -139,7 +139,7 @@ namespace UpdateInstaller
             //replace the executable files with the data provide in the path
             //also save the junk files in a back-up folder - utilize the ID of this process
             string backupFolder = homeFolder + "\\Data\\AutoUpdate\\Backup";
-            string bathalFile = "UpdateInstaller.bat";
+            string batchFile = "UpdateInstaller.bat";
             string tempPath = state.UpdatePath;
             // Month and day are not zero-padded, so different days can give the same text: month 1
             // day 11 and month 11 day 1 both give "111". The dirname and this process id appended
@@ -163,15 +163,15 @@ namespace UpdateInstaller
                     //copy the files to home folder
                     CopyFiles(tempPath, homeFolder, fullPathToBackUpFolder);
                     
-                    //execute the bathal file if it exists
-                    if (File.Exists(homeFolder + "\\" + bathalFile))
+                    //execute the batch file if it exists
+                    if (File.Exists(homeFolder + "\\" + batchFile))
                     {
-                        LANDETROLog.LogInfo("Execute {0} for patch {1}", bathalFile, tempPath);
-                        ExecuteBat(homeFolder + "\\" + bathalFile);
-                        LANDETROLog.LogInfo("Delete {0} after execution from {1}", bathalFile, homeFolder);
+                        LANDETROLog.LogInfo("Execute {0} for patch {1}", batchFile, tempPath);
+                        ExecuteBat(homeFolder + "\\" + batchFile);
+                        LANDETROLog.LogInfo("Delete {0} after execution from {1}", batchFile, homeFolder);
                         // Deleted after running so a later update does not run it again unless it
                         // ships a new one.
-                        File.Delete(homeFolder + "\\" + bathalFile);
+                        File.Delete(homeFolder + "\\" + batchFile);
                     }
 
                     //delete the temporary folder
