@@ -21,7 +21,7 @@ namespace UpdateInstaller
         static void Main(string[] args)
         {
             int pidToStop = -1;
-            string pathToStop = String.Empty;
+            string processNameToStop = String.Empty;
             
             bool parseSucceeded = false;
             
@@ -34,7 +34,7 @@ namespace UpdateInstaller
                 {                    
                     // Process.GetProcessesByName matches the name without path or ".exe", so the
                     // second argument has to be given in that form.
-                    pathToStop = args[1];
+                    processNameToStop = args[1];
                     parseSucceeded = true;
                 }
             }
@@ -77,7 +77,7 @@ namespace UpdateInstaller
             {
                 applicationToStop = null;
 
-                processes = Process.GetProcessesByName(pathToStop);
+                processes = Process.GetProcessesByName(processNameToStop);
                 
                 foreach (Process process in processes)
                 {
