@@ -676,14 +676,14 @@ namespace Monitorop
 		}
 
 
-		private int FindMachineStats(List<MachineStats> messagesToWrite, MachineStats indexMachineStats)
+		private int FindMachineStats(List<MachineStats> machineStatsToWrite, MachineStats indexMachineStats)
 		{
 			int result = -1;
 			int i;
-			for (i = 0; i < messagesToWrite.Count; i++)
+			for (i = 0; i < machineStatsToWrite.Count; i++)
 			{
-				if (string.Compare(messagesToWrite[i].Machine, indexMachineStats.Machine, true) == 0
-				   && string.Compare(messagesToWrite[i].LogName, indexMachineStats.LogName, true) == 0)
+				if (string.Compare(machineStatsToWrite[i].Machine, indexMachineStats.Machine, true) == 0
+				   && string.Compare(machineStatsToWrite[i].LogName, indexMachineStats.LogName, true) == 0)
 				{
 					result = i;
 					break;
@@ -726,7 +726,7 @@ namespace Monitorop
 			return resultList;
 		}
 
-		private void SerializeMachineStatsToday(List<MachineStats> messagesToWrite, int year, int month, int day)
+		private void SerializeMachineStatsToday(List<MachineStats> machineStatsToWrite, int year, int month, int day)
 		{
 
 			mutexSync.WaitOne();
@@ -737,11 +737,11 @@ namespace Monitorop
 
 				LANDETROLog.LogInfo("Serialize Log Stats Today >> ");
 				XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<MachineStats>));
-				LANDETROLog.LogInfo("Count objects - log stats {0}", messagesToWrite.Count);
+				LANDETROLog.LogInfo("Count objects - log stats {0}", machineStatsToWrite.Count);
 				using (FileStream fileStream = new FileStream(path, FileMode.Create))
 				using (GZipStream gzipStream = new GZipStream(fileStream, System.IO.Compression.CompressionMode.Compress))
 				{
-					xmlSerializer.Serialize(gzipStream, messagesToWrite);
+					xmlSerializer.Serialize(gzipStream, machineStatsToWrite);
 					gzipStream.Close();
 					fileStream.Close();
 				}
