@@ -783,10 +783,10 @@ namespace SelmProcessor
                         FillComputersToScanNow();
                         LANDETROLog.LogInfo("SCAN NOW CALLED");
                     }
-                    // The 15 here is the same value as INTERVAL_OF_CRMI_CHECK. Settings are
-                    // checked at most every 15 seconds, even though the loop wakes every 5.
+                    // Settings are checked at most every INTERVAL_OF_CRMI_CHECK (15) seconds,
+                    // even though the loop wakes every 5.
                     timeInterval = currentAttempt - lastCRMICheck;
-                    if (timeInterval.TotalSeconds >= 15)
+                    if (timeInterval.TotalSeconds >= INTERVAL_OF_CRMI_CHECK)
                     {
                         lastCRMICheck = currentAttempt;
                         LANDETROLog.LogInfo("CHECKING CRMI...");
