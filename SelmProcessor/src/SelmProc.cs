@@ -540,8 +540,7 @@ namespace SelmProcessor
             }
 
             //init timers component
-            GlobalConfig config_2 = new GlobalConfig();
-            serviceProvider.Initialize(config_2.DataFolder + "\\opspdependencies.dep");
+            serviceProvider.Initialize(new GlobalConfig().DataFolder + "\\opspdependencies.dep");
 
             LANDETROLog.LogInfo("Starting poll..");
 
