@@ -139,8 +139,8 @@ namespace SelmProcessor
                 LANDETROLog.LogInfo("null sp", new object[] { serviceProvider });
 
             #region check if current machine is vista
-            // This flag is always true, so the dispatches at 857 and 1177 always use the
-            // VistaProtocols name.
+            // This flag is always true, so the dispatches in TimerElapsed and CheckCRMIValues
+            // always use the VistaProtocols name.
             currentMachineIsVista = true;
             #endregion
 
@@ -805,8 +805,8 @@ namespace SelmProcessor
 
                     LANDETROLog.LogInfo("list of scan now cleared");
                     // The scan-now list is used only inside CheckCRMIValues. It is cleared after
-                    // that call on every pass, so requests filled at 708 that arrive between
-                    // config checks are dropped here.
+                    // that call on every pass, so requests filled by FillComputersToScanNow that
+                    // arrive between config checks are dropped here.
                     lstComputerIDsToScanNow.Clear();
 
                     if (serviceProvider == null)
@@ -1007,8 +1007,8 @@ namespace SelmProcessor
         #region CheckCRMIValues
         private void CheckCRMIValues()
         {
-            // i records the last step reached, and it is logged with any exception at 1188 to show
-            // where the rebuild failed.
+            // i records the last step reached, and the catch below logs it with any exception to
+            // show where the rebuild failed.
             long i = 1;
             long cntCompsChecked = 0;
             try
@@ -1139,7 +1139,7 @@ namespace SelmProcessor
                     {
                         i = 9;
                         // This list is recreated per computer, so each scan-now computer is
-                        // dispatched in its own call at 1175.
+                        // dispatched in its own call at the end of this loop.
                         ArrayList vistaComputers = new ArrayList();
                         if (!pci.Enabled)
                         {
@@ -1218,8 +1218,8 @@ namespace SelmProcessor
                             i = 16;
                             
                                 os.ScanLogs.Add(logName);
-                                // JobIDs stays index-aligned with ScanLogs, and 1156 relies on
-                                // that pairing.
+                                // JobIDs stays index-aligned with ScanLogs, and the scan-now
+                                // notifications below rely on that pairing.
                                 os.JobIDs.Add(Guid.NewGuid().ToString().GetHashCode().ToString("X"));
                             
 
