@@ -597,7 +597,7 @@ namespace SelmProcessor
 
                 PostponeMaintenance = false;
 
-                Action<string> progressAction = action => { SendInfoMessage(tracerJobInfo, action, Monitorop.MonitorData.MessageType.INFO, true); };
+                Action<string> progressAction = progressText => { SendInfoMessage(tracerJobInfo, progressText, Monitorop.MonitorData.MessageType.INFO, true); };
                 // Each finished job is removed and the file rewritten at once. After an
                 // interruption, only the jobs that had not completed run again.
                 Action<Guid> jobExecutedAction = jobID =>
