@@ -141,7 +141,7 @@ namespace EvtMgrs
                     int totalProcessed = 0;
                     if (expectedResults > 0)
                     {
-                        const int constagerSize = 10000;
+                        const int batchSize = 10000;
                         long restToAdd = expectedResults;
                         long _from = -1;
                         while (restToAdd > 0)
@@ -149,7 +149,7 @@ namespace EvtMgrs
                             // Rows are fetched in batches of at most 10000, using inclusive index
                             // ranges. For example, 25000 results are read as 0–9999, 10000–19999
                             // and 20000–24999.
-                            long countToAdd = restToAdd > constagerSize ? constagerSize : restToAdd;
+                            long countToAdd = restToAdd > batchSize ? batchSize : restToAdd;
                             List<DRow> lstRowsOutOfDB = DLibConnector.DLibAPI.TableGetRows(desccriptionsTable, _from + 1, _from + countToAdd, queryID);
                             _from += countToAdd;
                             for (int i = 0; i < lstRowsOutOfDB.Count; i++)
