@@ -109,7 +109,7 @@ namespace EvtMgrs
             DLibCommon.Interfaces.IDBase dBase = DLibConnector.DLibAPI.GetMainDBase();
             this.DatabaseID = dBase.Id;
 
-            DLibCommon.Interfaces.IDTable desccriptionsTable = null;
+            DLibCommon.Interfaces.IDTable descriptionsTable = null;
             DLibCommon.Row.DRow row = null;
 
             int qError;
@@ -125,15 +125,15 @@ namespace EvtMgrs
                 {
                     lstDescriptions.Clear();
 
-                    desccriptionsTable = dBase.GetTable("descriptions");
+                    descriptionsTable = dBase.GetTable("descriptions");
 
-                    queryID = DLibConnector.DLibAPI.TableAddQuery(desccriptionsTable, null, null,
+                    queryID = DLibConnector.DLibAPI.TableAddQuery(descriptionsTable, null, null,
                       out qError,
                       out errString, DLibCommon.Query.EvaluationPolicy.AlternateIndexOnly,
                       default(DLibCommon.Query.QueryCompileMode));
 
-                    desccriptionsTable.RunQuery(queryID, true);
-                    expectedResults = desccriptionsTable.QueryGetResultsCount(queryID);
+                    descriptionsTable.RunQuery(queryID, true);
+                    expectedResults = descriptionsTable.QueryGetResultsCount(queryID);
 
                     LANDETROLog.LogInfo("Found {0} descriptions in the database", expectedResults);
 
@@ -150,7 +150,7 @@ namespace EvtMgrs
                             // ranges. For example, 25000 results are read as 0–9999, 10000–19999
                             // and 20000–24999.
                             long countToAdd = restToAdd > batchSize ? batchSize : restToAdd;
-                            List<DRow> lstRowsOutOfDB = DLibConnector.DLibAPI.TableGetRows(desccriptionsTable, _from + 1, _from + countToAdd, queryID);
+                            List<DRow> lstRowsOutOfDB = DLibConnector.DLibAPI.TableGetRows(descriptionsTable, _from + 1, _from + countToAdd, queryID);
                             _from += countToAdd;
                             for (int i = 0; i < lstRowsOutOfDB.Count; i++)
                             {
@@ -251,7 +251,7 @@ namespace EvtMgrs
                     // was already cached are removed before the insert.
                     lstRows = DLibConnector.DLibAPI.MainDBaseCreateNRows("descriptions", lstNewDescriptions.Count);
                     
-                    int currentRoww = 0;
+                    int currentRow = 0;
                         
                     lock (lstDescriptions)
                     {
@@ -266,14 +266,14 @@ namespace EvtMgrs
                             }
                             else
                             {
-                                SaveDescriptionToInsertRowsList(lstRows, ce, currentRoww++);
+                                SaveDescriptionToInsertRowsList(lstRows, ce, currentRow++);
                             }
                         }
                     }
                     
-                    // After this, only the filled rows remain. currentRoww counts the entries that
+                    // After this, only the filled rows remain. currentRow counts the entries that
                     // were actually added.
-                    lstRows.RemoveRange(currentRoww, lstNewDescriptions.Count - currentRoww);
+                    lstRows.RemoveRange(currentRow, lstNewDescriptions.Count - currentRow);
                     lstRows.TrimExcess();
 
                     // Pending entries move to lstDescriptions and are cleared only once the insert
