@@ -551,8 +551,8 @@ namespace EvtMgrs
         /// </summary>
         public static string AddPlaceHoldersToDescription(string descWithoutPlaceholders, string description, IList<EventProperty> properties)
         {
-            StringBuilder descriptionWithoutPlaceholdersBuild = new StringBuilder();
-            StringBuilder templatePlaceholder = new StringBuilder();
+            StringBuilder descriptionWithPlaceholdersBuild = new StringBuilder();
+            StringBuilder matchedDescription = new StringBuilder();
             Dictionary<int, string> rankRegestry = new Dictionary<int, string>();
             bool found = false;
 
@@ -564,8 +564,8 @@ namespace EvtMgrs
                     // share a prefix up to this point.
                     if (description.Substring(0, i + 1).Equals(descWithoutPlaceholders.Substring(0, i + 1)))
                     {
-                        descriptionWithoutPlaceholdersBuild.Append(description[i]);
-                        templatePlaceholder.Append(description[i]);
+                        descriptionWithPlaceholdersBuild.Append(description[i]);
+                        matchedDescription.Append(description[i]);
                         continue;
                     }
                     else
@@ -581,11 +581,11 @@ namespace EvtMgrs
                                 if (i + properties[j].Value.ToString().Length <= description.Length)
                                 {
                                     string compareStr = description.Substring(0, i + properties[j].Value.ToString().Length);
-                                    if ((templatePlaceholder.ToString() + properties[j].Value.ToString()).Equals(compareStr))
+                                    if ((matchedDescription.ToString() + properties[j].Value.ToString()).Equals(compareStr))
                                     {
                                         descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, properties[j].Value.ToString());
-                                        templatePlaceholder.Append(properties[j].Value.ToString());
-                                        descriptionWithoutPlaceholdersBuild.Append("%"+ (j+1).ToString());
+                                        matchedDescription.Append(properties[j].Value.ToString());
+                                        descriptionWithPlaceholdersBuild.Append("%"+ (j+1).ToString());
                                         rankRegestry.Add(j, properties[j].Value.ToString());
                                         // Skips past the matched value. The loop's own increment
                                         // accounts for the minus one.
@@ -609,11 +609,11 @@ namespace EvtMgrs
                             if (i + properties[j].Value.ToString().Length <= description.Length)
                             {
                                 string compareStr = description.Substring(0, i + properties[j].Value.ToString().Length);
-                                if ((templatePlaceholder.ToString() + properties[j].Value.ToString()).Equals(compareStr))
+                                if ((matchedDescription.ToString() + properties[j].Value.ToString()).Equals(compareStr))
                                 {
                                     descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, properties[j].Value.ToString());
-                                    templatePlaceholder.Append(properties[j].Value.ToString());
-                                    descriptionWithoutPlaceholdersBuild.Append("%" + (j + 1).ToString());
+                                    matchedDescription.Append(properties[j].Value.ToString());
+                                    descriptionWithPlaceholdersBuild.Append("%" + (j + 1).ToString());
                                     rankRegestry.Add(j, properties[j].Value.ToString());
                                     i = i + properties[j].Value.ToString().Length - 1;
                                     found = true;
@@ -630,11 +630,11 @@ namespace EvtMgrs
                 {
                     foreach (var prop in rankRegestry)
                     {
-                        if (i + prop.Value.Length <= description.Length && (templatePlaceholder.ToString() + prop.Value).Equals(description.Substring(0, i + prop.Value.Length)))
+                        if (i + prop.Value.Length <= description.Length && (matchedDescription.ToString() + prop.Value).Equals(description.Substring(0, i + prop.Value.Length)))
                         {
                             descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, prop.Value);
-                            templatePlaceholder.Append(prop.Value);
-                            descriptionWithoutPlaceholdersBuild.Append("%" + (prop.Key + 1).ToString());
+                            matchedDescription.Append(prop.Value);
+                            descriptionWithPlaceholdersBuild.Append("%" + (prop.Key + 1).ToString());
                             i = i + prop.Value.Length - 1;
                             found = true;
                             break;
@@ -643,7 +643,7 @@ namespace EvtMgrs
                 }
             }
 
-            return descriptionWithoutPlaceholdersBuild.ToString();
+            return descriptionWithPlaceholdersBuild.ToString();
         }
 
         /// <summary>
