@@ -24,7 +24,7 @@ namespace EvtMgrs
 
         protected LANguardMgr languardEventMgr = null;
 
-        protected bool isIinitialized;
+        protected bool isInitialized;
 
         public LANDETROEventsMgr()
         {
@@ -33,9 +33,9 @@ namespace EvtMgrs
 
         public void Initialize()
         {
-            if (!isIinitialized)
+            if (!isInitialized)
             {
-                isIinitialized = true;
+                isInitialized = true;
             }
         }
 
