@@ -54,8 +54,7 @@ namespace EvtMgrs
 
             string parser = "";
 
-            int val = _eventID;
-            switch(val)
+            switch(_eventID)
             {
                 // These ids reset all tracking for the machine. Any handle ids seen before are
                 // dropped, so a later close cannot match an earlier open.
