@@ -109,7 +109,7 @@ namespace EvtMgrs
             DLibCommon.Interfaces.IDBase dBase = DLibConnector.DLibAPI.GetMainDBase();
             this.DatabaseID = dBase.Id;
 
-            DLibCommon.Interfaces.IDTable desccriptionsTable = null;
+            DLibCommon.Interfaces.IDTable descriptionsTable = null;
             DLibCommon.Row.DRow row = null;
 
             int qError;
@@ -125,15 +125,15 @@ namespace EvtMgrs
                 {
                     lstDescriptions.Clear();
 
-                    desccriptionsTable = dBase.GetTable("descriptions");
+                    descriptionsTable = dBase.GetTable("descriptions");
 
-                    queryID = DLibConnector.DLibAPI.TableAddQuery(desccriptionsTable, null, null,
+                    queryID = DLibConnector.DLibAPI.TableAddQuery(descriptionsTable, null, null,
                       out qError,
                       out errString, DLibCommon.Query.EvaluationPolicy.AlternateIndexOnly,
                       default(DLibCommon.Query.QueryCompileMode));
 
-                    desccriptionsTable.RunQuery(queryID, true);
-                    expectedResults = desccriptionsTable.QueryGetResultsCount(queryID);
+                    descriptionsTable.RunQuery(queryID, true);
+                    expectedResults = descriptionsTable.QueryGetResultsCount(queryID);
 
                     LANDETROLog.LogInfo("Found {0} descriptions in the database", expectedResults);
 
@@ -141,7 +141,7 @@ namespace EvtMgrs
                     int totalProcessed = 0;
                     if (expectedResults > 0)
                     {
-                        const int constagerSize = 10000;
+                        const int batchSize = 10000;
                         long restToAdd = expectedResults;
                         long _from = -1;
                         while (restToAdd > 0)
@@ -149,8 +149,8 @@ namespace EvtMgrs
                             // Rows are fetched in batches of at most 10000, using inclusive index
                             // ranges. For example, 25000 results are read as 0–9999, 10000–19999
                             // and 20000–24999.
-                            long countToAdd = restToAdd > constagerSize ? constagerSize : restToAdd;
-                            List<DRow> lstRowsOutOfDB = DLibConnector.DLibAPI.TableGetRows(desccriptionsTable, _from + 1, _from + countToAdd, queryID);
+                            long countToAdd = restToAdd > batchSize ? batchSize : restToAdd;
+                            List<DRow> lstRowsOutOfDB = DLibConnector.DLibAPI.TableGetRows(descriptionsTable, _from + 1, _from + countToAdd, queryID);
                             _from += countToAdd;
                             for (int i = 0; i < lstRowsOutOfDB.Count; i++)
                             {
@@ -251,7 +251,7 @@ namespace EvtMgrs
                     // was already cached are removed before the insert.
                     lstRows = DLibConnector.DLibAPI.MainDBaseCreateNRows("descriptions", lstNewDescriptions.Count);
                     
-                    int currentRoww = 0;
+                    int currentRow = 0;
                         
                     lock (lstDescriptions)
                     {
@@ -266,14 +266,14 @@ namespace EvtMgrs
                             }
                             else
                             {
-                                SaveDescriptionToInsertRowsList(lstRows, ce, currentRoww++);
+                                SaveDescriptionToInsertRowsList(lstRows, ce, currentRow++);
                             }
                         }
                     }
                     
-                    // After this, only the filled rows remain. currentRoww counts the entries that
+                    // After this, only the filled rows remain. currentRow counts the entries that
                     // were actually added.
-                    lstRows.RemoveRange(currentRoww, lstNewDescriptions.Count - currentRoww);
+                    lstRows.RemoveRange(currentRow, lstNewDescriptions.Count - currentRow);
                     lstRows.TrimExcess();
 
                     // Pending entries move to lstDescriptions and are cleared only once the insert
@@ -551,8 +551,8 @@ namespace EvtMgrs
         /// </summary>
         public static string AddPlaceHoldersToDescription(string descWithoutPlaceholders, string description, IList<EventProperty> properties)
         {
-            StringBuilder descriptionWithoutPlaceholdersBuild = new StringBuilder();
-            StringBuilder templatePlaceholder = new StringBuilder();
+            StringBuilder descriptionWithPlaceholdersBuild = new StringBuilder();
+            StringBuilder matchedDescription = new StringBuilder();
             Dictionary<int, string> rankRegestry = new Dictionary<int, string>();
             bool found = false;
 
@@ -564,8 +564,8 @@ namespace EvtMgrs
                     // share a prefix up to this point.
                     if (description.Substring(0, i + 1).Equals(descWithoutPlaceholders.Substring(0, i + 1)))
                     {
-                        descriptionWithoutPlaceholdersBuild.Append(description[i]);
-                        templatePlaceholder.Append(description[i]);
+                        descriptionWithPlaceholdersBuild.Append(description[i]);
+                        matchedDescription.Append(description[i]);
                         continue;
                     }
                     else
@@ -581,11 +581,11 @@ namespace EvtMgrs
                                 if (i + properties[j].Value.ToString().Length <= description.Length)
                                 {
                                     string compareStr = description.Substring(0, i + properties[j].Value.ToString().Length);
-                                    if ((templatePlaceholder.ToString() + properties[j].Value.ToString()).Equals(compareStr))
+                                    if ((matchedDescription.ToString() + properties[j].Value.ToString()).Equals(compareStr))
                                     {
                                         descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, properties[j].Value.ToString());
-                                        templatePlaceholder.Append(properties[j].Value.ToString());
-                                        descriptionWithoutPlaceholdersBuild.Append("%"+ (j+1).ToString());
+                                        matchedDescription.Append(properties[j].Value.ToString());
+                                        descriptionWithPlaceholdersBuild.Append("%"+ (j+1).ToString());
                                         rankRegestry.Add(j, properties[j].Value.ToString());
                                         // Skips past the matched value. The loop's own increment
                                         // accounts for the minus one.
@@ -609,11 +609,11 @@ namespace EvtMgrs
                             if (i + properties[j].Value.ToString().Length <= description.Length)
                             {
                                 string compareStr = description.Substring(0, i + properties[j].Value.ToString().Length);
-                                if ((templatePlaceholder.ToString() + properties[j].Value.ToString()).Equals(compareStr))
+                                if ((matchedDescription.ToString() + properties[j].Value.ToString()).Equals(compareStr))
                                 {
                                     descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, properties[j].Value.ToString());
-                                    templatePlaceholder.Append(properties[j].Value.ToString());
-                                    descriptionWithoutPlaceholdersBuild.Append("%" + (j + 1).ToString());
+                                    matchedDescription.Append(properties[j].Value.ToString());
+                                    descriptionWithPlaceholdersBuild.Append("%" + (j + 1).ToString());
                                     rankRegestry.Add(j, properties[j].Value.ToString());
                                     i = i + properties[j].Value.ToString().Length - 1;
                                     found = true;
@@ -630,11 +630,11 @@ namespace EvtMgrs
                 {
                     foreach (var prop in rankRegestry)
                     {
-                        if (i + prop.Value.Length <= description.Length && (templatePlaceholder.ToString() + prop.Value).Equals(description.Substring(0, i + prop.Value.Length)))
+                        if (i + prop.Value.Length <= description.Length && (matchedDescription.ToString() + prop.Value).Equals(description.Substring(0, i + prop.Value.Length)))
                         {
                             descWithoutPlaceholders = descWithoutPlaceholders.Insert(i, prop.Value);
-                            templatePlaceholder.Append(prop.Value);
-                            descriptionWithoutPlaceholdersBuild.Append("%" + (prop.Key + 1).ToString());
+                            matchedDescription.Append(prop.Value);
+                            descriptionWithPlaceholdersBuild.Append("%" + (prop.Key + 1).ToString());
                             i = i + prop.Value.Length - 1;
                             found = true;
                             break;
@@ -643,7 +643,7 @@ namespace EvtMgrs
                 }
             }
 
-            return descriptionWithoutPlaceholdersBuild.ToString();
+            return descriptionWithPlaceholdersBuild.ToString();
         }
 
         /// <summary>
