@@ -20,16 +20,16 @@ namespace CalvaTro.Services
 
             try
             {
-                Settings settingsAttempt2;
+                Settings loadedSettings;
                 using (TextReader reader = new StreamReader(filePath))
                 {
-                    settingsAttempt2 = (Settings)x.Deserialize(reader);
+                    loadedSettings = (Settings)x.Deserialize(reader);
                 }
 
                 // Configuration and Pages are required, while PageParts and MenuItems may be null.
-                if (settingsAttempt2 == null ||
-                    settingsAttempt2.Configuration == null ||
-                    settingsAttempt2.Configuration.Pages == null)
+                if (loadedSettings == null ||
+                    loadedSettings.Configuration == null ||
+                    loadedSettings.Configuration.Pages == null)
                 {
                     LANDETROLog.LogError("The configuration file " + filePath + " is invalid.");
 
@@ -37,7 +37,7 @@ namespace CalvaTro.Services
                     return false;
                 }
 
-                result = settingsAttempt2;
+                result = loadedSettings;
             }
             catch (FileNotFoundException ex)
             {
