@@ -13,7 +13,7 @@ namespace CalvaTro.UI
     [Designer(typeof(System.Windows.Forms.Design.ParentControlDesigner))]
     public partial class NavigationPanel : UserControl
     {
-        private int nTest = 0;
+        private int titleSetCount = 0;
 
         public NavigationPanel()
         {
@@ -34,7 +34,7 @@ namespace CalvaTro.UI
             set
             {
                 this.labelTitle.Text = value;
-                nTest++;
+                titleSetCount++;
             }
         }
 
