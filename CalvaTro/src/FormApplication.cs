@@ -208,9 +208,9 @@ namespace CalvaTro
 
                 // Any state other than normal, minimized included, is restored first so the window
                 // is visible when brought forward.
-                if (wPlacementInfo.showCmd != (int)ApiUtils.SW_NORMAL)
+                if (wPlacementInfo.showCmd != ApiUtils.SW_NORMAL)
                 {
-                    wPlacementInfo.showCmd = (int)ApiUtils.SW_RESTORE;
+                    wPlacementInfo.showCmd = ApiUtils.SW_RESTORE;
                     ApiUtils.SetWindowPlacement(hWnd, ref wPlacementInfo);
                 }
 
