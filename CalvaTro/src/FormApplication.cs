@@ -292,9 +292,7 @@ namespace CalvaTro
 
         private string GetEsmAdministratorName()
         {
-            string esmAdmin = NSESMSettings.NSAdvancedSettings.NSUsersAndGroups.O_UsersAndGroups.EventsManagerAdministrator;
-
-            return esmAdmin;
+            return NSESMSettings.NSAdvancedSettings.NSUsersAndGroups.O_UsersAndGroups.EventsManagerAdministrator;
         }
 
         /// <summary>

@@ -272,7 +272,7 @@ namespace CalvaTro.UI
 
         private void DownloadNewerBuild(object sender, EventArgs e)
 		{
-            Process p = Process.Start(productInformation.DownloadLocation);            
+            Process.Start(productInformation.DownloadLocation);            
       	}
 
         /// <summary>
