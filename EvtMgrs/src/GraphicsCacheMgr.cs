@@ -510,8 +510,8 @@ namespace EvtMgrs
                     // still not repeated for another 60 seconds.
                     GraphicsCacheMgr.lastCRMICheck = DateTime.Now;
                     // The lock is held while Keys is enumerated. A synchronized Hashtable does not
-                    // protect enumeration from writes made on other threads, and line 479 takes
-                    // the same lock.
+                    // protect enumeration from writes made on other threads, and the write to the
+                    // cache further down takes the same lock.
                     lock (cacheComputerGroupInfo)
                     {
                         // Every cached computer is queried again here, but the results are not
