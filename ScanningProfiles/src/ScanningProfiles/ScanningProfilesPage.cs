@@ -1060,7 +1060,7 @@ namespace ScanningProfiles
             // The ProcessingRules.Windows policy is a bit mask. Bits 1 and 2 (mask 3) are needed
             // to create or edit, and bits 1, 2 and 4 (mask 7) to delete. Example: a policy of 3
             // can create but cannot delete.
-            bool operationAllowed = (((int)userRights.GetRightPolicy("ProcessingRules.Windows") & 3) == 3);
+            bool operationAllowed = ((userRights.GetRightPolicy("ProcessingRules.Windows") & 3) == 3);
             if (!operationAllowed)
             {
                 MsgBox.Show(ScanningProfiles.Properties.Resources.NotEnoughRights, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -1070,7 +1070,7 @@ namespace ScanningProfiles
 
         private bool CanDeleteFolder()
         {
-            bool operationAllowed = (((int)userRights.GetRightPolicy("ProcessingRules.Windows") & 7) == 7);
+            bool operationAllowed = ((userRights.GetRightPolicy("ProcessingRules.Windows") & 7) == 7);
             if (!operationAllowed)
             {
                 MsgBox.Show(ScanningProfiles.Properties.Resources.NotEnoughRights, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -1087,7 +1087,7 @@ namespace ScanningProfiles
         {
             // Same mask as CanCreateFolder. The message appears only when showMessage is set, so
             // the quiet overload can be used to set read-only mode on dialogs.
-            bool operationAllowed = (((int)userRights.GetRightPolicy("ProcessingRules.Windows") & 3) == 3);
+            bool operationAllowed = ((userRights.GetRightPolicy("ProcessingRules.Windows") & 3) == 3);
             if (!operationAllowed)
             {
                 if( showMessage )
@@ -1098,7 +1098,7 @@ namespace ScanningProfiles
 
         private bool CanDeleteRule()
         {
-            bool operationAllowed = (((int)userRights.GetRightPolicy("ProcessingRules.Windows") & 7) == 7); 
+            bool operationAllowed = ((userRights.GetRightPolicy("ProcessingRules.Windows") & 7) == 7); 
             if (!operationAllowed)
             {
                 MsgBox.Show(ScanningProfiles.Properties.Resources.NotEnoughRights, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
