@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 using selmcrmi.RulesConfig;
@@ -145,7 +144,7 @@ namespace ScanningProfiles
             // propertyPageHeader1
             // 
             resources.ApplyResources(this.propertyPageHeader1, "propertyPageHeader1");
-            this.propertyPageHeader1.Image = (Image)ScanningProfiles.Properties.Resources.icoFolder;
+            this.propertyPageHeader1.Image = ScanningProfiles.Properties.Resources.icoFolder;
             this.propertyPageHeader1.Name = "propertyPageHeader1";
             this.propertyPageHeader1.TabStop = false;
             // 
