@@ -2237,7 +2237,7 @@ namespace ScanningProfiles
             CreateFolder();
         }
         #region -= DRAG AND DROP SUPPORT =-
-        private RuleFolder GetSelectedRuleFolder()
+        private RuleFolder GetSelectedRootFolder()
         {
             TreeNode currentFolder = navRuleFolders.SelectedNode;
             while (currentFolder.Parent != null)
