@@ -877,22 +877,22 @@ namespace ScanningProfiles
                 }
                 //Select rule message was received
                 LANDETROLog.LogInfo("Select rule message was received");
-                selmcrmi.RulesConfig.Rule rule1 = (selmcrmi.RulesConfig.Rule)list[0];
-                SearchRuleInAllFolders(rule1.Name);
+                selmcrmi.RulesConfig.Rule ruleToSelect = (selmcrmi.RulesConfig.Rule)list[0];
+                SearchRuleInAllFolders(ruleToSelect.Name);
             }
             if (string.Compare("editRule", method, true) == 0)
             {
                 //Edit rule message was received
-                selmcrmi.RulesConfig.Rule rule2 = (selmcrmi.RulesConfig.Rule)list[0];
+                selmcrmi.RulesConfig.Rule ruleToEdit = (selmcrmi.RulesConfig.Rule)list[0];
                 LANDETROLog.LogInfo("Edit rule message was received");
                 List<Rule> rules = new List<Rule>();
-                rules.Add(rule2);
+                rules.Add(ruleToEdit);
                 if (userRights == null)
                 {
                     userRights = (UserRightsPolicy)Framework.GetSharedObject("loginUserRightsPolicy");
                 }
                 // the dialog takes the mandatory log format from the selected folder: the rule's own
-                SelectFolder(rule2.FolderId, null);
+                SelectFolder(ruleToEdit.FolderId, null);
                 EditRules(rules);
             }
 
