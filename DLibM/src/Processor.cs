@@ -2425,8 +2425,8 @@ namespace DLibM
             Program.DisplayProgressInfo(9, 2, 15, "Import Syslog Events", "");
             Console.WriteLine("Imports from DLib(v1) syslog have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) syslog have been initiated.");
-            DTable olDTable = dBase.GetTable("syslog");
-            this.ImportFromDlibSyslog(olDTable, dTable);
+            DTable oldTable = dBase.GetTable("syslog");
+            this.ImportFromDlibSyslog(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) syslog has finished being imported.");
             Console.WriteLine("Dlib(v1) syslog has finished being imported.");
 
@@ -2437,8 +2437,8 @@ namespace DLibM
 
             DTable w3CExtraTable = dBase.GetTable("w3c fields");
             var w3CMapper = DLibW3CExtraFieldsMapper(w3CExtraTable);
-            olDTable = dBase.GetTable("w3c");
-            this.ImportFromDlibW3C(olDTable, dTable, w3CMapper);
+            oldTable = dBase.GetTable("w3c");
+            this.ImportFromDlibW3C(oldTable, dTable, w3CMapper);
 
             LANDETROLog.LogInfo("Dlib(v1) text logs has finished being imported.");
             Console.WriteLine("Dlib(v1) text logs has finished being imported.");
@@ -2447,41 +2447,41 @@ namespace DLibM
             Program.DisplayProgressInfo(9, 4, 35, "Import SNMP Events", "");
             Console.WriteLine("Imports from DLib(v1) snmp traps have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) snmp traps have been initiated.");
-            olDTable = dBase.GetTable("snmp traps");
-            this.ImportFromDlibSnmp(olDTable, dTable);
+            oldTable = dBase.GetTable("snmp traps");
+            this.ImportFromDlibSnmp(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) snmp traps has finished being imported.");
             Console.WriteLine("Dlib(v1) snmp traps has finished being imported.");
 
             Program.DisplayProgressInfo(9, 5, 45, "Import Oracle Events", "");
             Console.WriteLine("Imports from DLib(v1) oracle have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) oracle have been initiated.");
-            olDTable = dBase.GetTable("oracle");
-            this.ImportFromDlibOracle(olDTable, dTable);
+            oldTable = dBase.GetTable("oracle");
+            this.ImportFromDlibOracle(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) oracle has finished being imported.");
             Console.WriteLine("Dlib(v1) oracle has finished being imported.");
 
             Program.DisplayProgressInfo(9, 6, 55, "Import Windows Events", "");
             Console.WriteLine("Imports from DLib(v1) windows events have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) windows events been initiated.");
-            olDTable = dBase.GetTable("evt");
-            this.ImportFromDlibEvt(olDTable, dTable);
+            oldTable = dBase.GetTable("evt");
+            this.ImportFromDlibEvt(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) windows events have finished being imported.");
             Console.WriteLine("Dlib(v1) windows events have finished being imported.");
 
             Program.DisplayProgressInfo(9, 7, 65, "Import SQL Events", "");
             Console.WriteLine("Imports from DLib(v1) sql have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) sql have been initiated.");
-            olDTable = dBase.GetTable("sql");
-            this.ImportFromDlibSql(olDTable, dTable);
+            oldTable = dBase.GetTable("sql");
+            this.ImportFromDlibSql(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) sql has finished being imported.");
             Console.WriteLine("Dlib(v1) sql has finished being imported.");
 
             Program.DisplayProgressInfo(9, 8, 75, "Import Descriptions fot Events", "");
             Console.WriteLine("Imports from DLib(v1) descriptions have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) descriptions have been initiated.");
-            olDTable = dBase.GetTable("descriptions");
+            oldTable = dBase.GetTable("descriptions");
             dTable = db.GetTable("descriptions");
-            ImportFromDlibDescriptions(olDTable, dTable);
+            ImportFromDlibDescriptions(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) descriptions have finished being imported.");
             Console.WriteLine("Dlib(v1) descriptions have finished being imported.");
 
