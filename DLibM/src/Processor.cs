@@ -1775,11 +1775,11 @@ namespace DLibM
                             rowsToInsert.Add(this.CreateEventRow());
                             rowsToInsert[pos].SetValue("log format", ByteConverter.ToByteArray("oracle"));                            // log format - oracle
                             // timestamp is the only parameter within Oracle events which is unique
-                            var x = ((DateTime)reader["TIMESTAMP"]).Date;
-                            rowsToInsert[pos].SetValue("date", ByteConverter.ToByteArray(x));                                         // date
-                            var z = (DateTime)reader["TIMESTAMP"];                                                                    // time - set relative to the UTC
-                            DateTime y = new DateTime(1980, 1, 1, z.Hour, z.Minute, z.Second);
-                            rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(y));                                         // time
+                            var date = ((DateTime)reader["TIMESTAMP"]).Date;
+                            rowsToInsert[pos].SetValue("date", ByteConverter.ToByteArray(date));                                      // date
+                            var timestamp = (DateTime)reader["TIMESTAMP"];                                                            // time - set relative to the UTC
+                            DateTime time = new DateTime(1980, 1, 1, timestamp.Hour, timestamp.Minute, timestamp.Second);
+                            rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(time));                                      // time
                             rowsToInsert[pos].SetValue("action", ByteConverter.ToByteArray(reader["ACTION"].ToString()));             // action           
                             this.ProccessStandardColumns(ref rowsToInsert, ref reader, pos, columns, table);
                             if (record % this.m_maxrecords == 0)
