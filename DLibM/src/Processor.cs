@@ -5687,18 +5687,18 @@ namespace DLibM
 
                     // parse string until end -> "
                     int localPos = 0;
-                    bool marquee = true;
+                    bool inQuotes = true;
                     do
                     {
                         if (sourceStr[pos + localPos] == '"')
                         {
                             if (localPos == 0) // no string before -> "
                             {
-                                marquee = false;
+                                inQuotes = false;
                             }
                             else if (sourceStr[pos + localPos - 1] != '\\')// \"
                             {
-                                marquee = false;
+                                inQuotes = false;
                             }
                             else
                             {
@@ -5711,7 +5711,7 @@ namespace DLibM
                         }
                         localPos++;
 
-                    } while (marquee);
+                    } while (inQuotes);
 
                     // Skips the closing quote and the separator that follows it.
                     pos += localPos + 1; // localPos is the ending distance between start -> end marks of '"'
