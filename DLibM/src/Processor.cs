@@ -5556,15 +5556,14 @@ namespace DLibM
                     totalTasks = (double)rowCount / (double)maxRecordsToInsert;
                     totalTasks = Math.Ceiling(totalTasks);
                     double step = 100.0 / totalTasks;
-                    double step2 = step;
-                    progressPercent = step2;
+                    progressPercent = step;
                     long length = readBinary.BaseStream.Length;
                     // Stops at end of stream or once as many matching rows have been inserted as
                     // the header count.
                     while (readBinary.BaseStream.Position < length && rowCount > insertedRows)
                     {
                         finishedTasks++;
-                        progressPercent += step2;
+                        progressPercent += step;
                         tableName = readBinary.ReadString();
                         switch (tableName)
                         {
@@ -5622,11 +5621,7 @@ namespace DLibM
                                 rowsToInsert.Add(insertRow);
                                 if (index2 % maxRecordsToInsert == 0)
                                 {
-                                    int totalTasks1 = (int)totalTasks;
-                                    int progressPercent1 = (int)Math.Min(totalTasks, (double)finishedTasks);
-                                    int progressPercent2 = (int)progressPercent;
-                                    string progressText2 = "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !";
-                                    Program.DisplayProgressInfo(totalTasks1, progressPercent1, progressPercent2, progressText2, "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
+                                    Program.DisplayProgressInfo((int)totalTasks, (int)Math.Min(totalTasks, (double)finishedTasks), (int)progressPercent, "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !", "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
                                     this.FillTable(workingTable, rowsToInsert, insertedRows);
                                     rowsToInsert.Clear();
                                     rowsToInsert = new List<DRow>();
@@ -5636,11 +5631,7 @@ namespace DLibM
 
                         if (rowsToInsert.Count > 0)
                         {
-                            var totalTasks1 = (int)totalTasks;
-                            var progressPercent1 = (int)Math.Min(totalTasks, (double)finishedTasks);
-                            var progressPercent2 = (int)progressPercent;
-                            string progressText2 = "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !";
-                            Program.DisplayProgressInfo(totalTasks1, progressPercent1, progressPercent2, progressText2, "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
+                            Program.DisplayProgressInfo((int)totalTasks, (int)Math.Min(totalTasks, (double)finishedTasks), (int)progressPercent, "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !", "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
                             this.FillTable(workingTable, rowsToInsert, insertedRows);
                         }
 
