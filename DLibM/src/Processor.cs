@@ -5549,9 +5549,9 @@ namespace DLibM
                     {
                         Console.WriteLine("Version is: {0}", version.ToString());
                     }
-                    string index_String = "";
+                    string lastTableName = "";
 
-                    int index2 = 0;
+                    int tableRowCount = 0;
                     rowCount = readBinary.ReadInt64();
                     totalTasks = (double)rowCount / (double)maxRecordsToInsert;
                     totalTasks = Math.Ceiling(totalTasks);
@@ -5575,14 +5575,14 @@ namespace DLibM
                                 break;
                         }
 
-                        // index2 counts the rows of the current table and restarts when the table
-                        // name changes, so batches never mix tables.
-                        if (tableName.CompareTo(index_String) != 0)
+                        // tableRowCount counts the rows of the current table and restarts when the
+                        // table name changes, so batches never mix tables.
+                        if (tableName.CompareTo(lastTableName) != 0)
                         {
-                            index2 = 0;
+                            tableRowCount = 0;
                         }
 
-                        index_String = tableName;
+                        lastTableName = tableName;
                         DTableInfo info = workingTable.Info;
                         LANDETROLog.LogInfo("Table name is: {0}", tableName.ToString());
                         Console.WriteLine("Table name is: {0}", tableName.ToString());
@@ -5607,7 +5607,7 @@ namespace DLibM
                             if (filterEval.IsMatch(rowToCopy))
                             {
                                 insertedRows++;
-                                index2++;
+                                tableRowCount++;
                                 if ("descriptions" == tableName)
                                 {
                                     insertRow = workingTable.NewRow();
@@ -5619,7 +5619,7 @@ namespace DLibM
                                 
                                 insertRow.FromDataRow(rowToCopy, m_evtTableInfo, workingTable);
                                 rowsToInsert.Add(insertRow);
-                                if (index2 % maxRecordsToInsert == 0)
+                                if (tableRowCount % maxRecordsToInsert == 0)
                                 {
                                     Program.DisplayProgressInfo((int)totalTasks, (int)Math.Min(totalTasks, (double)finishedTasks), (int)progressPercent, "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !", "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
                                     this.FillTable(workingTable, rowsToInsert, insertedRows);
