@@ -684,12 +684,12 @@ namespace DLibM
                         #endregion
                         case TypeCode.Double:
                             {
-                                curAppendedRow[sqlColName] = (Double)((Double)values[i]);
+                                curAppendedRow[sqlColName] = (Double)values[i];
                                 break;
                             }
                         case TypeCode.DateTime:
                             {
-                                curAppendedRow[sqlColName] = (DateTime)((DateTime)values[i]);
+                                curAppendedRow[sqlColName] = (DateTime)values[i];
                                 break;
                             }
                         case TypeCode.String:

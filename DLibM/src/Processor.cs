@@ -799,7 +799,7 @@ namespace DLibM
                             value = m_sqlLegacyNameMap[value];
                         }
                         int colnumber = this.GetColumnNumber(value);
-                        DColInfo info = this.GetColumnInfo((int)colnumber);
+                        DColInfo info = this.GetColumnInfo(colnumber);
                         object tmp = reader[column.ColumnName];
                         if (value == "trap data")
                         {
@@ -914,7 +914,7 @@ namespace DLibM
                     if (m_nameMap.ContainsKey(column.ColumnName))
                     {
                         int colnumber = this.GetColumnNumber(m_nameMap[column.ColumnName]);
-                        DColInfo info = this.GetColumnInfo((int)colnumber);
+                        DColInfo info = this.GetColumnInfo(colnumber);
                         object tmp = reader[column.ColumnName];
                         if (column.ColumnName.ToLowerInvariant().Equals("w3celf_id") && m_w3celfs.ContainsKey(tmp.ToString()))
                         {
@@ -5074,7 +5074,7 @@ namespace DLibM
                 // Example: 2500 records give 3 tasks, each about 33.3% of the progress bar.
                 totalTasks = (double)totalRecords / (double)maxRecordsToInsert;
                 totalTasks = Math.Ceiling(totalTasks);
-                insertPercent = (double)100 / (double)totalTasks;
+                insertPercent = (double)100 / totalTasks;
                 writeBinary = new BinaryWriter(stream);
                 writeBinary.Write(m_RWToFileVersionNo);
                 writeBinary.Write(totalRecords);
