@@ -297,9 +297,7 @@ namespace DLibM
 
         private static IDBase GetDatabase()
         {
-            IDBase dbase = GetDLibDb();
-
-            return dbase;
+            return GetDLibDb();
         }
 
         private static IDBase GetDLibDb()
@@ -371,9 +369,7 @@ namespace DLibM
         {
             string cmd = "select * from " + tableName;
             SqlCommand query = new SqlCommand(cmd, conn);
-            SqlDataReader reader = query.ExecuteReader();
-
-            return reader;
+            return query.ExecuteReader();
         }
 
         /// <summary>
@@ -4937,9 +4933,7 @@ namespace DLibM
             string rowRegex = @";r:\d+,";
             string[] literalData = Regex.Split(rowData, rowsRegex);
             string[] rows = Regex.Split(literalData[1], rowRegex);
-            var newRows = (from element in rows where element != "" select element).ToArray();
-
-            return newRows;
+            return (from element in rows where element != "" select element).ToArray();
         }
 
         /// <summary>
@@ -4973,9 +4967,7 @@ namespace DLibM
 
         private static selmcrmi.DbStructure.LogTableInfo GetTableInfo(string tableName)
         {
-            selmcrmi.DbStructure.LogTableInfo tableInfo = selmcrmi.DbStructure.DbStructureInfo.GetLogTableInfoByName(tableName);
-
-            return tableInfo;
+            return selmcrmi.DbStructure.DbStructureInfo.GetLogTableInfoByName(tableName);
         }
 
         /// <summary>
