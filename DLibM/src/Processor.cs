@@ -3169,14 +3169,14 @@ namespace DLibM
                 List<DRow> rowsToInsert = new List<DRow>();
                 bool anon = false;
                 short anonColNo = 0;
-                short extTagRowNo = 0;
+                short extTagColNo = 0;
                 List<int> anonCols = new List<int>();
                 if (m_Anonymized)
                 {
                     anonColNo = tableOut.Info.GetColNoByName("anon fields");
                 }
 
-                extTagRowNo = tableOut.Info.GetColNoByName("ext tags");
+                extTagColNo = tableOut.Info.GetColNoByName("ext tags");
                 long numberOfRecords = tableOut.RowCount;
                 long i = 0, index = 0;
                 while (i < numberOfRecords)
@@ -3205,7 +3205,7 @@ namespace DLibM
                         {
                             colname = tableOut.Info.GetColumnName((ushort)k);
                             var value = row.Values[k];
-                            if (k != (int)extTagRowNo)
+                            if (k != (int)extTagColNo)
                             {
                                 if (!m_ignoredColumns.Contains(colname.ToLowerInvariant()))
                                 {
@@ -3300,7 +3300,7 @@ namespace DLibM
                             }
                             else
                             {
-                                var extraFields = ByteConverter.ToString(row.Values[(int)extTagRowNo]);
+                                var extraFields = ByteConverter.ToString(row.Values[(int)extTagColNo]);
                                 if (anon)
                                 {
                                     extraFields = this.DecryptExtraField(extraFields, anonCols);
