@@ -2511,7 +2511,7 @@ namespace DLibM
             List<DRow> newRows = new List<DRow>();
             bool isAnon = false;
             bool canFillExt = true;
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             string colName = string.Empty;
             string tabName = string.Empty;
             short anonColNo = 0;
@@ -2572,19 +2572,19 @@ namespace DLibM
                             {
                                 if (m_nameMap.ContainsKey(colName))
                                 {
-                                    curTabName = m_nameMap[colName];
-                                    if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                    newColName = m_nameMap[colName];
+                                    if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                     {
-                                        curTabName = m_sqlLegacyNameMap[curTabName];
+                                        newColName = m_sqlLegacyNameMap[newColName];
                                     }
 
-                                    switch (curTabName)
+                                    switch (newColName)
                                     {
                                         case "importance":
                                         case "in work hours":
                                             // These columns are stored as one byte in the older
                                             // format and widened to Int32 here.
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                             break;
                                         case "isadmin":
                                             //store that value
@@ -2602,28 +2602,28 @@ namespace DLibM
                                             byte bValue;
                                             if (byte.TryParse(newvalue, out bValue))
                                             {
-                                                newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                                newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                             }
 
                                             break;
                                         default:
                                             if (isAnon)
                                             {
-                                                if (m_evtFieldsAnonymized.Contains(curTabName))
+                                                if (m_evtFieldsAnonymized.Contains(newColName))
                                                 {
                                                     string newValueString = string.Empty;
                                                     newValueString = ByteConverter.ToString(value);
                                                     newValueString = EncryptionApi.DecryptStringForAnon(newValueString);
-                                                    newRow.SetValue(curTabName, newValueString);
+                                                    newRow.SetValue(newColName, newValueString);
                                                 }
                                                 else
                                                 {
-                                                    newRow.SetValue(curTabName, value);
+                                                    newRow.SetValue(newColName, value);
                                                 }
                                             }
                                             else
                                             {
-                                                newRow.SetValue(curTabName, value);
+                                                newRow.SetValue(newColName, value);
                                             }
 
                                             break;
@@ -2734,7 +2734,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2756,19 +2756,19 @@ namespace DLibM
                         {
                             if (m_nameMap.ContainsKey(colname))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "severity":
                                     case "facility":
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2786,12 +2786,12 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -2817,7 +2817,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2859,17 +2859,17 @@ namespace DLibM
                             var value = row.Values[k];
                             if (m_nameMap.ContainsKey(tableOut.Info.GetColumnName((ushort)k)))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2887,12 +2887,12 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -2919,7 +2919,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2941,18 +2941,18 @@ namespace DLibM
                         {
                             if (m_nameMap.ContainsKey(colname))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "snmp version":
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2970,15 +2970,15 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     case "trap data":
-                                        newRow.SetValue(curTabName, ConvertTrapDataFormat(ByteConverter.ToString(value)));
+                                        newRow.SetValue(newColName, ConvertTrapDataFormat(ByteConverter.ToString(value)));
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -3007,7 +3007,7 @@ namespace DLibM
             bool anon = false;
             short anonColNum = 0;
             string colName = string.Empty;
-            string curTableName = string.Empty;
+            string newColName = string.Empty;
             try
             {
                 List<DRow> rowsToInsert = new List<DRow>();
@@ -3040,13 +3040,13 @@ namespace DLibM
                                 if (m_nameMap.ContainsKey(colName))
                                 {
                                     // this is a legacy column, the name has changed
-                                    curTableName = m_nameMap[colName];
-                                    if (m_sqlLegacyNameMap.ContainsKey(curTableName))
+                                    newColName = m_nameMap[colName];
+                                    if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                     {
-                                        curTableName = m_sqlLegacyNameMap[curTableName];
+                                        newColName = m_sqlLegacyNameMap[newColName];
                                     }
 
-                                    switch (curTableName)
+                                    switch (newColName)
                                     {
                                         case "in work hours":
                                             replicatedRow.SetValue("in work hours", ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
@@ -3069,7 +3069,7 @@ namespace DLibM
                                             byte bValue;
                                             if (byte.TryParse(newvalue, out bValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(bValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                             }
 
                                             break;
@@ -3085,14 +3085,14 @@ namespace DLibM
                                         case "instance number":
                                         case "scn":
                                         case "dbid":
-                                            replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray((long)ByteConverter.ToInt32(value)));
+                                            replicatedRow.SetValue(newColName, ByteConverter.ToByteArray((long)ByteConverter.ToInt32(value)));
                                             break;
                                         case "duration":
                                             int intvalue = ByteConverter.ToInt32(value);
                                             long convertedValue;
                                             if (long.TryParse(intvalue.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
@@ -3100,7 +3100,7 @@ namespace DLibM
                                             int databaseId = ByteConverter.ToInt32(value);
                                             if (long.TryParse(databaseId.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
@@ -3108,28 +3108,28 @@ namespace DLibM
                                             int transactionId = ByteConverter.ToInt32(value);
                                             if (long.TryParse(transactionId.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
                                         default:
                                             if (anon)
                                             {
-                                                if (m_oracleFieldsAnonymized.Contains(curTableName))
+                                                if (m_oracleFieldsAnonymized.Contains(newColName))
                                                 {
                                                     string newvalueString = string.Empty;
                                                     newvalueString = ByteConverter.ToString(value);
                                                     newvalueString = EncryptionApi.DecryptStringForAnon(newvalueString);
-                                                    replicatedRow.SetValue(curTableName, newvalueString);
+                                                    replicatedRow.SetValue(newColName, newvalueString);
                                                 }
                                                 else
                                                 {
-                                                    replicatedRow.SetValue(curTableName, value);
+                                                    replicatedRow.SetValue(newColName, value);
                                                 }
                                             }
                                             else
                                             {
-                                                replicatedRow.SetValue(curTableName, value);
+                                                replicatedRow.SetValue(newColName, value);
                                             }
 
                                             break;
@@ -3163,7 +3163,7 @@ namespace DLibM
         private void ImportFromDlibSql(DTable tableOut, IDTable tableIn)
         {
             string colname = string.Empty;
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             try
             {
                 List<DRow> rowsToInsert = new List<DRow>();
@@ -3211,13 +3211,13 @@ namespace DLibM
                                 {
                                     if (m_nameMap.ContainsKey(colname))
                                     {
-                                        curTabName = m_nameMap[colname];
-                                        if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                        newColName = m_nameMap[colname];
+                                        if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                         {
-                                            curTabName = m_sqlLegacyNameMap[curTabName];
+                                            newColName = m_sqlLegacyNameMap[newColName];
                                         }
 
-                                        switch (curTabName)
+                                        switch (newColName)
                                         {
                                             case "importance":
                                                 newRow.SetValue("importance", ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
@@ -3244,7 +3244,7 @@ namespace DLibM
                                                 byte bValue;
                                                 if (byte.TryParse(newvalue, out bValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                                 }
 
                                                 break;
@@ -3253,7 +3253,7 @@ namespace DLibM
                                                 long convertedValue;
                                                 if (long.TryParse(intvalue.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3261,7 +3261,7 @@ namespace DLibM
                                                 int databaseId = ByteConverter.ToInt32(value);
                                                 if (long.TryParse(databaseId.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3269,7 +3269,7 @@ namespace DLibM
                                                 int transactionId = ByteConverter.ToInt32(value);
                                                 if (long.TryParse(transactionId.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3281,16 +3281,16 @@ namespace DLibM
                                                         string newvalueString = string.Empty;
                                                         newvalueString = ByteConverter.ToString(value);
                                                         newvalueString = EncryptionApi.DecryptStringForAnon(newvalueString);
-                                                        newRow.SetValue(curTabName, newvalueString);
+                                                        newRow.SetValue(newColName, newvalueString);
                                                     }
                                                     else
                                                     {
-                                                        newRow.SetValue(curTabName, value);
+                                                        newRow.SetValue(newColName, value);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    newRow.SetValue(curTabName, value);
+                                                    newRow.SetValue(newColName, value);
                                                 }
 
                                                 break;
