@@ -780,7 +780,7 @@ namespace DLibM
         /// </summary>
         private void ProccessStandardColumns(ref List<DRow> rows, ref SqlDataReader reader, int pos, DataColumnCollection columns, IDTable table)
         {
-            string value = string.Empty;
+            string colName = string.Empty;
             // the record is complete, we should process the std tags
             foreach (DataColumn column in columns)
             {
@@ -789,15 +789,15 @@ namespace DLibM
                     if (m_nameMap.ContainsKey(column.ColumnName))
                     {
                         // apply any mandated value changes
-                        value = m_nameMap[column.ColumnName];
-                        if (m_sqlLegacyNameMap.ContainsKey(value))
+                        colName = m_nameMap[column.ColumnName];
+                        if (m_sqlLegacyNameMap.ContainsKey(colName))
                         {
-                            value = m_sqlLegacyNameMap[value];
+                            colName = m_sqlLegacyNameMap[colName];
                         }
-                        int colnumber = this.GetColumnNumber(value);
+                        int colnumber = this.GetColumnNumber(colName);
                         DColInfo info = this.GetColumnInfo(colnumber);
                         object tmp = reader[column.ColumnName];
-                        if (value == "trap data")
+                        if (colName == "trap data")
                         {
                             // Trap data is stored in its converted form, which the typed branches
                             // below do not overwrite.
@@ -807,11 +807,11 @@ namespace DLibM
                         {
                             if (tmp is int)
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((int)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((int)tmp));
                             }
                             else
                             { 
-                                rows[pos].SetValue(value, 0);
+                                rows[pos].SetValue(colName, 0);
                             }
                         }
                         else if (info.Type == TypeCode.Byte)
@@ -820,7 +820,7 @@ namespace DLibM
                             {
                                 // isadmin turns "0" or empty into 0 and anything else into 1,
                                 // before the byte parse.
-                                if (value == "isadmin")
+                                if (colName == "isadmin")
                                 {
                                     if (tmp.ToString() == "0" || tmp.ToString() == "")
                                     {
@@ -841,12 +841,12 @@ namespace DLibM
                                 byte byteValue;
                                 if (byte.TryParse(tmp.ToString(), out byteValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(byteValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(byteValue));
                                 }
                             }
                             else
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((byte)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((byte)tmp));
                             }
                         }
                         else if (info.Type == TypeCode.Int64)
@@ -856,14 +856,14 @@ namespace DLibM
                             {
                                 if (long.TryParse(tmp.ToString(), out longValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else
                             {
                                 if (long.TryParse(tmp.ToString(), out longValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                         }
@@ -873,18 +873,18 @@ namespace DLibM
                             // cast is reached only when a value exists.
                             if (!string.IsNullOrEmpty(tmp.ToString()))
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((DateTime)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((DateTime)tmp));
                             }
                         }
                         else if (info.Type == TypeCode.String)
                         {
-                            rows[pos].SetValue(value, ByteConverter.ToByteArray(tmp.ToString()));
+                            rows[pos].SetValue(colName, ByteConverter.ToByteArray(tmp.ToString()));
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    LANDETROLog.LogError("Cannot process column: {0} {1}", value, ex.Message);
+                    LANDETROLog.LogError("Cannot process column: {0} {1}", colName, ex.Message);
                 }
             }
         }
@@ -3611,7 +3611,7 @@ namespace DLibM
             string value = string.Empty;
             string columnNumber = string.Empty;
             string fieldName = string.Empty;
-            string logName = string.Empty;
+            string colName = string.Empty;
             try
             {
                 // the record is complete, we should process the std tags
@@ -3624,14 +3624,14 @@ namespace DLibM
                         if (m_nameMap.ContainsKey(splitHeader[0]))
                         {
                             // apply any mandated value changes
-                            logName = m_nameMap[splitHeader[0]];
-                            if (m_sqlLegacyNameMap.ContainsKey(logName))
+                            colName = m_nameMap[splitHeader[0]];
+                            if (m_sqlLegacyNameMap.ContainsKey(colName))
                             {
-                                logName = m_sqlLegacyNameMap[logName];
+                                colName = m_sqlLegacyNameMap[colName];
                             }
 
                             value = this.SanitizeString(splitHeader[1]);
-                            int colnumber = this.GetColumnNumber(logName);
+                            int colnumber = this.GetColumnNumber(colName);
                             columnNumber = colnumber.ToString();
                             info = this.GetColumnInfo(colnumber);
                             if (info.Name == "trap data")
@@ -3645,14 +3645,14 @@ namespace DLibM
                                 int intValue;
                                 if (int.TryParse(value, out intValue))
                                 {
-                                    rows[pos].SetValue(logName, ByteConverter.ToByteArray(intValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(intValue));
                                 }
                             }
                             else if (info.Type == TypeCode.Byte)
                             {
                                 if (value != null)
                                 {
-                                    if (logName == "isadmin")
+                                    if (colName == "isadmin")
                                     {
                                         if (value.ToString() == "0" || value.ToString() == "")
                                         {
@@ -3672,7 +3672,7 @@ namespace DLibM
                                     byte byteValue;
                                     if (byte.TryParse(value.ToString(), out byteValue))
                                     {
-                                        rows[pos].SetValue(logName, ByteConverter.ToByteArray(byteValue));
+                                        rows[pos].SetValue(colName, ByteConverter.ToByteArray(byteValue));
                                     }
                                 }
                             }
@@ -3681,7 +3681,7 @@ namespace DLibM
                                 long longValue;
                                 if (long.TryParse(value, out longValue))
                                 {
-                                    rows[pos].SetValue(logName, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else if (info.Type == TypeCode.DateTime)
@@ -3714,7 +3714,7 @@ namespace DLibM
                             }
                             else if (info.Type == TypeCode.String)
                             {
-                                rows[pos].SetValue(logName, ByteConverter.ToByteArray(value.ToString()));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray(value.ToString()));
                             }
                         }
                     }
