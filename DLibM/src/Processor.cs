@@ -689,7 +689,7 @@ namespace DLibM
         /// String-typed names it writes to "&lt;name&gt; str" when the existing column has another
         /// type, so a string never goes into a numeric column.
         /// </summary>
-        private bool TryAddItemToDRow(ref List<DRow> row, int current, string fieldName, ref string value)
+        private bool TryAddItemToDRow(ref List<DRow> rows, int current, string fieldName, ref string value)
         {
             fieldName = FieldMappings.SanitizeFieldName(fieldName);
             // first convert the field name into the new namespace mapping
@@ -710,12 +710,12 @@ namespace DLibM
                     switch (m_typeMap[fieldName])
                     {
                         case TypeCode.DateTime:
-                            row[current].SetValue(fieldName, ByteConverter.ToByteArray(DateTime.Parse(value)));
+                            rows[current].SetValue(fieldName, ByteConverter.ToByteArray(DateTime.Parse(value)));
                             break;
                         case TypeCode.Int32:
                             if (int.TryParse(value, out intValue))
                             {
-                                row[current].SetValue(fieldName, ByteConverter.ToByteArray(intValue));
+                                rows[current].SetValue(fieldName, ByteConverter.ToByteArray(intValue));
                             }
 
                             break;
@@ -726,7 +726,7 @@ namespace DLibM
                                 isParsed = long.TryParse(value, NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out longValue);
                                 if (isParsed)
                                 {
-                                    row[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
+                                    rows[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else
@@ -734,22 +734,22 @@ namespace DLibM
                                 isParsed = long.TryParse(value, out longValue);
                                 if (isParsed)
                                 {
-                                    row[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
+                                    rows[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
 
                             break;
                         case TypeCode.String:
-                            if (row[current].TableInfo.HasCol(fieldName))
+                            if (rows[current].TableInfo.HasCol(fieldName))
                             {
-                                short colNo = row[current].TableInfo.GetColNoByName(fieldName);
-                                if (row[current].TableInfo.Columns[colNo].Type != TypeCode.String)
+                                short colNo = rows[current].TableInfo.GetColNoByName(fieldName);
+                                if (rows[current].TableInfo.Columns[colNo].Type != TypeCode.String)
                                 {
                                     fieldName = fieldName + " str";
                                 }
                             }
 
-                            row[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
+                            rows[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
                             break;
                         default:
                             LANDETROLog.LogInfo("Illegal type code detected.");
@@ -768,7 +768,7 @@ namespace DLibM
             else
             {
                 // else we don't
-                row[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
+                rows[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
                 return true;
             }
         }
