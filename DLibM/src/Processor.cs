@@ -4242,12 +4242,12 @@ namespace DLibM
             Console.WriteLine("Started importing oracle audits from file.");
             LANDETROLog.LogInfo("Started importing oracle audits from file.");
             string splitSplitter = "~;~";
-            foreach (var element in dataBlock)
+            foreach (var row in dataBlock)
             {
-                List<string> list = element;
+                List<string> list = row;
                 if (m_Anonymized)
                 {
-                    list = DecryptList(element, "oracle");
+                    list = DecryptList(row, "oracle");
                 }
 
                 record++;
@@ -4257,9 +4257,9 @@ namespace DLibM
                 // processing start date and time
                 var splitHeader = new string[2];
                 string value = string.Empty;
-                foreach (var row in element)
+                foreach (var element in row)
                 {
-                    splitHeader = Regex.Split(row, splitSplitter);
+                    splitHeader = Regex.Split(element, splitSplitter);
                     if (splitHeader[0].ToLowerInvariant().Equals("timestamp"))
                     {
                         value = SanitizeString(splitHeader[1]);
@@ -4282,9 +4282,9 @@ namespace DLibM
                 var dateTime = new DateTime(1980, 1, 1, dateTimeValue.Hour, dateTimeValue.Minute, dateTimeValue.Second);
                 rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(dateTime));
 
-                foreach (var row in element)
+                foreach (var element in row)
                 {
-                    splitHeader = Regex.Split(row, splitSplitter);
+                    splitHeader = Regex.Split(element, splitSplitter);
                     if (splitHeader[0].ToLowerInvariant().Equals("action"))
                     {
                         value = SanitizeString(splitHeader[1]);
