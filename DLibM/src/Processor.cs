@@ -5166,7 +5166,7 @@ namespace DLibM
             currentRow = finishedTasks;
             progressPercent = (int)Math.Ceiling(insertPercent);
             int currentPercentValue = progressPercent;
-            double aux = 0;
+            double accPercent = 0;
             List<DRow> rowsToRead = new List<DRow>();
             List<DataRow> dataRows = new List<DataRow>();
             DataRow eventRow;
@@ -5225,8 +5225,8 @@ namespace DLibM
                     while (rowsToRead.Count > 0)
                     {
                         finishedTasks++;
-                        aux = aux + insertPercent;
-                        currentPercentValue = (int)Math.Floor(aux);
+                        accPercent = accPercent + insertPercent;
+                        currentPercentValue = (int)Math.Floor(accPercent);
                         rowIndex = rowIndex + rowsToRead.Count;
                         rowNumber = rowNumber + rowsToRead.Count;
                         Program.DisplayProgressInfo((int)totalTasks, finishedTasks, currentPercentValue, "Writing events!", "");
@@ -5295,16 +5295,16 @@ namespace DLibM
         {
             int currentPercentValue = progressPercent;
             long rowNumber = 0;
-            double aux = 0;
+            double accPercent = 0;
             long rowIndex = 0;
             List<DRow> rowsToRead = new List<DRow>();
             List<DataRow> dataRows = new List<DataRow>();
             DataRow row;
 
             writeBinary.Write(m_descriptionsTableName);
-            long eventsInQuery = totalDescriptions;
+            long descriptionsInQuery = totalDescriptions;
             #region ExportDescriptions
-            if (eventsInQuery == 0)
+            if (descriptionsInQuery == 0)
             {
                 Console.WriteLine("No descriptions records to export.");
                 LANDETROLog.LogInfo("No descriptions records to export.");
@@ -5314,9 +5314,9 @@ namespace DLibM
             }
             else
             {
-                if (maxRecordsToInsert >= eventsInQuery)
+                if (maxRecordsToInsert >= descriptionsInQuery)
                 {
-                    rowNumber = eventsInQuery - 1;
+                    rowNumber = descriptionsInQuery - 1;
                     rowsToRead = dTable.QueryGetResults(currentQueryID, 0, rowNumber);
                     if (rowsToRead == null || rowsToRead.Count == 0)
                     {
@@ -5356,8 +5356,8 @@ namespace DLibM
                         finishedTasks++;
                         rowIndex += rowsToRead.Count;
                         rowNumber += rowsToRead.Count;
-                        aux += insertPercent;
-                        currentPercentValue = (int)Math.Floor(aux);
+                        accPercent += insertPercent;
+                        currentPercentValue = (int)Math.Floor(accPercent);
                         Program.DisplayProgressInfo((int)totalTasks, finishedTasks, currentPercentValue, "Writing descriptions!", "");
                         Console.WriteLine(">>>Writing {0} records...", rowsToRead.Count);
                         currentRow += rowsToRead.Count;
@@ -5372,8 +5372,8 @@ namespace DLibM
                         dataRows = new List<DataRow>();
                         writeBinary.Write(compressed.Length);
                         writeBinary.Write(compressed);
-                        rowNumber = (int)Math.Min(eventsInQuery - 1, rowNumber);
-                        if (rowIndex < eventsInQuery)
+                        rowNumber = (int)Math.Min(descriptionsInQuery - 1, rowNumber);
+                        if (rowIndex < descriptionsInQuery)
                         {
                             rowsToRead = dTable.QueryGetResults(currentQueryID, rowIndex, rowNumber);
                             if (rowsToRead == null || rowsToRead.Count == 0)
