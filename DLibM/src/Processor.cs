@@ -4749,21 +4749,21 @@ namespace DLibM
                 return field;
             }
 
-            string cryptedField = "";
+            string decryptedField = "";
             string fieldFailback = field;
             try
             {
                 int fieldNumber = 0;
                 while (field.Length > 0)
                 {
-                    cryptedField = cryptedField + "%@";
+                    decryptedField = decryptedField + "%@";
                     field = field.Remove(0, 2);
                     int index;
                     string key;
                     index = field.IndexOf('@');
                     key = field.Substring(0, index);
                     field = field.Remove(0, index + 1);
-                    cryptedField = cryptedField + key + "@";
+                    decryptedField = decryptedField + key + "@";
                     key = "~" + key + "~";
                     index = field.IndexOf(key);
                     string value = field.Substring(0, index);
@@ -4774,7 +4774,7 @@ namespace DLibM
                         value = EncryptionApi.DecryptStringForAnon(value);
                     }
 
-                    cryptedField = cryptedField + value + key + "%";
+                    decryptedField = decryptedField + value + key + "%";
                     fieldNumber++;
                 }
             }
@@ -4783,7 +4783,7 @@ namespace DLibM
                 return fieldFailback;
             }
 
-            return cryptedField;
+            return decryptedField;
         }
 
         /// <summary>
@@ -4797,21 +4797,21 @@ namespace DLibM
                 return field;
             }
 
-            string cryptedField = "";
+            string decryptedField = "";
             string fieldFailback = field;
             try
             {
                 int fieldNumber = 0;
                 while (field.Length > 0)
                 {
-                    cryptedField = cryptedField + "%@";
+                    decryptedField = decryptedField + "%@";
                     field = field.Remove(0, 2);
                     int index;
                     string key;
                     index = field.IndexOf('@');
                     key = field.Substring(0, index);
                     field = field.Remove(0, index + 1);
-                    cryptedField = cryptedField + key + "@";
+                    decryptedField = decryptedField + key + "@";
                     key = "~" + key + "~";
                     index = field.IndexOf(key);
                     string value = field.Substring(0, index);
@@ -4821,7 +4821,7 @@ namespace DLibM
                         value = EncryptionApi.DecryptStringForAnon(value);
                     }
 
-                    cryptedField = cryptedField + value + key + "%";
+                    decryptedField = decryptedField + value + key + "%";
                     fieldNumber++;
                 }
             }
@@ -4830,7 +4830,7 @@ namespace DLibM
                 return fieldFailback;
             }
 
-            return cryptedField;
+            return decryptedField;
         }
         /*
          * Last pass string sanitization at data pipe level
