@@ -2668,7 +2668,7 @@ namespace DLibM
                         if (k == (int)sysTagColNo)
                         {
                             var sysTags = ByteConverter.ToString(row.Values[(int)sysTagColNo]);
-                            string resystag = string.Empty;
+                            string sysTagValue = string.Empty;
                             int sysTagNumber = 0, start = 0, sys = 0;
                             bool serializeSys = false;
                             if (isAnon)
@@ -2679,7 +2679,7 @@ namespace DLibM
                             while (start < sysTags.Length)
                             {
                                 start = start + 5;
-                                resystag = sysTags.Substring(start, sysTags.IndexOf('~', start) - start);
+                                sysTagValue = sysTags.Substring(start, sysTags.IndexOf('~', start) - start);
                                 // When the anonymized computer tag equals the log name, the
                                 // monitored machine value is written instead. Following "user sid"
                                 // tags are then skipped until another anonymized tag turns the
@@ -2688,7 +2688,7 @@ namespace DLibM
                                 {
                                     if ((string)m_sysTagMap[sys] == "computer")
                                     {
-                                        if (resystag.ToLowerInvariant() == tabName.ToLowerInvariant())
+                                        if (sysTagValue.ToLowerInvariant() == tabName.ToLowerInvariant())
                                         {
                                             serializeSys = true;
                                             var colNumber = this.GetColumnNumber("monitored machine");
@@ -2704,12 +2704,12 @@ namespace DLibM
 
                                 if (!serializeSys)
                                 {
-                                    this.TryAddItemToDRow(newRow, (string)m_sysTagMap[sys], resystag);
+                                    this.TryAddItemToDRow(newRow, (string)m_sysTagMap[sys], sysTagValue);
                                 }
 
                                 sysTagNumber++;
                                 sys++;
-                                start = start + resystag.Length + 5;
+                                start = start + sysTagValue.Length + 5;
                             }
                         }
                     }
