@@ -2513,7 +2513,7 @@ namespace DLibM
             bool canFillExt = true;
             string newColName = string.Empty;
             string colName = string.Empty;
-            string tabName = string.Empty;
+            string logName = string.Empty;
             short anonColNo = 0;
             short extColNo = 0;
             short relExtColNo = 0;
@@ -2545,9 +2545,9 @@ namespace DLibM
                 foreach (var row in v1Rows)
                 {
                     var newRow = newRows[j++];
-                    tabName = ByteConverter.ToString(row.Values[(int)logNameColNo]);
+                    logName = ByteConverter.ToString(row.Values[(int)logNameColNo]);
                     canFillExt = true;
-                    if (tabName.ToLowerInvariant() == "security")
+                    if (logName.ToLowerInvariant() == "security")
                     {
                         canFillExt = false;
                     }
@@ -2688,7 +2688,7 @@ namespace DLibM
                                 {
                                     if ((string)m_sysTagMap[sys] == "computer")
                                     {
-                                        if (sysTagValue.ToLowerInvariant() == tabName.ToLowerInvariant())
+                                        if (sysTagValue.ToLowerInvariant() == logName.ToLowerInvariant())
                                         {
                                             serializeSys = true;
                                             var colNumber = this.GetColumnNumber("monitored machine");
