@@ -651,7 +651,7 @@ namespace DLibM {
                     }
 
                     Int32 n = (Int32)(lend - start + 1);
-                    List<DRow> rowsToInsert = RowUtils.CreateNRows((Int32)(lend - start + 1),
+                    List<DRow> rowsToInsert = RowUtils.CreateNRows(n,
                                                                    destinationTable,
                                                                    destinationTable.Info,
                                                                    destinationTable.NumFixedCols);
