@@ -297,9 +297,7 @@ namespace DLibM
 
         private static IDBase GetDatabase()
         {
-            IDBase dbase = GetDLibDb();
-
-            return dbase;
+            return GetDLibDb();
         }
 
         private static IDBase GetDLibDb()
@@ -371,9 +369,7 @@ namespace DLibM
         {
             string cmd = "select * from " + tableName;
             SqlCommand query = new SqlCommand(cmd, conn);
-            SqlDataReader reader = query.ExecuteReader();
-
-            return reader;
+            return query.ExecuteReader();
         }
 
         /// <summary>
@@ -693,7 +689,7 @@ namespace DLibM
         /// String-typed names it writes to "&lt;name&gt; str" when the existing column has another
         /// type, so a string never goes into a numeric column.
         /// </summary>
-        private bool TryAddItemToDRow(ref List<DRow> row, int current, string fieldName, ref string value)
+        private bool TryAddItemToDRow(ref List<DRow> rows, int current, string fieldName, ref string value)
         {
             fieldName = FieldMappings.SanitizeFieldName(fieldName);
             // first convert the field name into the new namespace mapping
@@ -714,12 +710,12 @@ namespace DLibM
                     switch (m_typeMap[fieldName])
                     {
                         case TypeCode.DateTime:
-                            row[current].SetValue(fieldName, ByteConverter.ToByteArray(DateTime.Parse(value)));
+                            rows[current].SetValue(fieldName, ByteConverter.ToByteArray(DateTime.Parse(value)));
                             break;
                         case TypeCode.Int32:
                             if (int.TryParse(value, out intValue))
                             {
-                                row[current].SetValue(fieldName, ByteConverter.ToByteArray(intValue));
+                                rows[current].SetValue(fieldName, ByteConverter.ToByteArray(intValue));
                             }
 
                             break;
@@ -730,7 +726,7 @@ namespace DLibM
                                 isParsed = long.TryParse(value, NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out longValue);
                                 if (isParsed)
                                 {
-                                    row[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
+                                    rows[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else
@@ -738,22 +734,22 @@ namespace DLibM
                                 isParsed = long.TryParse(value, out longValue);
                                 if (isParsed)
                                 {
-                                    row[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
+                                    rows[current].SetValue(fieldName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
 
                             break;
                         case TypeCode.String:
-                            if (row[current].TableInfo.HasCol(fieldName))
+                            if (rows[current].TableInfo.HasCol(fieldName))
                             {
-                                short colNo = row[current].TableInfo.GetColNoByName(fieldName);
-                                if (row[current].TableInfo.Columns[colNo].Type != TypeCode.String)
+                                short colNo = rows[current].TableInfo.GetColNoByName(fieldName);
+                                if (rows[current].TableInfo.Columns[colNo].Type != TypeCode.String)
                                 {
                                     fieldName = fieldName + " str";
                                 }
                             }
 
-                            row[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
+                            rows[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
                             break;
                         default:
                             LANDETROLog.LogInfo("Illegal type code detected.");
@@ -772,7 +768,7 @@ namespace DLibM
             else
             {
                 // else we don't
-                row[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
+                rows[current].SetValue(fieldName, ByteConverter.ToByteArray(value));
                 return true;
             }
         }
@@ -784,7 +780,7 @@ namespace DLibM
         /// </summary>
         private void ProccessStandardColumns(ref List<DRow> rows, ref SqlDataReader reader, int pos, DataColumnCollection columns, IDTable table)
         {
-            string value = string.Empty;
+            string colName = string.Empty;
             // the record is complete, we should process the std tags
             foreach (DataColumn column in columns)
             {
@@ -793,15 +789,15 @@ namespace DLibM
                     if (m_nameMap.ContainsKey(column.ColumnName))
                     {
                         // apply any mandated value changes
-                        value = m_nameMap[column.ColumnName];
-                        if (m_sqlLegacyNameMap.ContainsKey(value))
+                        colName = m_nameMap[column.ColumnName];
+                        if (m_sqlLegacyNameMap.ContainsKey(colName))
                         {
-                            value = m_sqlLegacyNameMap[value];
+                            colName = m_sqlLegacyNameMap[colName];
                         }
-                        int colnumber = this.GetColumnNumber(value);
-                        DColInfo info = this.GetColumnInfo((int)colnumber);
+                        int colnumber = this.GetColumnNumber(colName);
+                        DColInfo info = this.GetColumnInfo(colnumber);
                         object tmp = reader[column.ColumnName];
-                        if (value == "trap data")
+                        if (colName == "trap data")
                         {
                             // Trap data is stored in its converted form, which the typed branches
                             // below do not overwrite.
@@ -811,11 +807,11 @@ namespace DLibM
                         {
                             if (tmp is int)
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((int)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((int)tmp));
                             }
                             else
                             { 
-                                rows[pos].SetValue(value, 0);
+                                rows[pos].SetValue(colName, 0);
                             }
                         }
                         else if (info.Type == TypeCode.Byte)
@@ -824,7 +820,7 @@ namespace DLibM
                             {
                                 // isadmin turns "0" or empty into 0 and anything else into 1,
                                 // before the byte parse.
-                                if (value == "isadmin")
+                                if (colName == "isadmin")
                                 {
                                     if (tmp.ToString() == "0" || tmp.ToString() == "")
                                     {
@@ -845,12 +841,12 @@ namespace DLibM
                                 byte byteValue;
                                 if (byte.TryParse(tmp.ToString(), out byteValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(byteValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(byteValue));
                                 }
                             }
                             else
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((byte)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((byte)tmp));
                             }
                         }
                         else if (info.Type == TypeCode.Int64)
@@ -860,14 +856,14 @@ namespace DLibM
                             {
                                 if (long.TryParse(tmp.ToString(), out longValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else
                             {
                                 if (long.TryParse(tmp.ToString(), out longValue))
                                 {
-                                    rows[pos].SetValue(value, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                         }
@@ -877,18 +873,18 @@ namespace DLibM
                             // cast is reached only when a value exists.
                             if (!string.IsNullOrEmpty(tmp.ToString()))
                             {
-                                rows[pos].SetValue(value, ByteConverter.ToByteArray((DateTime)tmp));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray((DateTime)tmp));
                             }
                         }
                         else if (info.Type == TypeCode.String)
                         {
-                            rows[pos].SetValue(value, ByteConverter.ToByteArray(tmp.ToString()));
+                            rows[pos].SetValue(colName, ByteConverter.ToByteArray(tmp.ToString()));
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    LANDETROLog.LogError("Cannot process column: {0} {1}", value, ex.Message);
+                    LANDETROLog.LogError("Cannot process column: {0} {1}", colName, ex.Message);
                 }
             }
         }
@@ -914,7 +910,7 @@ namespace DLibM
                     if (m_nameMap.ContainsKey(column.ColumnName))
                     {
                         int colnumber = this.GetColumnNumber(m_nameMap[column.ColumnName]);
-                        DColInfo info = this.GetColumnInfo((int)colnumber);
+                        DColInfo info = this.GetColumnInfo(colnumber);
                         object tmp = reader[column.ColumnName];
                         if (column.ColumnName.ToLowerInvariant().Equals("w3celf_id") && m_w3celfs.ContainsKey(tmp.ToString()))
                         {
@@ -1775,11 +1771,11 @@ namespace DLibM
                             rowsToInsert.Add(this.CreateEventRow());
                             rowsToInsert[pos].SetValue("log format", ByteConverter.ToByteArray("oracle"));                            // log format - oracle
                             // timestamp is the only parameter within Oracle events which is unique
-                            var x = ((DateTime)reader["TIMESTAMP"]).Date;
-                            rowsToInsert[pos].SetValue("date", ByteConverter.ToByteArray(x));                                         // date
-                            var z = (DateTime)reader["TIMESTAMP"];                                                                    // time - set relative to the UTC
-                            DateTime y = new DateTime(1980, 1, 1, z.Hour, z.Minute, z.Second);
-                            rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(y));                                         // time
+                            var date = ((DateTime)reader["TIMESTAMP"]).Date;
+                            rowsToInsert[pos].SetValue("date", ByteConverter.ToByteArray(date));                                      // date
+                            var timestamp = (DateTime)reader["TIMESTAMP"];                                                            // time - set relative to the UTC
+                            DateTime time = new DateTime(1980, 1, 1, timestamp.Hour, timestamp.Minute, timestamp.Second);
+                            rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(time));                                      // time
                             rowsToInsert[pos].SetValue("action", ByteConverter.ToByteArray(reader["ACTION"].ToString()));             // action           
                             this.ProccessStandardColumns(ref rowsToInsert, ref reader, pos, columns, table);
                             if (record % this.m_maxrecords == 0)
@@ -2425,8 +2421,8 @@ namespace DLibM
             Program.DisplayProgressInfo(9, 2, 15, "Import Syslog Events", "");
             Console.WriteLine("Imports from DLib(v1) syslog have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) syslog have been initiated.");
-            DTable olDTable = dBase.GetTable("syslog");
-            this.ImportFromDlibSyslog(olDTable, dTable);
+            DTable oldTable = dBase.GetTable("syslog");
+            this.ImportFromDlibSyslog(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) syslog has finished being imported.");
             Console.WriteLine("Dlib(v1) syslog has finished being imported.");
 
@@ -2437,8 +2433,8 @@ namespace DLibM
 
             DTable w3CExtraTable = dBase.GetTable("w3c fields");
             var w3CMapper = DLibW3CExtraFieldsMapper(w3CExtraTable);
-            olDTable = dBase.GetTable("w3c");
-            this.ImportFromDlibW3C(olDTable, dTable, w3CMapper);
+            oldTable = dBase.GetTable("w3c");
+            this.ImportFromDlibW3C(oldTable, dTable, w3CMapper);
 
             LANDETROLog.LogInfo("Dlib(v1) text logs has finished being imported.");
             Console.WriteLine("Dlib(v1) text logs has finished being imported.");
@@ -2447,41 +2443,41 @@ namespace DLibM
             Program.DisplayProgressInfo(9, 4, 35, "Import SNMP Events", "");
             Console.WriteLine("Imports from DLib(v1) snmp traps have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) snmp traps have been initiated.");
-            olDTable = dBase.GetTable("snmp traps");
-            this.ImportFromDlibSnmp(olDTable, dTable);
+            oldTable = dBase.GetTable("snmp traps");
+            this.ImportFromDlibSnmp(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) snmp traps has finished being imported.");
             Console.WriteLine("Dlib(v1) snmp traps has finished being imported.");
 
             Program.DisplayProgressInfo(9, 5, 45, "Import Oracle Events", "");
             Console.WriteLine("Imports from DLib(v1) oracle have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) oracle have been initiated.");
-            olDTable = dBase.GetTable("oracle");
-            this.ImportFromDlibOracle(olDTable, dTable);
+            oldTable = dBase.GetTable("oracle");
+            this.ImportFromDlibOracle(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) oracle has finished being imported.");
             Console.WriteLine("Dlib(v1) oracle has finished being imported.");
 
             Program.DisplayProgressInfo(9, 6, 55, "Import Windows Events", "");
             Console.WriteLine("Imports from DLib(v1) windows events have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) windows events been initiated.");
-            olDTable = dBase.GetTable("evt");
-            this.ImportFromDlibEvt(olDTable, dTable);
+            oldTable = dBase.GetTable("evt");
+            this.ImportFromDlibEvt(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) windows events have finished being imported.");
             Console.WriteLine("Dlib(v1) windows events have finished being imported.");
 
             Program.DisplayProgressInfo(9, 7, 65, "Import SQL Events", "");
             Console.WriteLine("Imports from DLib(v1) sql have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) sql have been initiated.");
-            olDTable = dBase.GetTable("sql");
-            this.ImportFromDlibSql(olDTable, dTable);
+            oldTable = dBase.GetTable("sql");
+            this.ImportFromDlibSql(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) sql has finished being imported.");
             Console.WriteLine("Dlib(v1) sql has finished being imported.");
 
             Program.DisplayProgressInfo(9, 8, 75, "Import Descriptions fot Events", "");
             Console.WriteLine("Imports from DLib(v1) descriptions have been initiated.");
             LANDETROLog.LogInfo("Imports from DLib(v1) descriptions have been initiated.");
-            olDTable = dBase.GetTable("descriptions");
+            oldTable = dBase.GetTable("descriptions");
             dTable = db.GetTable("descriptions");
-            ImportFromDlibDescriptions(olDTable, dTable);
+            ImportFromDlibDescriptions(oldTable, dTable);
             LANDETROLog.LogInfo("Dlib(v1) descriptions have finished being imported.");
             Console.WriteLine("Dlib(v1) descriptions have finished being imported.");
 
@@ -2515,9 +2511,9 @@ namespace DLibM
             List<DRow> newRows = new List<DRow>();
             bool isAnon = false;
             bool canFillExt = true;
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             string colName = string.Empty;
-            string tabName = string.Empty;
+            string logName = string.Empty;
             short anonColNo = 0;
             short extColNo = 0;
             short relExtColNo = 0;
@@ -2549,9 +2545,9 @@ namespace DLibM
                 foreach (var row in v1Rows)
                 {
                     var newRow = newRows[j++];
-                    tabName = ByteConverter.ToString(row.Values[(int)logNameColNo]);
+                    logName = ByteConverter.ToString(row.Values[(int)logNameColNo]);
                     canFillExt = true;
-                    if (tabName.ToLowerInvariant() == "security")
+                    if (logName.ToLowerInvariant() == "security")
                     {
                         canFillExt = false;
                     }
@@ -2576,19 +2572,19 @@ namespace DLibM
                             {
                                 if (m_nameMap.ContainsKey(colName))
                                 {
-                                    curTabName = m_nameMap[colName];
-                                    if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                    newColName = m_nameMap[colName];
+                                    if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                     {
-                                        curTabName = m_sqlLegacyNameMap[curTabName];
+                                        newColName = m_sqlLegacyNameMap[newColName];
                                     }
 
-                                    switch (curTabName)
+                                    switch (newColName)
                                     {
                                         case "importance":
                                         case "in work hours":
                                             // These columns are stored as one byte in the older
                                             // format and widened to Int32 here.
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                             break;
                                         case "isadmin":
                                             //store that value
@@ -2606,28 +2602,28 @@ namespace DLibM
                                             byte bValue;
                                             if (byte.TryParse(newvalue, out bValue))
                                             {
-                                                newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                                newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                             }
 
                                             break;
                                         default:
                                             if (isAnon)
                                             {
-                                                if (m_evtFieldsAnonymized.Contains(curTabName))
+                                                if (m_evtFieldsAnonymized.Contains(newColName))
                                                 {
                                                     string newValueString = string.Empty;
                                                     newValueString = ByteConverter.ToString(value);
                                                     newValueString = EncryptionApi.DecryptStringForAnon(newValueString);
-                                                    newRow.SetValue(curTabName, newValueString);
+                                                    newRow.SetValue(newColName, newValueString);
                                                 }
                                                 else
                                                 {
-                                                    newRow.SetValue(curTabName, value);
+                                                    newRow.SetValue(newColName, value);
                                                 }
                                             }
                                             else
                                             {
-                                                newRow.SetValue(curTabName, value);
+                                                newRow.SetValue(newColName, value);
                                             }
 
                                             break;
@@ -2672,7 +2668,7 @@ namespace DLibM
                         if (k == (int)sysTagColNo)
                         {
                             var sysTags = ByteConverter.ToString(row.Values[(int)sysTagColNo]);
-                            string resystag = string.Empty;
+                            string sysTagValue = string.Empty;
                             int sysTagNumber = 0, start = 0, sys = 0;
                             bool serializeSys = false;
                             if (isAnon)
@@ -2683,7 +2679,7 @@ namespace DLibM
                             while (start < sysTags.Length)
                             {
                                 start = start + 5;
-                                resystag = sysTags.Substring(start, sysTags.IndexOf('~', start) - start);
+                                sysTagValue = sysTags.Substring(start, sysTags.IndexOf('~', start) - start);
                                 // When the anonymized computer tag equals the log name, the
                                 // monitored machine value is written instead. Following "user sid"
                                 // tags are then skipped until another anonymized tag turns the
@@ -2692,7 +2688,7 @@ namespace DLibM
                                 {
                                     if ((string)m_sysTagMap[sys] == "computer")
                                     {
-                                        if (resystag.ToLowerInvariant() == tabName.ToLowerInvariant())
+                                        if (sysTagValue.ToLowerInvariant() == logName.ToLowerInvariant())
                                         {
                                             serializeSys = true;
                                             var colNumber = this.GetColumnNumber("monitored machine");
@@ -2708,12 +2704,12 @@ namespace DLibM
 
                                 if (!serializeSys)
                                 {
-                                    this.TryAddItemToDRow(newRow, (string)m_sysTagMap[sys], resystag);
+                                    this.TryAddItemToDRow(newRow, (string)m_sysTagMap[sys], sysTagValue);
                                 }
 
                                 sysTagNumber++;
                                 sys++;
-                                start = start + resystag.Length + 5;
+                                start = start + sysTagValue.Length + 5;
                             }
                         }
                     }
@@ -2738,7 +2734,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2760,19 +2756,19 @@ namespace DLibM
                         {
                             if (m_nameMap.ContainsKey(colname))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "severity":
                                     case "facility":
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2790,12 +2786,12 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -2821,7 +2817,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2863,17 +2859,17 @@ namespace DLibM
                             var value = row.Values[k];
                             if (m_nameMap.ContainsKey(tableOut.Info.GetColumnName((ushort)k)))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2891,12 +2887,12 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -2923,7 +2919,7 @@ namespace DLibM
 
             string colname = string.Empty;
 
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             // colnames are = where computer = hostname, time_generated = logtimestamp, time_written = tags
             long numberOfRecords = tableOut.RowCount;
             long i = 0;
@@ -2945,18 +2941,18 @@ namespace DLibM
                         {
                             if (m_nameMap.ContainsKey(colname))
                             {
-                                curTabName = m_nameMap[colname];
-                                if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                newColName = m_nameMap[colname];
+                                if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                 {
-                                    curTabName = m_sqlLegacyNameMap[curTabName];
+                                    newColName = m_sqlLegacyNameMap[newColName];
                                 }
 
-                                switch (curTabName)
+                                switch (newColName)
                                 {
                                     case "snmp version":
                                     case "importance":
                                     case "in work hours":
-                                        newRow.SetValue(curTabName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
+                                        newRow.SetValue(newColName, ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
                                         break;
                                     case "isadmin":
                                         //store that value
@@ -2974,15 +2970,15 @@ namespace DLibM
                                         byte bValue;
                                         if (byte.TryParse(newvalue, out bValue))
                                         {
-                                            newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                            newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                         }
 
                                         break;
                                     case "trap data":
-                                        newRow.SetValue(curTabName, ConvertTrapDataFormat(ByteConverter.ToString(value)));
+                                        newRow.SetValue(newColName, ConvertTrapDataFormat(ByteConverter.ToString(value)));
                                         break;
                                     default:
-                                        newRow.SetValue(curTabName, value);
+                                        newRow.SetValue(newColName, value);
                                         break;
                                 }
                             }
@@ -3011,7 +3007,7 @@ namespace DLibM
             bool anon = false;
             short anonColNum = 0;
             string colName = string.Empty;
-            string curTableName = string.Empty;
+            string newColName = string.Empty;
             try
             {
                 List<DRow> rowsToInsert = new List<DRow>();
@@ -3044,13 +3040,13 @@ namespace DLibM
                                 if (m_nameMap.ContainsKey(colName))
                                 {
                                     // this is a legacy column, the name has changed
-                                    curTableName = m_nameMap[colName];
-                                    if (m_sqlLegacyNameMap.ContainsKey(curTableName))
+                                    newColName = m_nameMap[colName];
+                                    if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                     {
-                                        curTableName = m_sqlLegacyNameMap[curTableName];
+                                        newColName = m_sqlLegacyNameMap[newColName];
                                     }
 
-                                    switch (curTableName)
+                                    switch (newColName)
                                     {
                                         case "in work hours":
                                             replicatedRow.SetValue("in work hours", ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
@@ -3073,7 +3069,7 @@ namespace DLibM
                                             byte bValue;
                                             if (byte.TryParse(newvalue, out bValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(bValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                             }
 
                                             break;
@@ -3089,14 +3085,14 @@ namespace DLibM
                                         case "instance number":
                                         case "scn":
                                         case "dbid":
-                                            replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray((long)ByteConverter.ToInt32(value)));
+                                            replicatedRow.SetValue(newColName, ByteConverter.ToByteArray((long)ByteConverter.ToInt32(value)));
                                             break;
                                         case "duration":
                                             int intvalue = ByteConverter.ToInt32(value);
                                             long convertedValue;
                                             if (long.TryParse(intvalue.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
@@ -3104,7 +3100,7 @@ namespace DLibM
                                             int databaseId = ByteConverter.ToInt32(value);
                                             if (long.TryParse(databaseId.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
@@ -3112,28 +3108,28 @@ namespace DLibM
                                             int transactionId = ByteConverter.ToInt32(value);
                                             if (long.TryParse(transactionId.ToString(), out convertedValue))
                                             {
-                                                replicatedRow.SetValue(curTableName, ByteConverter.ToByteArray(convertedValue));
+                                                replicatedRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                             }
 
                                             break;
                                         default:
                                             if (anon)
                                             {
-                                                if (m_oracleFieldsAnonymized.Contains(curTableName))
+                                                if (m_oracleFieldsAnonymized.Contains(newColName))
                                                 {
                                                     string newvalueString = string.Empty;
                                                     newvalueString = ByteConverter.ToString(value);
                                                     newvalueString = EncryptionApi.DecryptStringForAnon(newvalueString);
-                                                    replicatedRow.SetValue(curTableName, newvalueString);
+                                                    replicatedRow.SetValue(newColName, newvalueString);
                                                 }
                                                 else
                                                 {
-                                                    replicatedRow.SetValue(curTableName, value);
+                                                    replicatedRow.SetValue(newColName, value);
                                                 }
                                             }
                                             else
                                             {
-                                                replicatedRow.SetValue(curTableName, value);
+                                                replicatedRow.SetValue(newColName, value);
                                             }
 
                                             break;
@@ -3167,20 +3163,20 @@ namespace DLibM
         private void ImportFromDlibSql(DTable tableOut, IDTable tableIn)
         {
             string colname = string.Empty;
-            string curTabName = string.Empty;
+            string newColName = string.Empty;
             try
             {
                 List<DRow> rowsToInsert = new List<DRow>();
                 bool anon = false;
                 short anonColNo = 0;
-                short extTagRowNo = 0;
+                short extTagColNo = 0;
                 List<int> anonCols = new List<int>();
                 if (m_Anonymized)
                 {
                     anonColNo = tableOut.Info.GetColNoByName("anon fields");
                 }
 
-                extTagRowNo = tableOut.Info.GetColNoByName("ext tags");
+                extTagColNo = tableOut.Info.GetColNoByName("ext tags");
                 long numberOfRecords = tableOut.RowCount;
                 long i = 0, index = 0;
                 while (i < numberOfRecords)
@@ -3209,19 +3205,19 @@ namespace DLibM
                         {
                             colname = tableOut.Info.GetColumnName((ushort)k);
                             var value = row.Values[k];
-                            if (k != (int)extTagRowNo)
+                            if (k != (int)extTagColNo)
                             {
                                 if (!m_ignoredColumns.Contains(colname.ToLowerInvariant()))
                                 {
                                     if (m_nameMap.ContainsKey(colname))
                                     {
-                                        curTabName = m_nameMap[colname];
-                                        if (m_sqlLegacyNameMap.ContainsKey(curTabName))
+                                        newColName = m_nameMap[colname];
+                                        if (m_sqlLegacyNameMap.ContainsKey(newColName))
                                         {
-                                            curTabName = m_sqlLegacyNameMap[curTabName];
+                                            newColName = m_sqlLegacyNameMap[newColName];
                                         }
 
-                                        switch (curTabName)
+                                        switch (newColName)
                                         {
                                             case "importance":
                                                 newRow.SetValue("importance", ByteConverter.ToByteArray((int)ByteConverter.ToByte(value)));
@@ -3248,7 +3244,7 @@ namespace DLibM
                                                 byte bValue;
                                                 if (byte.TryParse(newvalue, out bValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(bValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(bValue));
                                                 }
 
                                                 break;
@@ -3257,7 +3253,7 @@ namespace DLibM
                                                 long convertedValue;
                                                 if (long.TryParse(intvalue.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3265,7 +3261,7 @@ namespace DLibM
                                                 int databaseId = ByteConverter.ToInt32(value);
                                                 if (long.TryParse(databaseId.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3273,7 +3269,7 @@ namespace DLibM
                                                 int transactionId = ByteConverter.ToInt32(value);
                                                 if (long.TryParse(transactionId.ToString(), out convertedValue))
                                                 {
-                                                    newRow.SetValue(curTabName, ByteConverter.ToByteArray(convertedValue));
+                                                    newRow.SetValue(newColName, ByteConverter.ToByteArray(convertedValue));
                                                 }
 
                                                 break;
@@ -3285,16 +3281,16 @@ namespace DLibM
                                                         string newvalueString = string.Empty;
                                                         newvalueString = ByteConverter.ToString(value);
                                                         newvalueString = EncryptionApi.DecryptStringForAnon(newvalueString);
-                                                        newRow.SetValue(curTabName, newvalueString);
+                                                        newRow.SetValue(newColName, newvalueString);
                                                     }
                                                     else
                                                     {
-                                                        newRow.SetValue(curTabName, value);
+                                                        newRow.SetValue(newColName, value);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    newRow.SetValue(curTabName, value);
+                                                    newRow.SetValue(newColName, value);
                                                 }
 
                                                 break;
@@ -3304,7 +3300,7 @@ namespace DLibM
                             }
                             else
                             {
-                                var extraFields = ByteConverter.ToString(row.Values[(int)extTagRowNo]);
+                                var extraFields = ByteConverter.ToString(row.Values[(int)extTagColNo]);
                                 if (anon)
                                 {
                                     extraFields = this.DecryptExtraField(extraFields, anonCols);
@@ -3615,7 +3611,7 @@ namespace DLibM
             string value = string.Empty;
             string columnNumber = string.Empty;
             string fieldName = string.Empty;
-            string logName = string.Empty;
+            string colName = string.Empty;
             try
             {
                 // the record is complete, we should process the std tags
@@ -3628,14 +3624,14 @@ namespace DLibM
                         if (m_nameMap.ContainsKey(splitHeader[0]))
                         {
                             // apply any mandated value changes
-                            logName = m_nameMap[splitHeader[0]];
-                            if (m_sqlLegacyNameMap.ContainsKey(logName))
+                            colName = m_nameMap[splitHeader[0]];
+                            if (m_sqlLegacyNameMap.ContainsKey(colName))
                             {
-                                logName = m_sqlLegacyNameMap[logName];
+                                colName = m_sqlLegacyNameMap[colName];
                             }
 
                             value = this.SanitizeString(splitHeader[1]);
-                            int colnumber = this.GetColumnNumber(logName);
+                            int colnumber = this.GetColumnNumber(colName);
                             columnNumber = colnumber.ToString();
                             info = this.GetColumnInfo(colnumber);
                             if (info.Name == "trap data")
@@ -3649,14 +3645,14 @@ namespace DLibM
                                 int intValue;
                                 if (int.TryParse(value, out intValue))
                                 {
-                                    rows[pos].SetValue(logName, ByteConverter.ToByteArray(intValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(intValue));
                                 }
                             }
                             else if (info.Type == TypeCode.Byte)
                             {
                                 if (value != null)
                                 {
-                                    if (logName == "isadmin")
+                                    if (colName == "isadmin")
                                     {
                                         if (value.ToString() == "0" || value.ToString() == "")
                                         {
@@ -3676,7 +3672,7 @@ namespace DLibM
                                     byte byteValue;
                                     if (byte.TryParse(value.ToString(), out byteValue))
                                     {
-                                        rows[pos].SetValue(logName, ByteConverter.ToByteArray(byteValue));
+                                        rows[pos].SetValue(colName, ByteConverter.ToByteArray(byteValue));
                                     }
                                 }
                             }
@@ -3685,7 +3681,7 @@ namespace DLibM
                                 long longValue;
                                 if (long.TryParse(value, out longValue))
                                 {
-                                    rows[pos].SetValue(logName, ByteConverter.ToByteArray(longValue));
+                                    rows[pos].SetValue(colName, ByteConverter.ToByteArray(longValue));
                                 }
                             }
                             else if (info.Type == TypeCode.DateTime)
@@ -3718,7 +3714,7 @@ namespace DLibM
                             }
                             else if (info.Type == TypeCode.String)
                             {
-                                rows[pos].SetValue(logName, ByteConverter.ToByteArray(value.ToString()));
+                                rows[pos].SetValue(colName, ByteConverter.ToByteArray(value.ToString()));
                             }
                         }
                     }
@@ -4246,12 +4242,12 @@ namespace DLibM
             Console.WriteLine("Started importing oracle audits from file.");
             LANDETROLog.LogInfo("Started importing oracle audits from file.");
             string splitSplitter = "~;~";
-            foreach (var element in dataBlock)
+            foreach (var row in dataBlock)
             {
-                List<string> list = element;
+                List<string> list = row;
                 if (m_Anonymized)
                 {
-                    list = DecryptList(element, "oracle");
+                    list = DecryptList(row, "oracle");
                 }
 
                 record++;
@@ -4261,9 +4257,9 @@ namespace DLibM
                 // processing start date and time
                 var splitHeader = new string[2];
                 string value = string.Empty;
-                foreach (var row in element)
+                foreach (var element in row)
                 {
-                    splitHeader = Regex.Split(row, splitSplitter);
+                    splitHeader = Regex.Split(element, splitSplitter);
                     if (splitHeader[0].ToLowerInvariant().Equals("timestamp"))
                     {
                         value = SanitizeString(splitHeader[1]);
@@ -4286,9 +4282,9 @@ namespace DLibM
                 var dateTime = new DateTime(1980, 1, 1, dateTimeValue.Hour, dateTimeValue.Minute, dateTimeValue.Second);
                 rowsToInsert[pos].SetValue("time", ByteConverter.ToByteArray(dateTime));
 
-                foreach (var row in element)
+                foreach (var element in row)
                 {
-                    splitHeader = Regex.Split(row, splitSplitter);
+                    splitHeader = Regex.Split(element, splitSplitter);
                     if (splitHeader[0].ToLowerInvariant().Equals("action"))
                     {
                         value = SanitizeString(splitHeader[1]);
@@ -4753,21 +4749,21 @@ namespace DLibM
                 return field;
             }
 
-            string cryptedField = "";
+            string decryptedField = "";
             string fieldFailback = field;
             try
             {
                 int fieldNumber = 0;
                 while (field.Length > 0)
                 {
-                    cryptedField = cryptedField + "%@";
+                    decryptedField = decryptedField + "%@";
                     field = field.Remove(0, 2);
                     int index;
                     string key;
                     index = field.IndexOf('@');
                     key = field.Substring(0, index);
                     field = field.Remove(0, index + 1);
-                    cryptedField = cryptedField + key + "@";
+                    decryptedField = decryptedField + key + "@";
                     key = "~" + key + "~";
                     index = field.IndexOf(key);
                     string value = field.Substring(0, index);
@@ -4778,7 +4774,7 @@ namespace DLibM
                         value = EncryptionApi.DecryptStringForAnon(value);
                     }
 
-                    cryptedField = cryptedField + value + key + "%";
+                    decryptedField = decryptedField + value + key + "%";
                     fieldNumber++;
                 }
             }
@@ -4787,7 +4783,7 @@ namespace DLibM
                 return fieldFailback;
             }
 
-            return cryptedField;
+            return decryptedField;
         }
 
         /// <summary>
@@ -4801,21 +4797,21 @@ namespace DLibM
                 return field;
             }
 
-            string cryptedField = "";
+            string decryptedField = "";
             string fieldFailback = field;
             try
             {
                 int fieldNumber = 0;
                 while (field.Length > 0)
                 {
-                    cryptedField = cryptedField + "%@";
+                    decryptedField = decryptedField + "%@";
                     field = field.Remove(0, 2);
                     int index;
                     string key;
                     index = field.IndexOf('@');
                     key = field.Substring(0, index);
                     field = field.Remove(0, index + 1);
-                    cryptedField = cryptedField + key + "@";
+                    decryptedField = decryptedField + key + "@";
                     key = "~" + key + "~";
                     index = field.IndexOf(key);
                     string value = field.Substring(0, index);
@@ -4825,7 +4821,7 @@ namespace DLibM
                         value = EncryptionApi.DecryptStringForAnon(value);
                     }
 
-                    cryptedField = cryptedField + value + key + "%";
+                    decryptedField = decryptedField + value + key + "%";
                     fieldNumber++;
                 }
             }
@@ -4834,7 +4830,7 @@ namespace DLibM
                 return fieldFailback;
             }
 
-            return cryptedField;
+            return decryptedField;
         }
         /*
          * Last pass string sanitization at data pipe level
@@ -4937,9 +4933,7 @@ namespace DLibM
             string rowRegex = @";r:\d+,";
             string[] literalData = Regex.Split(rowData, rowsRegex);
             string[] rows = Regex.Split(literalData[1], rowRegex);
-            var newRows = (from element in rows where element != "" select element).ToArray();
-
-            return newRows;
+            return (from element in rows where element != "" select element).ToArray();
         }
 
         /// <summary>
@@ -4973,9 +4967,7 @@ namespace DLibM
 
         private static selmcrmi.DbStructure.LogTableInfo GetTableInfo(string tableName)
         {
-            selmcrmi.DbStructure.LogTableInfo tableInfo = selmcrmi.DbStructure.DbStructureInfo.GetLogTableInfoByName(tableName);
-
-            return tableInfo;
+            return selmcrmi.DbStructure.DbStructureInfo.GetLogTableInfoByName(tableName);
         }
 
         /// <summary>
@@ -5074,7 +5066,7 @@ namespace DLibM
                 // Example: 2500 records give 3 tasks, each about 33.3% of the progress bar.
                 totalTasks = (double)totalRecords / (double)maxRecordsToInsert;
                 totalTasks = Math.Ceiling(totalTasks);
-                insertPercent = (double)100 / (double)totalTasks;
+                insertPercent = (double)100 / totalTasks;
                 writeBinary = new BinaryWriter(stream);
                 writeBinary.Write(m_RWToFileVersionNo);
                 writeBinary.Write(totalRecords);
@@ -5174,7 +5166,7 @@ namespace DLibM
             currentRow = finishedTasks;
             progressPercent = (int)Math.Ceiling(insertPercent);
             int currentPercentValue = progressPercent;
-            double aux = 0;
+            double accPercent = 0;
             List<DRow> rowsToRead = new List<DRow>();
             List<DataRow> dataRows = new List<DataRow>();
             DataRow eventRow;
@@ -5233,8 +5225,8 @@ namespace DLibM
                     while (rowsToRead.Count > 0)
                     {
                         finishedTasks++;
-                        aux = aux + insertPercent;
-                        currentPercentValue = (int)Math.Floor(aux);
+                        accPercent = accPercent + insertPercent;
+                        currentPercentValue = (int)Math.Floor(accPercent);
                         rowIndex = rowIndex + rowsToRead.Count;
                         rowNumber = rowNumber + rowsToRead.Count;
                         Program.DisplayProgressInfo((int)totalTasks, finishedTasks, currentPercentValue, "Writing events!", "");
@@ -5303,16 +5295,16 @@ namespace DLibM
         {
             int currentPercentValue = progressPercent;
             long rowNumber = 0;
-            double aux = 0;
+            double accPercent = 0;
             long rowIndex = 0;
             List<DRow> rowsToRead = new List<DRow>();
             List<DataRow> dataRows = new List<DataRow>();
             DataRow row;
 
             writeBinary.Write(m_descriptionsTableName);
-            long eventsInQuery = totalDescriptions;
+            long descriptionsInQuery = totalDescriptions;
             #region ExportDescriptions
-            if (eventsInQuery == 0)
+            if (descriptionsInQuery == 0)
             {
                 Console.WriteLine("No descriptions records to export.");
                 LANDETROLog.LogInfo("No descriptions records to export.");
@@ -5322,9 +5314,9 @@ namespace DLibM
             }
             else
             {
-                if (maxRecordsToInsert >= eventsInQuery)
+                if (maxRecordsToInsert >= descriptionsInQuery)
                 {
-                    rowNumber = eventsInQuery - 1;
+                    rowNumber = descriptionsInQuery - 1;
                     rowsToRead = dTable.QueryGetResults(currentQueryID, 0, rowNumber);
                     if (rowsToRead == null || rowsToRead.Count == 0)
                     {
@@ -5364,8 +5356,8 @@ namespace DLibM
                         finishedTasks++;
                         rowIndex += rowsToRead.Count;
                         rowNumber += rowsToRead.Count;
-                        aux += insertPercent;
-                        currentPercentValue = (int)Math.Floor(aux);
+                        accPercent += insertPercent;
+                        currentPercentValue = (int)Math.Floor(accPercent);
                         Program.DisplayProgressInfo((int)totalTasks, finishedTasks, currentPercentValue, "Writing descriptions!", "");
                         Console.WriteLine(">>>Writing {0} records...", rowsToRead.Count);
                         currentRow += rowsToRead.Count;
@@ -5380,8 +5372,8 @@ namespace DLibM
                         dataRows = new List<DataRow>();
                         writeBinary.Write(compressed.Length);
                         writeBinary.Write(compressed);
-                        rowNumber = (int)Math.Min(eventsInQuery - 1, rowNumber);
-                        if (rowIndex < eventsInQuery)
+                        rowNumber = (int)Math.Min(descriptionsInQuery - 1, rowNumber);
+                        if (rowIndex < descriptionsInQuery)
                         {
                             rowsToRead = dTable.QueryGetResults(currentQueryID, rowIndex, rowNumber);
                             if (rowsToRead == null || rowsToRead.Count == 0)
@@ -5549,22 +5541,21 @@ namespace DLibM
                     {
                         Console.WriteLine("Version is: {0}", version.ToString());
                     }
-                    string index_String = "";
+                    string lastTableName = "";
 
-                    int index2 = 0;
+                    int tableRowCount = 0;
                     rowCount = readBinary.ReadInt64();
                     totalTasks = (double)rowCount / (double)maxRecordsToInsert;
                     totalTasks = Math.Ceiling(totalTasks);
                     double step = 100.0 / totalTasks;
-                    double step2 = step;
-                    progressPercent = step2;
+                    progressPercent = step;
                     long length = readBinary.BaseStream.Length;
                     // Stops at end of stream or once as many matching rows have been inserted as
                     // the header count.
                     while (readBinary.BaseStream.Position < length && rowCount > insertedRows)
                     {
                         finishedTasks++;
-                        progressPercent += step2;
+                        progressPercent += step;
                         tableName = readBinary.ReadString();
                         switch (tableName)
                         {
@@ -5576,14 +5567,14 @@ namespace DLibM
                                 break;
                         }
 
-                        // index2 counts the rows of the current table and restarts when the table
-                        // name changes, so batches never mix tables.
-                        if (tableName.CompareTo(index_String) != 0)
+                        // tableRowCount counts the rows of the current table and restarts when the
+                        // table name changes, so batches never mix tables.
+                        if (tableName.CompareTo(lastTableName) != 0)
                         {
-                            index2 = 0;
+                            tableRowCount = 0;
                         }
 
-                        index_String = tableName;
+                        lastTableName = tableName;
                         DTableInfo info = workingTable.Info;
                         LANDETROLog.LogInfo("Table name is: {0}", tableName.ToString());
                         Console.WriteLine("Table name is: {0}", tableName.ToString());
@@ -5608,7 +5599,7 @@ namespace DLibM
                             if (filterEval.IsMatch(rowToCopy))
                             {
                                 insertedRows++;
-                                index2++;
+                                tableRowCount++;
                                 if ("descriptions" == tableName)
                                 {
                                     insertRow = workingTable.NewRow();
@@ -5620,13 +5611,9 @@ namespace DLibM
                                 
                                 insertRow.FromDataRow(rowToCopy, m_evtTableInfo, workingTable);
                                 rowsToInsert.Add(insertRow);
-                                if (index2 % maxRecordsToInsert == 0)
+                                if (tableRowCount % maxRecordsToInsert == 0)
                                 {
-                                    int totalTasks1 = (int)totalTasks;
-                                    int progressPercent1 = (int)Math.Min(totalTasks, (double)finishedTasks);
-                                    int progressPercent2 = (int)progressPercent;
-                                    string progressText2 = "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !";
-                                    Program.DisplayProgressInfo(totalTasks1, progressPercent1, progressPercent2, progressText2, "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
+                                    Program.DisplayProgressInfo((int)totalTasks, (int)Math.Min(totalTasks, (double)finishedTasks), (int)progressPercent, "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !", "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
                                     this.FillTable(workingTable, rowsToInsert, insertedRows);
                                     rowsToInsert.Clear();
                                     rowsToInsert = new List<DRow>();
@@ -5636,11 +5623,7 @@ namespace DLibM
 
                         if (rowsToInsert.Count > 0)
                         {
-                            var totalTasks1 = (int)totalTasks;
-                            var progressPercent1 = (int)Math.Min(totalTasks, (double)finishedTasks);
-                            var progressPercent2 = (int)progressPercent;
-                            string progressText2 = "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !";
-                            Program.DisplayProgressInfo(totalTasks1, progressPercent1, progressPercent2, progressText2, "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
+                            Program.DisplayProgressInfo((int)totalTasks, (int)Math.Min(totalTasks, (double)finishedTasks), (int)progressPercent, "Insert " + rowsToInsert.Count + " rows in " + tableName.ToString() + " table !", "Processing file " + (fileIndex + " out of " + filesToProcess.Count));
                             this.FillTable(workingTable, rowsToInsert, insertedRows);
                         }
 
@@ -5687,18 +5670,18 @@ namespace DLibM
 
                     // parse string until end -> "
                     int localPos = 0;
-                    bool marquee = true;
+                    bool inQuotes = true;
                     do
                     {
                         if (sourceStr[pos + localPos] == '"')
                         {
                             if (localPos == 0) // no string before -> "
                             {
-                                marquee = false;
+                                inQuotes = false;
                             }
                             else if (sourceStr[pos + localPos - 1] != '\\')// \"
                             {
-                                marquee = false;
+                                inQuotes = false;
                             }
                             else
                             {
@@ -5711,7 +5694,7 @@ namespace DLibM
                         }
                         localPos++;
 
-                    } while (marquee);
+                    } while (inQuotes);
 
                     // Skips the closing quote and the separator that follows it.
                     pos += localPos + 1; // localPos is the ending distance between start -> end marks of '"'
