@@ -111,7 +111,7 @@ namespace ConfigUpdater
             // The right counts as editable only when both low bits are set: a policy value of 3 or
             // 7 gives edit access, while 1 or 2 opens the dialog read-only. This throws if
             // OnSelect has not yet set userRights.
-            dialog.IsReadOnly = !(((int)userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3);
+            dialog.IsReadOnly = !((userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3);
 
             dialog.ShowDialog();
             // The lists and bottom messages are refreshed only when the dialog reports new
@@ -324,7 +324,7 @@ namespace ConfigUpdater
             // This uses the same two-bit test as the options dialog, so a user who can edit
             // options can also run an update. It is checked after the Yes answer, so a user
             // without rights still sees the question first.
-            if (!(((int)userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3))
+            if (!((userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3))
             {
                 MsgBox.Show(Properties.Resources.NotEnoughRights, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
