@@ -96,7 +96,7 @@ namespace ConfigUpdater
                     {
                         DConfig dialg = new DConfig();
                         dialg.RunWorker();
-                        Audit.LogInfoDB(5, "Configuration - Options - Update Runned");
+                        Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
                     }
                 }
             }
@@ -314,7 +314,7 @@ namespace ConfigUpdater
                     dialg.RunWorker();
 
                     // The audit entry is written once the worker has been started.
-                    Audit.LogInfoDB(5, "Configuration - Options - Update Runned");
+                    Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
                 }
             }
         }
