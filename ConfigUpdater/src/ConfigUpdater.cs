@@ -215,7 +215,7 @@ namespace ConfigUpdater
 
         private int UpdateMissingPatchesList()
         {
-            int lenHist = 0;
+            int lenMissing = 0;
             // Unlike the history box, this box is cleared before the file check, so a missing file
             // leaves it empty and returns 0.
             txMissingUpdates.Text = "";
@@ -243,7 +243,7 @@ namespace ConfigUpdater
                             // above its usual fields.
                             txMissingUpdates.Text += string.Format("{0}\r\nFile Name: {1}\r\n  Update Date:\t{2}\r\n  Patch ID:\t{3}\r\n  Description:\t{4} \r\n\r\n", p.Message, p.FileName, p.UpdateDate.ToLocalTime(), p.PatchID, p.UpdateDescription);
                         }
-                        lenHist++;
+                        lenMissing++;
                     }
                 }
                 catch (Exception exc)
@@ -254,7 +254,7 @@ namespace ConfigUpdater
                     return -1;
                 }
             }
-            return lenHist;
+            return lenMissing;
         }
 
         private int UpdateHistoryList()
