@@ -96,7 +96,7 @@ namespace ConfigUpdater
                     {
                         DConfig dialg = new DConfig();
                         dialg.RunWorker();
-                        Audit.LogInfoDB(5, "Configuration - Options - Update Runned");
+                        Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace ConfigUpdater
             // The right counts as editable only when both low bits are set: a policy value of 3 or
             // 7 gives edit access, while 1 or 2 opens the dialog read-only. This throws if
             // OnSelect has not yet set userRights.
-            dialog.IsReadOnly = !(((int)userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3);
+            dialog.IsReadOnly = !((userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3);
 
             dialog.ShowDialog();
             // The lists and bottom messages are refreshed only when the dialog reports new
@@ -215,7 +215,7 @@ namespace ConfigUpdater
 
         private int UpdateMissingPatchesList()
         {
-            int lenHist = 0;
+            int lenMissing = 0;
             // Unlike the history box, this box is cleared before the file check, so a missing file
             // leaves it empty and returns 0.
             txMissingUpdates.Text = "";
@@ -243,7 +243,7 @@ namespace ConfigUpdater
                             // above its usual fields.
                             txMissingUpdates.Text += string.Format("{0}\r\nFile Name: {1}\r\n  Update Date:\t{2}\r\n  Patch ID:\t{3}\r\n  Description:\t{4} \r\n\r\n", p.Message, p.FileName, p.UpdateDate.ToLocalTime(), p.PatchID, p.UpdateDescription);
                         }
-                        lenHist++;
+                        lenMissing++;
                     }
                 }
                 catch (Exception exc)
@@ -254,7 +254,7 @@ namespace ConfigUpdater
                     return -1;
                 }
             }
-            return lenHist;
+            return lenMissing;
         }
 
         private int UpdateHistoryList()
@@ -314,7 +314,7 @@ namespace ConfigUpdater
                     dialg.RunWorker();
 
                     // The audit entry is written once the worker has been started.
-                    Audit.LogInfoDB(5, "Configuration - Options - Update Runned");
+                    Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
                 }
             }
         }
@@ -324,7 +324,7 @@ namespace ConfigUpdater
             // This uses the same two-bit test as the options dialog, so a user who can edit
             // options can also run an update. It is checked after the Yes answer, so a user
             // without rights still sees the question first.
-            if (!(((int)userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3))
+            if (!((userRights.GetRightPolicy("Options.AutoUpdate") & 3) == 3))
             {
                 MsgBox.Show(Properties.Resources.NotEnoughRights, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
