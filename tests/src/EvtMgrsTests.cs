@@ -70,7 +70,7 @@ namespace Tests
             Assert.Equal(new object[] { id, "User %6 of %7 logged on" }, new object[] { found, text });
             Assert.Equal("<EventData><Data>%6</Data></EventData>", new Descriptions().Template(id));
 
-            // 002's cache by id, and an event's text made from its description
+            // DLibM's cache by id, and an event's text made from its description
             Dictionary<int, DescriptionsHelper.DescriptionInfo> cache = new Dictionary<int, DescriptionsHelper.DescriptionInfo>();
             long lastCount = 0;
             DescriptionsHelper.UpdateDescriptionCache(ref cache, DLibAPI.MainDBaseGetTable("descriptions"), ref lastCount);

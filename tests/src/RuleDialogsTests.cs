@@ -17,7 +17,7 @@ namespace Tests
     using static Ui;
 
     /// <summary>
-    /// The rule dialogs of the scanning profiles page (008) and the action profiles store.
+    /// The rule dialogs of the scanning profiles page (ScanningProfiles) and the action profiles store.
     /// </summary>
     [Collection("RulesStore")]
     public class RuleDialogsTests

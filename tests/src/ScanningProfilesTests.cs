@@ -23,7 +23,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The rule store that the scanning profiles page (008) works on, and the page's own jobs.
+    /// The rule store that the scanning profiles page (ScanningProfiles) works on, and the page's own jobs.
     /// </summary>
     [Collection("RulesStore")]
     public class ScanningProfilesTests
