@@ -92,12 +92,7 @@ namespace ConfigUpdater
                     // The page may not have been selected yet, so the rights are fetched here, and
                     // the request goes through the same check and database audit as the link.
                     userRights = (UserRightsPolicy)Framework.GetSharedObject("loginUserRightsPolicy");
-                    if (CanRunUpdate())
-                    {
-                        DConfig dialg = new DConfig();
-                        dialg.RunWorker();
-                        Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
-                    }
+                    RunUpdate();
                 }
             }
 
@@ -308,14 +303,22 @@ namespace ConfigUpdater
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                if (CanRunUpdate())
-                {
-                    DConfig dialg = new DConfig();
-                    dialg.RunWorker();
+                RunUpdate();
+            }
+        }
 
-                    // The audit entry is written once the worker has been started.
-                    Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
-                }
+        /// <summary>
+        /// Runs the updater if the user's rights allow it, and audits the run
+        /// </summary>
+        private void RunUpdate()
+        {
+            if (CanRunUpdate())
+            {
+                DConfig dialg = new DConfig();
+                dialg.RunWorker();
+
+                // The audit entry is written once the worker has been started.
+                Audit.LogInfoDB(DB_LogOpGroup.Configuration, "Configuration - Options - Update Runned");
             }
         }
 
